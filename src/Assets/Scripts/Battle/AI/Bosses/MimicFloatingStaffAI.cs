@@ -1,0 +1,100 @@
+using System.Collections.Generic;
+using System.Linq;
+
+using Assets.Scripts.Battle.Skills;
+using Assets.Scripts.Data.Classes;
+
+namespace Assets.Scripts.Battle.AI.Bosses
+{
+	public class MimicFloatingStaffAI : BossAI
+	{
+		CustomSkill _skill;
+
+		public MimicFloatingStaffAI(EnemyBattler owner) : base(owner)
+		{
+			_skill = new CustomSkill(owner, new Skill
+			{
+				Name = "Aura",
+				MainAnimationId = 622,
+				CanBeReflected = false
+			}) {MainPayloadAction = Aura};
+
+			MainData.PlayerData.AddScoutedEnemy(Owner.Id);
+
+			Owner.LimitedTurns = 1;
+		}
+
+		void Aura(List<Battler> targets)
+		{
+			var mimic = Battle.Enemies.FirstOrDefault(x => x.Id == 267);
+			if (mimic != null)
+			{
+				var regen = mimic.StatusEffects.FirstOrDefault(x => x.ActualMagicalDamageMultiplier > 1f);
+				if (regen != null)
+				{
+					mimic.RemoveStatusEffect(regen);
+				}
+			}
+
+			foreach (var target in targets)
+			{
+				target.ApplyStatusEffect(new StatusEffect("Damage Down", "Magical damage reduced by 50%", StatusIcons.StatusEffectIcon_MimicFloatingPotionIntelligenceDownAura, 999, false, null)
+				{
+					ActualMagicalDamageMultiplier = 0.5f,
+					PersistsBeyondDeath = true
+				});
+			}
+		}
+		
+		public override void OnDie()
+		{
+			var battlers = new List<Battler>();
+			battlers.AddRange(Battle.Players);
+			battlers.AddRange(Battle.Enemies);
+
+			foreach (var battler in battlers)
+			{
+				StatusEffect toRemove = null;
+				foreach (var effect in battler.StatusEffects)
+				{
+					if (effect.Description == "Magical damage reduced by 50%")
+					{
+						toRemove = effect;
+						break;
+					}
+				}
+
+				if (toRemove != null)
+				{
+					battler.RemoveStatusEffect(toRemove, true);
+				}
+			}
+
+			var mimic = Battle.Enemies.FirstOrDefault(x => x.Id == 267);
+			if (mimic != null)
+			{
+				var regen = mimic.StatusEffects.FirstOrDefault(x => x.Name == "Damage Up" && x.ActualMagicalDamageMultiplier > 1f);
+				if (regen != null)
+				{
+					mimic.RemoveStatusEffect(regen, true);
+				}
+				mimic.ApplyStatusEffect(new StatusEffect("Damage Up", "Magical damage increased by 35%", StatusIcons.StatusEffectIcon_MimicIntelligenceUp, 999, false, null)
+				{
+					ActualMagicalDamageMultiplier = 1.35f,
+					IsBeneficial = true
+				});
+			}
+
+
+			base.OnDie();
+		}
+
+		protected override void FindAndUseSkill()
+		{
+			var players = new List<Battler>();
+			players.AddRange(Battle.Players);
+
+			Owner.UseSkill(Battle, _skill, players.ToArray(), true);
+		}
+	}
+}

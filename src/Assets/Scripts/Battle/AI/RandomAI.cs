@@ -1,0 +1,10 @@
+namespace Assets.Scripts.Battle.AI
+{
+    public class RandomAI : EnemyAI
+    {
+        public RandomAI(EnemyBattler owner) : base(owner)
+        {
+
+        }
+    }
+}

@@ -1,0 +1,28 @@
+using Assets.Scripts.Battle.Skills;
+using Assets.Scripts.Battle.StatusEffects;
+
+namespace Assets.Scripts.Battle.Skills.Enemy
+{
+    public class DiansGullyBearRoar : EnemySkill
+    {
+        public DiansGullyBearRoar(EnemyBattler owner)
+            : base(owner, SkillIds.DiansGullyBearRoar)
+        {
+        }
+
+        protected override void HandleMainPayloadFrame()
+        {
+            foreach (var target in Targets)
+            {
+                target.ApplyStatusEffect(new StatusEffect("Damage Down", "Damage and healing are reduced", StatusIcons.StatusEffectIcon_DiansGullyRoarAttackDown, 3, false, null)
+                {
+                    ActualPhysicalDamageMultiplier = 0.85f,
+                    ActualMagicalDamageMultiplier = 0.85f,
+                    StatusEffectType = StatusEffectType.Weaken,
+                    StatusEffectExpirationTime = StatusEffectExpirationTime.EndOfTurn
+                }, true);
+            }
+            base.HandleMainPayloadFrame();
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Assets.Scripts.Battle.StatusEffects
+{
+    public class StatusEffectProperties 
+    {
+        public string Name;
+        public string Description;
+        public string IconTextureName;
+    }
+}

@@ -1,0 +1,12 @@
+using System;
+using Assets.Scripts.Input.GamepadMapping;
+
+namespace Assets.Scripts.Input
+{
+	[Serializable]
+	public class GamepadConfiguration
+	{
+		public string GamepadName;
+		public GamepadLayoutType LayoutType;
+	}
+}

@@ -1,0 +1,8 @@
+namespace Assets.Scripts
+{
+    public class SaveActorInfo
+    {
+        public int ActorFaceId { get; set; }
+        public string ActorFaceName { get; set; }
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+
+namespace Assets.Scripts.Data
+{
+    [Serializable]
+    public class ActorsContainer : DataContainer<ActorsContainer, Actor>
+    {
+        public ActorsContainer()
+            : base("actors")
+        {
+        }
+    }
+}
