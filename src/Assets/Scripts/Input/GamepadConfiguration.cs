@@ -1,5 +1,5 @@
 using System;
-using Assets.Scripts.Input.GamepadMapping;
+using static Assets.Scripts.Input.GamepadMapping;
 
 namespace Assets.Scripts.Input
 {

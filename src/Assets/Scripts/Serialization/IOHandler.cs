@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using Assets.Scripts.Audio;
-using Assets.Scripts.Data.Save;
 using UnityEngine;
 
 namespace Assets.Scripts.Serialization

@@ -1,6 +1,5 @@
 using Assets.Scripts;
 using Assets.Scripts.Events;
-using Assets.Scripts.Tavern;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,6 +1,4 @@
-using Assets.Scripts.Content;
 using UnityEngine;
-using Assets.Scripts.Db;
 using System;
 
 namespace Assets.Scripts.Data.Gathering {

@@ -3,16 +3,8 @@ using Assets.Scripts.Data.Quests;
 using Assets.Scripts.Data.Gathering;
 using System;
 using UnityEngine;
-using Assets.Scripts.Game.Events;
-using Assets.Scripts.Data.Actors;
-using Assets.Scripts.Data.Maps;
 using Assets.Scripts.Data.Items;
-using Assets.Scripts.Data.Vendors;
-using Assets.Scripts.Data.Village;
-using AssemblyCSharp;
 using Assets.Scripts.Game;
-using Assets.Scripts.Room;
-using Assets.Scripts.Data.Skills;
 
 namespace Assets.Scripts.Data.Save {
   /// <summary>

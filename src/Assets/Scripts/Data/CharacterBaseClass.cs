@@ -1,0 +1,12 @@
+namespace Assets.Scripts.Data
+{
+    public enum CharacterBaseClass
+    {
+        None,
+        Warrior,
+        Mage,
+        Archer,
+        Bard,
+        Enemy
+    }
+}

@@ -1,0 +1,6 @@
+namespace Assets.Scripts.Data.Classes
+{
+    public enum SkillAugmentationType
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace Assets.Scripts.Data
+{
+    public enum EventLayer
+    {
+        BelowCharacters,
+        SameAsCharacters,
+        AboveCharacters,
+        UpperLayer
+    }
+}

@@ -1,0 +1,8 @@
+namespace Assets.Scripts.Data
+{
+    public enum MapType
+    {
+        None,
+        Dungeon
+    }
+}

@@ -1,0 +1,10 @@
+namespace Assets.Scripts.Data
+{
+    public enum WeatherType
+    {
+        None,
+        Rain,
+        Snow,
+        Custom
+    }
+}

@@ -1,0 +1,10 @@
+namespace Assets.Scripts.Game
+{
+    public enum DifficultyMode
+    {
+        Story,
+        Normal,
+        Hard,
+        Expert
+    }
+}

@@ -1,0 +1,10 @@
+namespace Assets.Scripts.Input
+{
+    public enum GamepadLayoutType
+    {
+        Keyboard,
+        Xbox,
+        Playstation,
+        Switch
+    }
+}

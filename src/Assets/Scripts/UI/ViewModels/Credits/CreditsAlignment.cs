@@ -1,0 +1,9 @@
+namespace Assets.Scripts.UI.ViewModels.Credits
+{
+    public enum CreditsAlignment
+    {
+        None,
+        UpperLeft,
+        BottomRight
+    }
+}

@@ -1,0 +1,73 @@
+// Stand-in for Unity UI's controls: Button (onClick), Toggle, Dropdown and InputField, and UnityEvent.
+// They keep their state; a click or typing is done by calling onClick.Invoke() or setting text.
+// Leaves out navigation, transitions, pointer handling and caret editing.
+using System;
+using System.Collections.Generic;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+
+    [Serializable]
+    public class UnityEvent
+    {
+        [NonSerialized] private List<UnityAction> _listeners;
+
+        public void AddListener(UnityAction call) => (_listeners ??= new List<UnityAction>()).Add(call);
+
+        public void Invoke()
+        {
+            foreach (var listener in _listeners?.ToArray() ?? new UnityAction[0])
+            {
+                listener();
+            }
+        }
+    }
+}
+
+namespace UnityEngine.UI
+{
+    public class Button : Behaviour
+    {
+        public Events.UnityEvent onClick { get; set; } = new Events.UnityEvent();
+    }
+
+    public class Toggle : Behaviour
+    {
+        public bool isOn { get; set; }
+    }
+
+    public class Dropdown : Behaviour
+    {
+        public class OptionData
+        {
+            public OptionData(string text) => this.text = text;
+
+            public string text { get; set; }
+        }
+
+        private int _value;
+
+        public List<OptionData> options { get; set; } = new List<OptionData>();
+
+        public int value
+        {
+            get => _value;
+            set => _value = Math.Clamp(value, 0, Math.Max(0, options.Count - 1));
+        }
+    }
+
+    public class InputField : Behaviour
+    {
+        private string _text = "";
+
+        public string text
+        {
+            get => _text;
+            set => _text = value ?? "";
+        }
+
+        public bool isFocused => EventSystem.current != null && EventSystem.current.currentSelectedGameObject == gameObject;
+    }
+}
