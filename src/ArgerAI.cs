@@ -120,7 +120,7 @@ namespace Assets.Scripts.Battle.AI.Bosses
                     StatusEffectType = StatusEffectType.Burn,
                     IsStackable = true,
                     DamagePerTurn = DamageCalculator.CalculateDamage(Owner, target, DamageType.Magic, FireDotPotency, true, false, true),
-                    StatusEffectExpirationTime = Data.Enums.StatusEffectExpirationTime.StartOfTurn
+                    StatusEffectExpirationTime = StatusEffectExpirationTime.StartOfTurn
                 });
             }
         }

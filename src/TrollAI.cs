@@ -42,7 +42,7 @@ namespace Assets.Scripts.Battle.AI.Enemies
                 {
                     ActualSpeedMultiplier = 0.7f,
                     IsStackable = true,
-                    StatusEffectExpirationTime = Data.Enums.StatusEffectExpirationTime.EndOfTurn
+                    StatusEffectExpirationTime = StatusEffectExpirationTime.EndOfTurn
                 });
             }
         }

@@ -30,7 +30,7 @@ namespace Assets.Scripts.Battle.AI.Enemies
                 {
                     DamagePerTurn = DamageCalculator.CalculateDamage(Owner, target, DamageType.Physical, PoisonSpitPotency, true, false, true),
                     IsStackable = true,
-                    StatusEffectExpirationTime = Data.Enums.StatusEffectExpirationTime.StartOfTurn
+                    StatusEffectExpirationTime = StatusEffectExpirationTime.StartOfTurn
                 });
             }
         }

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Assets.Scripts.Core;
 using Assets.Scripts.Graphics;
 using UnityEngine;
 using Object = UnityEngine.Object;

@@ -2,7 +2,6 @@ using Assets.Scripts.Audio;
 using Assets.Scripts.Data;
 using Assets.Scripts.Events;
 using Assets.Scripts.Graphics;
-using Assets.Scripts.WorldMap;
 using System.Linq;
 using UnityEngine;
 using EventLayer = Assets.Scripts.Data.EventLayer;

@@ -141,6 +141,9 @@ namespace Assets.Scripts
         /// <value>The height.</value>
         public static int Height { get { return 240; } }
 
+        public const int IntendedScreenWidth = 320;
+        public const int IntendedScreenHeight = 240;
+
         /// <summary>
         /// Gets or sets the _pan position.
         /// </summary>

@@ -42,5 +42,6 @@ namespace Assets.Scripts
         public static readonly string[] SaveFailureMessage = new string[1] { "Failed to save game." };
         public static readonly string[] LoadFailureMessage = new string[1] { "Failed to load save file." };
         public static readonly Language DefaultLanguage = Language.English;
+        public static readonly float SpritePixelSize = 0.0625f;
     }
 }

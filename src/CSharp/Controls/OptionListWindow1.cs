@@ -14,6 +14,11 @@ namespace Assets.Scripts.UI.Controls
     {
         private const int DEFAULT_ITEM_HEIGHT = 16;
 
+        public enum CursorType
+        {
+            ArrowPointingRight
+        }
+
         public GameFontType Font { get; set; }
         protected UsableOption<T> SelectedOption { get; set; }
         public string SelectedText => SelectedOption == default(UsableOption<T>) ? "" : SelectedOption.Text;
@@ -45,6 +50,11 @@ namespace Assets.Scripts.UI.Controls
 
             _itemHeight = itemHeight;
             PaddingBetweenColumns = 8;
+        }
+
+        public OptionListWindow(string name, CursorType cursorType, int x, int y, int width, int height, int zOffset, int itemHeight, WindowCorner topLeft, WindowCorner topRight, WindowCorner bottomLeft, WindowCorner bottomRight)
+            : this(name, 1, x, y, width, height, zOffset, itemHeight, topLeft, topRight, bottomLeft, bottomRight)
+        {
         }
 
         public void OverwriteOption(int index, UsableOption<T> newOption)

@@ -7,7 +7,6 @@ namespace Assets.Scripts.Battle
     using Assets.Scripts.Config;
     using Assets.Scripts.Graphics;
     using Assets.Scripts.UI.Controls.Battle;
-    using Assets.Scripts.UI.Screens.GameplayScreen;
 
     public class TurnOrderQueue
     {

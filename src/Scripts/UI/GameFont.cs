@@ -89,7 +89,7 @@ namespace Assets.Scripts
             return _highlightColors[(int)color];
         }
 
-        public static Color GetColor(SystemColor color)
+        public static Color GetColor(SystemColor color = SystemColor.ColorDefault)
         {
             if (color == SystemColor.Highlight)
             {

@@ -100,12 +100,12 @@ namespace Assets
             return gameObject;
         }
 
-        public static void SetSpriteColor(GameObject sprite, float r, float g, float b, float a, float s = 1)
+        public static void SetSpriteColor(this GameObject sprite, float r, float g, float b, float a, float s = 1)
         {
             SetSpriteColor(sprite.GetComponent<SpriteRenderer>(), r, g, b, a, s);
         }
 
-        public static void SetSpriteColor(SpriteRenderer sprite, float r, float g, float b, float a, float s = 1)
+        public static void SetSpriteColor(this SpriteRenderer sprite, float r, float g, float b, float a, float s = 1)
         {
 
             var propBlock = new MaterialPropertyBlock();
@@ -117,7 +117,7 @@ namespace Assets
             sprite.SetPropertyBlock(propBlock);
         }
 
-        public static void SetSpriteColor(SpriteRenderer sprite, MaterialPropertyBlock propertyBlock, float r, float g, float b, float a, float s = 1)
+        public static void SetSpriteColor(this SpriteRenderer sprite, MaterialPropertyBlock propertyBlock, float r, float g, float b, float a, float s = 1)
         {
             sprite.GetPropertyBlock(propertyBlock);
             propertyBlock.SetColor("_Color", new Color(r, g, b, a));

@@ -1,7 +1,7 @@
 using Assets.Scripts.Audio;
 using Assets.Scripts.Graphics;
 using Assets.Scripts.Input;
-using Assets.Scripts.Input.GameMapping;
+using static Assets.Scripts.Input.GameMapping;
 using Assets.Scripts.Text;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using Assets.Scripts.Battle.Actions;
 using Assets.Scripts.Data.Classes;
 using Assets.Scripts.Data.Items;
 using Assets.Scripts.Data.Quests;

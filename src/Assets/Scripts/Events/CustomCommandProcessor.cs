@@ -7,7 +7,6 @@ using Assets.Scripts.Config;
 using Assets.Scripts.Data;
 using Assets.Scripts.Data.Gathering;
 using Assets.Scripts.Data.Quests;
-using Assets.Scripts.Data.Scripting;
 using Assets.Scripts.Models;
 using Assets.Scripts.Player;
 using Assets.Scripts.UI.Menus;

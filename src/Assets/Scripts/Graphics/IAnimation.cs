@@ -3,7 +3,6 @@ namespace Assets.Scripts.Graphics
     public interface IAnimation : IColorable
     {
         bool IsDone { get; }
-        bool Loop { get; set; }
         int Frame { get; }
         bool Visible { get; set; }
 

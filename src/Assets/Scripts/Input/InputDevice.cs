@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Config;
-using Assets.Scripts.Input.GamepadMapping;
+using static Assets.Scripts.Input.GamepadMapping;
 using UnityEngine;
 
 namespace Assets.Scripts.Input

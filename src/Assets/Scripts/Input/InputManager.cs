@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Assets.Scripts.Input.GameMapping;
-using Assets.Scripts.Input.GamepadMapping;
+using static Assets.Scripts.Input.GameMapping;
+using static Assets.Scripts.Input.GamepadMapping;
 using UnityEngine;
 using Assets.Scripts.Game;
 using Assets.Scripts.Config;

@@ -1,7 +1,7 @@
 using Assets.Scripts.Config;
 using Assets.Scripts.Game;
-using Assets.Scripts.Input.GameMapping;
-using Assets.Scripts.Input.GamepadMapping;
+using static Assets.Scripts.Input.GameMapping;
+using static Assets.Scripts.Input.GamepadMapping;
 using UnityEngine;
 using Rewired;
 using Rewired.ComponentControls;

@@ -31,7 +31,7 @@ namespace Assets.Scripts.Testing
         //the generic modal that handles popups for the Bug Report utility
         public GameObject ErrorModal;
         //The text for the generic modal
-        public Text ErrorModalText;
+        public UnityEngine.UI.Text ErrorModalText;
         //a button to close the generic modal
         public Button CloseModalButton;
 
@@ -265,14 +265,14 @@ namespace Assets.Scripts.Testing
                 _setContentToVisible = false;
             }
             //tie the escape key to closing the modal
-            if (Input.GetKeyDown(KeyCode.Escape))
+            if (UnityEngine.Input.GetKeyDown(KeyCode.Escape))
             {
                 CloseModal();
                 return;
             }
 
             //the tab key could help the LQAs navigate
-            if (Input.GetKeyDown(KeyCode.Tab))
+            if (UnityEngine.Input.GetKeyDown(KeyCode.Tab))
             {
                 if (TitleTextbox.isFocused)
                 {

@@ -191,14 +191,14 @@ namespace Assets.Scripts.Testing
             }
             PlayerSettings.InvulnerabilityEnabled = InvulnerableCheckbox.isOn;
             //tie the escape key to closing the modal
-            if (Input.GetKeyDown(KeyCode.Escape))
+            if (UnityEngine.Input.GetKeyDown(KeyCode.Escape))
             {
                 CloseModal();
                 return;
             }
 
             //the tab key could help the LQAs navigate
-            if (Input.GetKeyDown(KeyCode.Tab))
+            if (UnityEngine.Input.GetKeyDown(KeyCode.Tab))
             {
                 if (TeleportMapId.isFocused)
                 {
@@ -211,7 +211,7 @@ namespace Assets.Scripts.Testing
                     return;
                 }
             }
-            if (Input.GetKeyDown(KeyCode.KeypadEnter) || Input.GetKeyDown(KeyCode.Return))
+            if (UnityEngine.Input.GetKeyDown(KeyCode.KeypadEnter) || UnityEngine.Input.GetKeyDown(KeyCode.Return))
             {
                 if (TeleportMapX.isFocused || TeleportMapY.isFocused || TeleportMapId.isFocused)
                 {

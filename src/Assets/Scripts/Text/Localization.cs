@@ -122,7 +122,7 @@ namespace Assets.Scripts.Text
             return false;
         }
 
-        public static string Localize(string originalText, params string[] parameters)
+        public static string Localize(this string originalText, params string[] parameters)
         {
             return Localize(originalText, false, parameters);
         }

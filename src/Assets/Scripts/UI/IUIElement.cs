@@ -6,5 +6,6 @@ namespace Assets.Scripts.UI
         bool Visible { get; set; }
 
         void Update();
+        void Dispose();
     }
 }

@@ -8,7 +8,7 @@ namespace Assets.Scripts.Utilities
         /// <summary>
         /// Performs update on a list of objects and removes objects from list which are marked as disposed
         /// </summary>
-        public static void UpdateAndRemoveDisposedObjectsFromList<T>(IList<T> list) where T : IDisposableGameObject
+        public static void UpdateAndRemoveDisposedObjectsFromList<T>(this IList<T> list) where T : IDisposableGameObject
 		{
 			bool foundAnObjectMarkedForRemoval = false;
 			for (int i = 0; i < list.Count; ++i)

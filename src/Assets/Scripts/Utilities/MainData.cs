@@ -12,6 +12,21 @@ namespace Assets.Scripts
         private static Dictionary<int, bool> GameSwitches = new Dictionary<int, bool>();
         private static Dictionary<int, int> GameVariables = new Dictionary<int, int>();
 
+        public enum SwitchId
+        {
+            DisintegrationAmulet = 4960,
+            GargoyleKey = 4961,
+            UnlockBlueAstralGate = 4962,
+            Kanitos15ObtainedEasterEgg = 4963
+        }
+
+        public enum VariableId
+        {
+            TobaccowadCanisters = 4960,
+            JournalChapters = 4961,
+            ArtificerSeals = 4962
+        }
+
         //encapsultates the meta data about the saved game file
         public static SaveFile SaveData { get; private set; }
 

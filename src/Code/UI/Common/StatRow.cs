@@ -1,12 +1,6 @@
 using UnityEngine;
 using System;
-using Assets.Scripts.Battles.AttackAttributes;
-using Assets.Scripts.Battles.BattlerBases;
-using Assets.Scripts.Battles.Subs;
 using Assets.Scripts.Graphics;
-using Assets.Scripts.GameMap.Maps;
-using Assets.Scripts.Inventory;
-using Assets.Scripts.Professions;
 using Assets.Scripts.Text;
 
 namespace Assets.Scripts.UI.Controls

@@ -1,4 +1,5 @@
 using Assets.Scripts.Graphics;
+using Assets.Scripts.Text;
 using UnityEngine;
 using UnityEngine.Networking.PlayerConnection;
 using UnityEngine.UI;

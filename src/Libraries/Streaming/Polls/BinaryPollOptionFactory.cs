@@ -4,7 +4,6 @@ using Assets.Scripts;
 using Assets.Scripts.Audio;
 using Assets.Scripts.Battle;
 using Assets.Scripts.Data;
-using Assets.Scripts.MainData;
 using Assets.Scripts.Models;
 using UnityEngine;
 using Event = Assets.Scripts.Data.Event;
@@ -30,19 +29,19 @@ namespace Assets.Libraries.Streaming.Polls
 				{
 					GameMap.Instance.ShowAnimation(609, CharacterEventIds.Player);
 
-					for (var i = 0; i < PlayerData.Party.Length; i++)
+					for (var i = 0; i < MainData.PlayerData.Party.Length; i++)
 					{
-						PlayerData.Party[i].StatModifiers = new List<StatModifier>();
+						MainData.PlayerData.Party[i].StatModifiers = new List<StatModifier>();
 					}
 				}),
 				new GenericBinaryPollOption("Life Potion", ResourceUtility.LoadTexture("Icons/Twitch", "Poll_HealingPotion"), null, () =>
 				{
-					var maxLevel = PlayerData.Party.Max(x => x.Level);
+					var maxLevel = MainData.PlayerData.Party.Max(x => x.Level);
 					var potionId = maxLevel > 25 ? 1223 : (maxLevel > 10 ? 1217 : 42);
 					AddItem(potionId);
 				}),
 				new GenericBinaryPollOption("Revive Potion", ResourceUtility.LoadTexture("Icons/Twitch", "Poll_RevivePotion"), null, () => {
-					var maxLevel = PlayerData.Party.Max(x => x.Level);
+					var maxLevel = MainData.PlayerData.Party.Max(x => x.Level);
 					AddItem(maxLevel <= 20 ? 1214 : 1225);
 				}),
 				new GenericBinaryPollOption("Aether Potion", ResourceUtility.LoadTexture("Icons/Twitch", "Poll_AetherPotion"), null, () =>
@@ -52,7 +51,7 @@ namespace Assets.Libraries.Streaming.Polls
 				new GenericBinaryPollOption("Charge Aether", ResourceUtility.LoadTexture("Icons/Twitch", "Poll_ChargeAether"), null, () =>
 				{
 					GameMap.Instance.ShowAnimation(277, CharacterEventIds.Player);
-					PlayerData.UltBarChargePercentage = 100.0;
+					MainData.PlayerData.UltBarChargePercentage = 100.0;
 				})
 			};
 			_detrimentalOptions = new BinaryPollOption[]
@@ -61,20 +60,20 @@ namespace Assets.Libraries.Streaming.Polls
 				{
 					GameMap.Instance.ShowAnimation(667, CharacterEventIds.Player);
 
-					for (int i = 0; i < PlayerData.Party.Length; i++)
+					for (int i = 0; i < MainData.PlayerData.Party.Length; i++)
 					{
-						var newInjury = InjuryFactory.GetInjury(PlayerData.Party[i]);
+						var newInjury = InjuryFactory.GetInjury(MainData.PlayerData.Party[i]);
 
-						if (PlayerData.Party[i].StatModifiers.Count(x => x.Name == newInjury.Name) < 5)
+						if (MainData.PlayerData.Party[i].StatModifiers.Count(x => x.Name == newInjury.Name) < 5)
 						{
-							PlayerData.Party[i].StatModifiers.Add(newInjury);
+							MainData.PlayerData.Party[i].StatModifiers.Add(newInjury);
 						}
 					}
 				}),
 				new GenericBinaryPollOption("Drain Aether", ResourceUtility.LoadTexture("Icons/Twitch", "Poll_DrainAether"), null, () =>
 				{
 					GameMap.Instance.ShowAnimation(652, CharacterEventIds.Player);
-					PlayerData.UltBarChargePercentage = 0.0;
+					MainData.PlayerData.UltBarChargePercentage = 0.0;
 				})
 			};
 			_neutralOptions = new BinaryPollOption[]
@@ -160,7 +159,7 @@ namespace Assets.Libraries.Streaming.Polls
 			var itemSpriteSheet = ResourceUtility.LoadTexture("Icons", "ItemIcons");
 
 			GameScreen.Instance.AddCornerNotification(itemSpriteSheet, item.SpriteRect, item.Name);
-			PlayerData.AddItem(item.Id, 1);
+			MainData.PlayerData.AddItem(item.Id, 1);
 
 			AudioInterface.PlaySound("Item1");
 		}

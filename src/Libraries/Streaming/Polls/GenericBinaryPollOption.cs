@@ -3,7 +3,7 @@ using Assets.Scripts;
 using UnityEngine;
 using Assets.Scripts.Models;
 using Assets.Scripts.Audio;
-using Assets.Scripts.MainData;
+using static Assets.Scripts.MainData;
 
 namespace Assets.Libraries.Streaming.Polls
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Assets.Scripts.Core;
 using Assets.Scripts.Graphics;
 using UnityEngine;
 

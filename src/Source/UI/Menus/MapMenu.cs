@@ -1,5 +1,4 @@
 using Assets.Scripts.Audio;
-using Assets.Scripts.Components;
 using Assets.Scripts.Graphics;
 using Assets.Scripts.Input;
 using Assets.Scripts.Serialization;

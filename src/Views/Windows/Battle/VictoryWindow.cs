@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Data;
 using Assets.Scripts.Data.Items;
-using Assets.Scripts.Data.Jobs;
 using Assets.Scripts.Graphics;
 using Assets.Scripts.Input;
 using Assets.Scripts.Models;

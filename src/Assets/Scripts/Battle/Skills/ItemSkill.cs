@@ -1,4 +1,3 @@
-using Assets.Scripts.Battle.Animations;
 using Assets.Scripts.Battle.StatusEffects;
 using Assets.Scripts.Data;
 using Assets.Scripts.Data.Classes;

@@ -1,5 +1,3 @@
-using Assets.Scripts.Battle.Animations;
-using Assets.Scripts.Battle.Players;
 using Assets.Scripts.Data;
 using Assets.Scripts.Data.Classes;
 using Assets.Scripts.Graphics;

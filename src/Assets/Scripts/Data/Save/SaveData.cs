@@ -1,11 +1,9 @@
 using Assets.Scripts.Battle;
-using Assets.Scripts.Battle.Pictures;
 using Assets.Scripts.Data.Classes;
 using Assets.Scripts.Data.Gathering;
 using Assets.Scripts.Data.Shop;
 using Assets.Scripts.Events;
 using Assets.Scripts.Models;
-using Assets.Scripts.Scenes.Map;
 using Assets.Scripts.Text;
 using System;
 using UnityEngine;

@@ -4,8 +4,8 @@ using System.Linq;
 using Assets.Scripts.Config;
 using Assets.Scripts.Graphics;
 using Assets.Scripts.Input;
-using Assets.Scripts.Input.GameMapping;
-using Assets.Scripts.Input.GamepadMapping;
+using static Assets.Scripts.Input.GameMapping;
+using static Assets.Scripts.Input.GamepadMapping;
 using Assets.Scripts.Text;
 using UnityEngine;
 

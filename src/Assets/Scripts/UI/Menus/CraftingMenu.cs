@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using static UnityEngine.Object;
 using Assets.Scripts.Audio;
 using Assets.Scripts.Data;
 using Assets.Scripts.Data.Items;

@@ -2,7 +2,6 @@ using Assets.Scripts.Audio;
 using Assets.Scripts.Data;
 using Assets.Scripts.Graphics;
 using Assets.Scripts.Input;
-using Assets.Scripts.Logging;
 using Assets.Scripts.Models;
 using Assets.Scripts.Text;
 using Assets.Scripts.UI.Controls;
@@ -206,7 +205,7 @@ namespace Assets.Scripts.UI.Menus
             {
                 if (i >= _questRequirements.Count)
                 {
-                    Logging.Logging.LogError("Quest item reqs are greater than 3!  Number: " + selectedQuest.CurrentPart.CompletionRequirements.Length + ", quest ID: " +
+                    Logging.LogError("Quest item reqs are greater than 3!  Number: " + selectedQuest.CurrentPart.CompletionRequirements.Length + ", quest ID: " +
                         selectedQuest.Quest.Id + ", quest part name: " + selectedQuest.CurrentPart.Name);
                     return;
                 }

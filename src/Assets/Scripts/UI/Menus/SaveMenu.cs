@@ -5,7 +5,7 @@ using Assets.Scripts.UI.Controls;
 using Assets.Scripts.UI.Windows.Serialization;
 using System.Collections.Generic;
 using System;
-using Logging = Assets.Scripts.Logging.Logging;
+using Logging = Assets.Scripts.Logging;
 
 namespace Assets.Scripts.UI.Menus
 {
@@ -75,7 +75,7 @@ namespace Assets.Scripts.UI.Menus
                 catch (Exception ex)
                 {
                     failed = true;
-                    Logging.Logging.LogMessage("Failed to save.  Reason: " + ex.ToString());
+                    Logging.LogMessage("Failed to save.  Reason: " + ex.ToString());
                 }
 
                 if (failed)

@@ -6,7 +6,6 @@ using Assets.Scripts.Battle.StatusEffects;
 using Assets.Scripts.Graphics;
 using Assets.Scripts.Input;
 using Assets.Scripts.Models;
-using Assets.Scripts.Services;
 using Assets.Scripts.Text;
 using Assets.Scripts.UI.Controls;
 using Assets.Scripts.UI.Controls.HudBars;

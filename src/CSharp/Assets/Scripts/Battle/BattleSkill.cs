@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Assets.Scripts.Battle.Players;
 using Assets.Scripts.Battle.Skills;
 using Assets.Scripts.Battle.StatusEffects;
 using Assets.Scripts.Config;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Battle.Skills;
 using Assets.Scripts.Battle.StatusEffects;
-using Assets.Scripts.Battle.Turns;
 using Assets.Scripts.Config;
 using Assets.Scripts.Data;
 using Assets.Scripts.Graphics;

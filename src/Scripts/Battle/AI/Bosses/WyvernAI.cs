@@ -1,5 +1,3 @@
-using Assets.Scripts.Battle.Battlers;
-using Assets.Scripts.Battle.Events;
 using Assets.Scripts.Data;
 using System.Collections.Generic;
 using Assets.Scripts.Battle.Skills;

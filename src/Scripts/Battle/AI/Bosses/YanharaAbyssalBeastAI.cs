@@ -1,4 +1,3 @@
-using Assets.Scripts.Battle.Battlers;
 using Assets.Scripts.Battle.Skills;
 using Assets.Scripts.Battle.StatusEffects;
 using Assets.Scripts.Data;

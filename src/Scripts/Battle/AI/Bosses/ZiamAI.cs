@@ -1,12 +1,10 @@
 using System.Linq;
-using Assets.Scripts.Battle.Battlers;
-using Assets.Scripts.Battle.Events;
 using Assets.Scripts.Battle.Skills;
 using Assets.Scripts.Battle.StatusEffects;
 using Assets.Scripts.Data;
 using System.Collections.Generic;
 using CustomSkill = Assets.Scripts.Battle.Skills.CustomSkill;
-using DamageType = Assets.Scripts.Data.DamageType;
+using DamageType = Assets.Scripts.Battle.DamageType;
 
 namespace Assets.Scripts.Battle.AI.Bosses
 {

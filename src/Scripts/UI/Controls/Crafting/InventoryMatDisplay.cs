@@ -1,8 +1,6 @@
 using System;
 using Assets.Scripts.Data.Classes;
-using Assets.Scripts.Data.Servers;
 using Assets.Scripts.Graphics;
-using Assets.Scripts.Systems.Abilities;
 using Assets.Scripts.Text;
 using UnityEngine;
 

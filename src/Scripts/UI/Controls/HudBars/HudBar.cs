@@ -1,13 +1,8 @@
 using System;
-using Assets.Scripts.Application;
 using Assets.Scripts.Content;
 using Assets.Scripts.Events;
-using Assets.Scripts.Events.EventMessages;
 using Assets.Scripts.Graphics;
-using Assets.Scripts.Services;
-using Assets.Scripts.Services.HelpText;
 using Assets.Scripts.Text;
-using Assets.Scripts.UI.Input;
 using UnityEngine;
 
 namespace Assets.Scripts.UI.Controls.HudBars {

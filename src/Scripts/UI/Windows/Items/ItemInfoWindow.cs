@@ -5,8 +5,7 @@ using UnityEngine;
 using Assets.Scripts.Graphics;
 using Assets.Scripts.Models;
 using Assets.Scripts.UI.Controls;
-using Assets.Scripts.UI.Controls.Party;
-using UI;
+using Assets.Scripts.Text;
 
 namespace Assets.Scripts.UI.Windows.Items
 {

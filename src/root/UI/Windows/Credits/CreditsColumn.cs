@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Assets.Scripts.UI.ViewModels.Credits;
 
 namespace Assets.Scripts.UI.Windows.Credits
 {
@@ -28,7 +29,7 @@ namespace Assets.Scripts.UI.Windows.Credits
 
             for (int i = 0; i < _sections.Count; i++)
             {
-                if (_sections[i].Alignment == TextAlignment.Left)
+                if (_sections[i].Alignment == CreditsAlignment.None)
                 {
                     _sections[i].Y = startingY;
                     startingY += _sections[i].Height;

@@ -3,7 +3,6 @@ using Assets.Scripts.Battle.Skills;
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Data;
-using Assets.Scripts.Data.Enums;
 using Assets.Scripts.Battle.StatusEffects;
 
 namespace Assets.Scripts.Battle.AI.Bosses

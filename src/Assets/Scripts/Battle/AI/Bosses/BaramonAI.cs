@@ -4,7 +4,6 @@ using Assets.Scripts.Battle.AI;
 using Assets.Scripts.Battle.Skills;
 using Assets.Scripts.Battle.StatusEffects;
 using Assets.Scripts.Data;
-using Assets.Scripts.Data.Database;
 using Assets.Scripts.Graphics;
 
 namespace Assets.Scripts.Battle.AI.Bosses {

@@ -203,7 +203,7 @@ namespace Assets.Scripts.Battle.AI.Bosses
                     t.ApplyStatusEffect(new StatusEffect("Poison", "Deals damage each turn", StatusIcons.StatusEffectIcon_Poison, 2)
                     {
                         DamagePerTurn = DamageCalculator.CalculateDamage(Owner, t, DamageType.Physical, PoisonDotPotency, true, true, true),
-                        StatusEffectType = StatusEffects.StatusEffectType.Poison,
+                        StatusEffectType = StatusEffectType.Poison,
                         StatusEffectExpirationTime = StatusEffectExpirationTime.StartOfTurn
                     }, true);
                 }

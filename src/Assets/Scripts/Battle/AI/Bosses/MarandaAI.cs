@@ -197,7 +197,7 @@ namespace Assets.Scripts.Battle.AI.Bosses
                 {
                     ActualPhysicalDamageMultiplier = WailAttackReductionAmount,
                     ActualMagicalDamageMultiplier = WailAttackReductionAmount,
-                    StatusEffectType = StatusEffects.StatusEffectType.Weaken,
+                    StatusEffectType = StatusEffectType.Weaken,
                     StatusEffectExpirationTime = StatusEffectExpirationTime.EndOfTurn
                 }, true);
             }

@@ -79,7 +79,7 @@ namespace Assets.Scripts.Battle.AI.Bosses
 					battler.ApplyStatusEffect(new StatusEffect("Poison", "Deals damage each turn", StatusIcons.StatusEffectIcon_MimicPoisonSpit, 3, false, null)
 					{
 						DamagePerTurn = dmg,
-						StatusEffectType = StatusEffects.StatusEffectType.Poison,
+						StatusEffectType = StatusEffectType.Poison,
 						IsStackable = true,
 						StatusEffectExpirationTime = StatusEffectExpirationTime.StartOfTurn
 					});
@@ -94,7 +94,7 @@ namespace Assets.Scripts.Battle.AI.Bosses
 				battler.ApplyStatusEffect(new StatusEffect("Poison", "Deals damage each turn", StatusIcons.StatusEffectIcon_MimicPoisonMist, 2, false, null)
 				{
 					DamagePerTurn = DamageCalculator.CalculateDamage(Owner, battler, DamageType.Magic, PoisonSprayPotency, true, true, true),
-					StatusEffectType = StatusEffects.StatusEffectType.Poison,
+					StatusEffectType = StatusEffectType.Poison,
 					IsStackable = true,
 					StatusEffectExpirationTime = StatusEffectExpirationTime.StartOfTurn
 				});

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Assets.Scripts.Battle.Skills;
 using Assets.Scripts.Battle.StatusEffects;
-using Assets.Scripts.Battle.CombatFloatingText;
 
 namespace Assets.Scripts.Battle.Skills.Enemy
 {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Assets.Scripts.Battle.StatusEffects;
 using Assets.Scripts.Data;
 using Assets.Scripts.Data.Classes;
-using Assets.Scripts.Models.Audio;
 
 namespace Assets.Scripts.Battle.Skills.Lita
 {

@@ -1,7 +1,6 @@
 using Assets.Scripts.Battle.StatusEffects;
 using Assets.Scripts.Data;
 using Assets.Scripts.Data.Classes;
-using Assets.Scripts.Models.Audio;
 
 namespace Assets.Scripts.Battle.Skills.Lita
 {

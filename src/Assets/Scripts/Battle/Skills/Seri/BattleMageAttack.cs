@@ -1,7 +1,6 @@
 using Assets.Scripts.Audio;
 using Assets.Scripts.Data;
 using Assets.Scripts.Data.Classes;
-using Assets.Scripts.Globalization.Classes;
 using Assets.Scripts.Battle;
 using Assets.Scripts.Battle.StatusEffects;
 using System.Linq;

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using Assets.Scripts.Audio;
 using Assets.Scripts.Battle;
-using Assets.Scripts.TeamStuff;
 using Assets.Scripts.Battle.StatusEffects;
 using Assets.Scripts.Data;
 using Assets.Scripts.Data.Classes;

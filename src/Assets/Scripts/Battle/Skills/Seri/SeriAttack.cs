@@ -1,4 +1,3 @@
-using Assets.Scripts.Globalization.Classes;
 
 namespace Assets.Scripts.Battle.Skills.Seri
 {

@@ -2,11 +2,9 @@ using System.Linq;
 using UnityEngine;
 using Assets.Scripts.Audio;
 using Assets.Scripts.Battle;
-using Assets.Scripts.TeamStuff;
 using Assets.Scripts.Battle.StatusEffects;
 using Assets.Scripts.Data;
 using Assets.Scripts.Data.Classes;
-using Assets.Scripts.Globalization.Classes;
 
 namespace Assets.Scripts.Battle.Skills.Seri
 {

@@ -1,10 +1,8 @@
 using System.Linq;
-using Assets.Scripts.Battle.Cutscenes;
 using Assets.Scripts.Battle.StatusEffects;
 using Assets.Scripts.Data;
 using Assets.Scripts.Data.Classes;
 using Assets.Scripts.Models;
-using Assets.Scripts.Models.Audio;
 using Assets.Scripts.UI;
 using Animation = Assets.Scripts.Data.Animation;
 

@@ -1,5 +1,4 @@
 using Assets.Scripts.Battle;
-using Assets.Scripts.Battle.CombatFloatingText;
 
 using UnityEngine;
 

@@ -2,6 +2,7 @@
 
 using Assets.Scripts.Input;
 using Assets.Scripts.Text;
+using Assets.Scripts.Graphics;
 using Assets.Scripts.UI.Controls;
 using UnityEngine;
 

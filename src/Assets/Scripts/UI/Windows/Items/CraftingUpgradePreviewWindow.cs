@@ -3,7 +3,6 @@ using Assets.Scripts.Graphics;
 using Assets.Scripts.Models;
 using Assets.Scripts.Text;
 using Assets.Scripts.UI.Controls;
-using Assets.Scripts.Utility;
 using System;
 using System.Linq;
 using UnityEngine;

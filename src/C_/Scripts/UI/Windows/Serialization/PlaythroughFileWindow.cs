@@ -2,7 +2,6 @@ using Assets.Scripts.Data.Save;
 using Assets.Scripts.Graphics;
 using Assets.Scripts.Text;
 using Assets.Scripts.UI.Controls;
-using Assets.Scripts.Utility;
 using UnityEngine;
 
 namespace Assets.Scripts.UI.Windows.Serialization

@@ -1,5 +1,4 @@
 using Assets.Scripts.Battle.AI;
-using Assets.Scripts.UI.Panels;
 using UnityEngine;
 
 namespace Assets.Scripts.Battle.Skills.Doren

@@ -2,7 +2,6 @@ using Assets.Scripts.Battle.AI;
 using Assets.Scripts.Battle.StatusEffects;
 using Assets.Scripts.Data;
 using Assets.Scripts.Data.Classes;
-using Assets.Scripts.UI.Panels;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-using Assets.Scripts.Battle.Interfaces;
 using System;
 using UnityEngine;
 

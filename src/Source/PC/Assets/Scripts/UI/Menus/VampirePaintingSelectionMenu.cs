@@ -7,7 +7,6 @@ using Assets.Scripts.Input;
 using Assets.Scripts.Models;
 using Assets.Scripts.Text;
 using Assets.Scripts.UI.Controls;
-using Assets.Scripts.UI.Windows.Base;
 using UnityEngine;
 
 namespace Assets.Scripts.UI.Menus

@@ -4,7 +4,6 @@ using Assets.Scripts.Input;
 using Assets.Scripts.Models;
 using Assets.Scripts.Text;
 using Assets.Scripts.UI.Controls;
-using Assets.Scripts.UI.Windows.Base;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -8,7 +8,6 @@ using Assets.Scripts.Player;
 using Assets.Scripts.Text;
 using Assets.Scripts.UI.Controls;
 using Assets.Scripts.UI.Controls.HudBars;
-using BattleCore;
 using UnityEngine;
 
 namespace Assets.Scripts.UI.Windows.Battle

@@ -5,7 +5,6 @@ using Assets.Scripts.Data;
 using Assets.Scripts.Data.Classes;
 using Assets.Scripts.Graphics;
 using Assets.Scripts.Input;
-using Assets.Scripts.Map;
 using Assets.Scripts.Text;
 using Assets.Scripts.UI.Controls;
 using UnityEngine;

@@ -1,0 +1,8 @@
+namespace Assets.Libraries.Streaming
+{
+    public enum StreamingPollType
+    {
+        Tavern,
+        BinarySelection
+    }
+}

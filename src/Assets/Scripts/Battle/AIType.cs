@@ -1,0 +1,12 @@
+namespace Assets.Scripts.Battle
+{
+    public enum AIType
+    {
+        None,
+        Assassin,
+        Disabler,
+        Boss,
+        Support,
+        Random
+    }
+}

@@ -1,0 +1,14 @@
+namespace Assets.Scripts.Battle
+{
+    /// <summary>
+    /// How a floating battle text moves before it fades.
+    /// </summary>
+    public enum FloatingTextAnimation
+    {
+        Bounce,
+        Rise,
+        Sink,
+        Static,
+        StaticWithFade
+    }
+}

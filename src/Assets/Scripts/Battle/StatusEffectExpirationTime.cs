@@ -1,0 +1,9 @@
+namespace Assets.Scripts.Battle
+{
+    public enum StatusEffectExpirationTime
+    {
+        StartOfTurn,
+        EndOfTurn,
+        Both
+    }
+}

@@ -1,0 +1,15 @@
+namespace Assets.Scripts.Battle
+{
+    public enum TargetType
+    {
+        None,
+        Player,
+        AnyPlayer,
+        DeadPlayer,
+        Enemy,
+        UnscoutedEnemy,
+        Self,
+        Anyone,
+        Everyone
+    }
+}

@@ -1,0 +1,10 @@
+namespace Assets.Scripts
+{
+    public enum CollisionResult
+    {
+        NoCollision,
+        Collision,
+        CanStepOffCurrentTile,
+        CanStepOntoNewTile
+    }
+}

@@ -1,0 +1,8 @@
+namespace Assets.Scripts.Data.Classes
+{
+    public enum SkillStatus
+    {
+        Locked,
+        Unlocked
+    }
+}

@@ -1,0 +1,11 @@
+namespace Assets.Scripts.Data
+{
+    public enum MoveOption
+    {
+        Normal,
+        Skippable,
+        ForceThrough,
+        ThroughIfCantMove,
+        IgnoreIfCantMove
+    }
+}

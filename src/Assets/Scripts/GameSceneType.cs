@@ -1,0 +1,14 @@
+namespace Assets.Scripts
+{
+    public enum GameSceneType
+    {
+        None,
+        TitleScreen,
+        World,
+        Battle,
+        Shop,
+        Teleport,
+        SpecClassSelection,
+        ErrorNotification
+    }
+}

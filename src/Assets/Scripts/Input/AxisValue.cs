@@ -1,0 +1,8 @@
+namespace Assets.Scripts.Input
+{
+    public struct AxisValue
+    {
+        public int AxisCode;
+        public float Value;
+    }
+}

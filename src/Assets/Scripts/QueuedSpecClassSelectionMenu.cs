@@ -1,0 +1,7 @@
+namespace Assets.Scripts
+{
+    public struct QueuedSpecClassSelectionMenu
+    {
+        public GameActor Actor;
+    }
+}

@@ -1,0 +1,9 @@
+namespace Assets.Scripts.UI.Controls
+{
+    public enum HorizontalAlignment
+    {
+        Left,
+        Right,
+        Both
+    }
+}

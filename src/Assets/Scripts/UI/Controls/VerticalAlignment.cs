@@ -1,0 +1,8 @@
+namespace Assets.Scripts.UI.Controls
+{
+    public enum VerticalAlignment
+    {
+        Top,
+        Bottom
+    }
+}

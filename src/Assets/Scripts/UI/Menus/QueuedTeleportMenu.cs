@@ -1,0 +1,7 @@
+namespace Assets.Scripts.UI.Menus
+{
+    public struct QueuedTeleportMenu
+    {
+        public int TeleporterId;
+    }
+}
