@@ -1,6 +1,7 @@
 // Stand-in for Unity's Mathf and Random. Random is a seedable System.Random (StandIn.Seed or Random.InitState).
 // Leaves out noise, interpolation, trigonometry and rotation helpers.
 using System;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -18,6 +19,7 @@ namespace UnityEngine
         public static float Clamp01(float value) => Clamp(value, 0f, 1f);
         public static float Max(float a, float b) => a > b ? a : b;
         public static int Max(int a, int b) => a > b ? a : b;
+        public static int Max(params int[] values) => values.Max();
         public static float Min(float a, float b) => a < b ? a : b;
         public static int Min(int a, int b) => a < b ? a : b;
         public static float Pow(float f, float p) => MathF.Pow(f, p);

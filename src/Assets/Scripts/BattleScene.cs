@@ -234,7 +234,7 @@ namespace Assets.Scripts
 
     public EnemyBattler AddEnemy(
       int enemyId,
-      bool isSummon,
+      bool isSummon = true,
       int? fixedX = null,
       int? fixedY = null,
       int? fixedZ = null)
@@ -284,7 +284,7 @@ namespace Assets.Scripts
         float num3 = num2 * Mathf.Min(1f, (float) (index1 + 30) / 2f / (stats.BaseDefense + 30f));
         stats.BaseMaxHpOffset = (int) (num3 * enemyInfo.ScalingGoalHitsToKillEnemy / 2.0) * 2;
         stats.BaseDefense *= 2;
-        stats.BasePower = (int) ((-30f + Mathf.Sqrt(900f + 4f * (2f * index3 * (index2 + 30f) / (0.1f * num1 * enemyInfo.ScalingGoalHitsToKillPlayer)))) / 2f);
+        stats.BasePower = (int) ((-30f + Mathf.Sqrt((float) (900f + 4f * (2f * index3 * (index2 + 30f) / (0.1f * num1 * enemyInfo.ScalingGoalHitsToKillPlayer))))) / 2f);
         stats.Experience = EnemyInfo.ANTICIPATED_PLAYER_STAT_TABLE[index][4] * (enemyInfo.AIType == AIType.Boss ? 12 : 1);
         stats.Level = index;
       }

@@ -122,7 +122,7 @@ namespace Assets.Scripts
                     _whiteOverlay.GetComponent<SpriteRenderer>().color = _whiteOverlayFadeInAdjuster.CurrentColor;
 
                     if (!_whiteOverlayFadeInAdjuster.IsChangingColor)
-                        ReplaceAllScenes(new TitleScreen(GameScreen.Instance), true, 0.65f, 0.65f, 0f);
+                        ReplaceAllScenes(new TitleScreen(GameScreen.Instance, false), true, 0.65f, 0.65f, 0f);
                 }
                 else
                 {

@@ -14,7 +14,7 @@ namespace Assets.Scripts
         public override GameSceneType GameSceneType => GameSceneType.ErrorNotification;
         public bool HasResult => _window.HasResult;
 
-        public ErrorNotificationScene(string[] messageLines, string[][] messageParameters, bool automaticallyCloseOnConfirm)
+        public ErrorNotificationScene(string[] messageLines, string[][] messageParameters = null, bool automaticallyCloseOnConfirm = true)
         {
             _window = new ConfirmationWindow(messageLines, messageParameters, 32757, false, true, true, false);
             _automaticallyCloseOnConfirm = automaticallyCloseOnConfirm;

@@ -1171,7 +1171,7 @@ namespace Assets.Scripts
 			}
 		}
 
-		public void Update(bool parallelUpdate)
+		public void Update(bool parallelUpdate = false)
 		{
 			CreditsPageManager.Update();
 			// Regardless of whether the map is transitioning, we should update the panorama and tint variables so these are synced up with current game state since transitions might use them.

@@ -558,7 +558,7 @@ namespace Assets.Scripts
 						&& events[i].Visible
 						&& !events[i].Through)
 					{
-						events[i].UpdateParallel();
+						events[i].UpdateParallel(false);
 						if (events[i].X == nextTileX && events[i].Y == nextTileY)
 						{
 							if (debugLogPathFinding)

@@ -251,7 +251,7 @@ namespace Assets.Scripts
 					amount++;
 
 				if (MainData.PlayerData.AddItem(item.Id, amount, true))
-					_screen.AddCornerNotification(itemSprite, item.SpriteRect, item.Name, amount);
+					_screen.AddCornerNotification(itemSprite, item.SpriteRect, item.Name, amount, false);
 			}
 
 			MarkGatheringNodeAsHarvested(mapId, nodeEvent, nodeInfo);

@@ -301,7 +301,7 @@ namespace Assets.Scripts.UI.Controls
                 _options[index].Text,
                 _options[index].Color,
                 Font,
-                saveReference: _scrollListContentsPanel);
+                false, _scrollListContentsPanel);
         }
 
         protected override void UpdateSelectedItem()

@@ -256,7 +256,7 @@ namespace Assets.Scripts
 			ev.ClearStarting();
 		}
 
-		public void Setup(GameCommonEvent ev, int caller_id)
+		public void Setup(GameCommonEvent ev, int caller_id = 0)
 		{
 			_isCommonEvent = true;
 			event_id = ev.Id;

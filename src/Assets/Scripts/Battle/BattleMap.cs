@@ -55,7 +55,7 @@ namespace Assets.Scripts.Battle
 
             for (var i = 0; i < _map.Events.Length; i++)
             {
-                _events.Add(new GameEvent(_gameMap, _screen, _map.Id, _map.Events[i], true, expandMoveRoute: true));
+                _events.Add(new GameEvent(_gameMap, _screen, _map.Id, _map.Events[i], true, immediatelyCalculateZWeight: true));
             }
 
             // When this is sorted, the relative ordering will prevent overlapping events.
@@ -163,8 +163,8 @@ namespace Assets.Scripts.Battle
 
                 _background = new Panorama(_screen, bgTexture,
                     Panorama.CalculateBackgroundScrollSpeed(Mathf.Abs(_map.BackgroundHorizontalScrollSpeed)),
-                    _map.BackgroundHorizontalScrollSpeed != 0, 0, loop: true,
-                    bottomTint: bottomTint);
+                    _map.BackgroundHorizontalScrollSpeed != 0, 0,
+                    alignWithMapTiles: bottomTint);
             }
 
             _screen.UpdateNotifications();
@@ -309,7 +309,7 @@ namespace Assets.Scripts.Battle
             HasRunningEvent = false;
             for (var i = 0; i < _events.Count; i++)
             {
-                _events[i].UpdateParallel(updateEvents: false);
+                _events[i].UpdateParallel(parallelUpdate: false);
                 _events[i].Update();
                 HasRunningEvent = HasRunningEvent || (_events[i].InterpreterRunning && _events[i].Active);
             }

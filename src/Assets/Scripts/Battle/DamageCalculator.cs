@@ -9,13 +9,13 @@ namespace Assets.Scripts.Battle
 {
     public class DamageCalculator
     {
-        public static int CalculateDamage(Battler source, Battler target, DamageType damageType, int potency, bool cannotCrit, bool cannotBeBlocked, bool cannotBeDodged)
+        public static int CalculateDamage(Battler source, Battler target, DamageType damageType, int potency, bool cannotCrit = false, bool cannotBeBlocked = false, bool cannotBeDodged = false, bool isDotEffect = false)
         {
             bool isCrit;
             bool isBlocked;
             bool isDodged;
 
-            return CalculateDamage(source, target, damageType, potency, out isCrit, out isBlocked, out isDodged, cannotCrit: cannotCrit, cannotBeBlocked: cannotBeBlocked, cannotBeDodged: cannotBeDodged);
+            return CalculateDamage(source, target, damageType, potency, out isCrit, out isBlocked, out isDodged, cannotCrit: cannotCrit || isDotEffect, cannotBeBlocked: cannotBeBlocked || isDotEffect, cannotBeDodged: cannotBeDodged || isDotEffect);
         }
 
         public static int CalculateDamage(Battler source, Battler target, DamageType damageType, int potency, out bool isCrit, out bool isBlocked, out bool isDodged, bool ignoreDefense = false, bool cannotCrit = false, bool cannotBeBlocked = false, bool cannotBeDodged = false, bool canBeAmplified = true, bool guaranteeCrit = false, int? specificDamageAmount = null)

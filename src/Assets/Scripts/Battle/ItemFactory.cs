@@ -40,7 +40,7 @@ namespace Assets.Scripts.Battle {
                         var healAmount = (int)(40 * potencyMultiplier);
                         foreach (var target in targets) {
                             target.Heal(healAmount);
-                            target.ApplyStatusEffect(new StatusEffect("Regen", "Restores {0} HP over 5 turns", StatusIcons.StatusEffectIcon_PotionRegen, 4, false, (healAmount * 5).ToString()) { HealPerTurn = healAmount, IsBeneficial = true, IsStackable = true, StatusEffectExpirationTime = StatusEffectExpirationTime.StartOfTurn });
+                            target.ApplyStatusEffect(new StatusEffect("Regen", "Restores {0} HP over 5 turns", StatusIcons.StatusEffectIcon_PotionRegen, 4, false, new[] { (healAmount * 5).ToString() }) { HealPerTurn = healAmount, IsBeneficial = true, IsStackable = true, StatusEffectExpirationTime = StatusEffectExpirationTime.StartOfTurn });
                         }
                     };
                     break;
@@ -64,7 +64,7 @@ namespace Assets.Scripts.Battle {
                         var mpAmount = (int)(15 * potencyMultiplier);
                         foreach (var target in targets) {
                             target.RestoreMp(mpAmount);
-                            target.ApplyStatusEffect(new StatusEffect("Refresh", "Restores {0} MP over 2 turns", StatusIcons.StatusEffectIcon_PotionRefreshI, 1, false, (mpAmount * 2).ToString()) {
+                            target.ApplyStatusEffect(new StatusEffect("Refresh", "Restores {0} MP over 2 turns", StatusIcons.StatusEffectIcon_PotionRefreshI, 1, false, new[] { (mpAmount * 2).ToString() }) {
                                 MpPerTurn = mpAmount,
                                 IsBeneficial = true,
                                 PersistsBeyondDeath = true,
@@ -78,7 +78,7 @@ namespace Assets.Scripts.Battle {
                     itemEffect = (targets) => {
                         var attackAmount = 0.15f * potencyMultiplier;
                         foreach (var target in targets) {
-                            target.ApplyStatusEffect(new StatusEffect("Damage Up", "Damage increased by {0}% for 5 turns", StatusIcons.StatusEffectIcon_PotionDamageI, 5, false, (attackAmount*100f).ToString()) {
+                            target.ApplyStatusEffect(new StatusEffect("Damage Up", "Damage increased by {0}% for 5 turns", StatusIcons.StatusEffectIcon_PotionDamageI, 5, false, new[] { (attackAmount*100f).ToString() }) {
                                 ActualPhysicalDamageMultiplier = 1f + attackAmount,
                                 ActualMagicalDamageMultiplier = 1f + attackAmount,
                                 IsBeneficial = true,
@@ -94,7 +94,7 @@ namespace Assets.Scripts.Battle {
                         var magicAmount = 0.25f * potencyMultiplier;
                         foreach (var target in targets) {
                             var gainedMp = Mathf.CeilToInt(target.BattlerStats.Wisdom * magicAmount * 0.5f);
-                            target.ApplyStatusEffect(new StatusEffect("Wisdom Up", "Wisdom increased by {0}% for 5 turns", StatusIcons.StatusEffectIcon_PotionWisdomI, 5, false, (magicAmount*100f).ToString()) {
+                            target.ApplyStatusEffect(new StatusEffect("Wisdom Up", "Wisdom increased by {0}% for 5 turns", StatusIcons.StatusEffectIcon_PotionWisdomI, 5, false, new[] { (magicAmount*100f).ToString() }) {
                                 ActualWisdomMultiplier = 1f + magicAmount,
                                 IsBeneficial = true,
                                 PersistsBeyondDeath = true,
@@ -109,7 +109,7 @@ namespace Assets.Scripts.Battle {
                     itemEffect = (targets) => {
                         var defenseAmount = 0.25f * potencyMultiplier;
                         foreach (var target in targets) {
-                            target.ApplyStatusEffect(new StatusEffect("Defense Up", "Defense increased by {0}% for 5 turns", StatusIcons.StatusEffectIcon_PotionDefenseI, 5, false, (defenseAmount*100f).ToString()) {
+                            target.ApplyStatusEffect(new StatusEffect("Defense Up", "Defense increased by {0}% for 5 turns", StatusIcons.StatusEffectIcon_PotionDefenseI, 5, false, new[] { (defenseAmount*100f).ToString() }) {
                                 ActualPhysicalDefenseMultiplier = 1f + defenseAmount,
                                 ActualMagicalDefenseMultiplier = 1f + defenseAmount,
                                 IsBeneficial = true,
@@ -133,7 +133,7 @@ namespace Assets.Scripts.Battle {
                     itemEffect = (targets) => {
                         var critRateBoost = 0.25f * potencyMultiplier;
                         foreach (var target in targets) {
-                            target.ApplyStatusEffect(new StatusEffect("Critical Up", "Critical rate increased by {0}% for 5 turns", StatusIcons.StatusEffectIcon_PotionCritRate, 5, false, (critRateBoost*100f).ToString()) {
+                            target.ApplyStatusEffect(new StatusEffect("Critical Up", "Critical rate increased by {0}% for 5 turns", StatusIcons.StatusEffectIcon_PotionCritRate, 5, false, new[] { (critRateBoost*100f).ToString() }) {
                                 ActualCriticalHitRateMultiplier = 1f + critRateBoost,
                                 IsBeneficial = true,
                                 PersistsBeyondDeath = true,
@@ -147,7 +147,7 @@ namespace Assets.Scripts.Battle {
                     itemEffect = (targets) => {
                         var dropRateBoost = 0.50f * potencyMultiplier;
                         foreach (var target in targets) {
-                            target.ApplyStatusEffect(new StatusEffect("Lucky", "Enemy drop rates increased {0}%", StatusIcons.StatusEffectIcon_PotionLuck, 999, false, (dropRateBoost*100f).ToString()) {
+                            target.ApplyStatusEffect(new StatusEffect("Lucky", "Enemy drop rates increased {0}%", StatusIcons.StatusEffectIcon_PotionLuck, 999, false, new[] { (dropRateBoost*100f).ToString() }) {
                                 DropRateBoost = dropRateBoost,
                                 IsBeneficial = true,
                                 PersistsBeyondDeath = true,
@@ -168,7 +168,7 @@ namespace Assets.Scripts.Battle {
                     itemEffect = (targets) => {
                         var defenseMultiplier = 1f - 0.25f * potencyMultiplier;
                         foreach (var target in targets) {
-                            target.ApplyStatusEffect(new StatusEffect("Defense Down", "Defense reduced by {0}% for 5 turns", StatusIcons.StatusEffectIcon_PotionDefenseDown, 5, false, (100f-defenseMultiplier*100f).ToString()) {
+                            target.ApplyStatusEffect(new StatusEffect("Defense Down", "Defense reduced by {0}% for 5 turns", StatusIcons.StatusEffectIcon_PotionDefenseDown, 5, false, new[] { (100f-defenseMultiplier*100f).ToString() }) {
                                 ActualPhysicalDefenseMultiplier = defenseMultiplier,
                                 ActualMagicalDefenseMultiplier = defenseMultiplier,
                                 PersistsBeyondDeath = true,
@@ -185,7 +185,7 @@ namespace Assets.Scripts.Battle {
                     itemEffect = (targets) => {
                         var attackAmount = 0.25f * potencyMultiplier;
                         foreach (var target in targets) {
-                            target.ApplyStatusEffect(new StatusEffect("Damage Up", "Damage increased by {0}% for 5 turns", StatusIcons.StatusEffectIcon_PotionDamageII, 5, false, (attackAmount*100f).ToString()) {
+                            target.ApplyStatusEffect(new StatusEffect("Damage Up", "Damage increased by {0}% for 5 turns", StatusIcons.StatusEffectIcon_PotionDamageII, 5, false, new[] { (attackAmount*100f).ToString() }) {
                                 ActualPhysicalDamageMultiplier = 1f + attackAmount,
                                 ActualMagicalDamageMultiplier = 1f + attackAmount,
                                 IsBeneficial = true,
@@ -200,7 +200,7 @@ namespace Assets.Scripts.Battle {
                     itemEffect = (targets) => {
                         var defenseAmount = 0.40f * potencyMultiplier;
                         foreach (var target in targets) {
-                            target.ApplyStatusEffect(new StatusEffect("Defense Up", "Defense increased by {0}% for 5 turns", StatusIcons.StatusEffectIcon_PotionDefenseII, 5, false, (defenseAmount*100f).ToString()) {
+                            target.ApplyStatusEffect(new StatusEffect("Defense Up", "Defense increased by {0}% for 5 turns", StatusIcons.StatusEffectIcon_PotionDefenseII, 5, false, new[] { (defenseAmount*100f).ToString() }) {
                                 ActualPhysicalDefenseMultiplier = 1f + defenseAmount,
                                 ActualMagicalDefenseMultiplier = 1f + defenseAmount,
                                 IsBeneficial = true,
@@ -216,7 +216,7 @@ namespace Assets.Scripts.Battle {
                         var magicAmount = 0.40f * potencyMultiplier;
                         foreach (var target in targets) {
                             var gainedMp = Mathf.CeilToInt(target.BattlerStats.Wisdom * magicAmount * 0.5f);
-                            target.ApplyStatusEffect(new StatusEffect("Wisdom Up", "Wisdom increased by {0}% for 5 turns", StatusIcons.StatusEffectIcon_PotionWisdomII, 5, false, (magicAmount*100f).ToString()) {
+                            target.ApplyStatusEffect(new StatusEffect("Wisdom Up", "Wisdom increased by {0}% for 5 turns", StatusIcons.StatusEffectIcon_PotionWisdomII, 5, false, new[] { (magicAmount*100f).ToString() }) {
                                 ActualWisdomMultiplier = 1f + magicAmount,
                                 IsBeneficial = true,
                                 PersistsBeyondDeath = true,
@@ -239,7 +239,7 @@ namespace Assets.Scripts.Battle {
                         var mpAmount = (int)(30 * potencyMultiplier);
                         foreach (var target in targets) {
                             target.RestoreMp(mpAmount);
-                            target.ApplyStatusEffect(new StatusEffect("Refresh ", "Restores {0} MP over 2 turns", StatusIcons.StatusEffectIcon_PotionRefreshII, 1, false, (mpAmount * 2).ToString()) {
+                            target.ApplyStatusEffect(new StatusEffect("Refresh ", "Restores {0} MP over 2 turns", StatusIcons.StatusEffectIcon_PotionRefreshII, 1, false, new[] { (mpAmount * 2).ToString() }) {
                                 MpPerTurn = mpAmount,
                                 IsBeneficial = true,
                                 PersistsBeyondDeath = true,
@@ -260,7 +260,7 @@ namespace Assets.Scripts.Battle {
                     break;
             }
 
-            return new ItemSkill(caster, item.Name, item.BattleAnimationIsScreenScope, item.BattleAnimationId, item.BattleAnimationPayloadFrame, DamageType.Magic, itemEffect, isItem: true, castingAnimationId: castingAnimationId, affectsDeadOrNearDead: true);
+            return new ItemSkill(caster, item.Name, item.BattleAnimationIsScreenScope, item.BattleAnimationId, item.BattleAnimationPayloadFrame, DamageType.Magic, itemEffect, castingAnimationId: castingAnimationId);
         }
     }
 }

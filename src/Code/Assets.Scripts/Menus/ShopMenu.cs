@@ -291,7 +291,7 @@ namespace Assets.Scripts.UI.Menus
 
             _playerCoinsIcon = SpriteUtility.CreateSprite(x + 4, goldWindowY - 2, z + 3, ResourceUtility.LoadTexture("Icons", "Coins"));
 
-            _goldLabel = new StatRow<PlayerData, int>(goldWindowLabelX, goldWindowY + 1, "Coins:", i => i.Gold, fontWidth: 55, xValueAlignment: Assets.Scripts.UI.Controls.HorizontalAlignment.Right, solidBackground: false, highightColor: SystemColor.ColorDefault, z: windowZ + 7);
+            _goldLabel = new StatRow<PlayerData, int>(goldWindowLabelX, goldWindowY + 1, "Coins:", i => i.Gold, 0, 55, Assets.Scripts.UI.Controls.HorizontalAlignment.Left, Assets.Scripts.UI.Controls.HorizontalAlignment.Right, false, SystemColor.ColorDefault, windowZ + 7);
             _goldLabel.UpdateValue(MainData.PlayerData);
 
             x += bottomWindowWidth;
@@ -808,8 +808,8 @@ namespace Assets.Scripts.UI.Menus
         private void ShowConfirmation()
         {
             _confirmationQuantity = 1;
-            _confirmationQuantityLabel.UpdateValue();
-            _confirmationTotal.UpdateValue();
+            _confirmationQuantityLabel.UpdateValue(SelectedItem);
+            _confirmationTotal.UpdateValue(SelectedItem);
             _confirmationItemName.SetText(SelectedItem.Item.Name);
             var texture = ResourceUtility.LoadTexture("Icons", "ItemIcons");
             _confirmationItemIcon.GetComponent<SpriteRenderer>().sprite = Sprite.Create(texture, SelectedItem.Item.SpriteRect, Vector2.zero, 16);
@@ -1089,8 +1089,8 @@ namespace Assets.Scripts.UI.Menus
                     if (_confirmationQuantity != initialQuantity)
                     {
                         SoundEffects.PlayCursor();
-                        _confirmationQuantityLabel.UpdateValue();
-                        _confirmationTotal.UpdateValue();
+                        _confirmationQuantityLabel.UpdateValue(SelectedItem);
+                        _confirmationTotal.UpdateValue(SelectedItem);
                     }
                 }
 

@@ -65,7 +65,7 @@ namespace Assets.Scripts.UI.Controls
         #endregion
 
         #region Constructors
-        public StatRow(int x, int y, string statName, Func<T, TValue> valueAccessor, int labelWidth, int valueWidth, HorizontalAlignment labelAlignment = HorizontalAlignment.Left, HorizontalAlignment valueAlignment = HorizontalAlignment.Right, bool isPercentage = false, SystemColor valueColor = SystemColor.ColorDefault, int zOffset = 2, Func<T, SystemColor> getValueColor = null, GameFontType? font = null, Func<T, string> getValueDisplayText = null) {
+        public StatRow(int x, int y, string statName, Func<T, TValue> valueAccessor, int labelWidth, int valueWidth = 0, HorizontalAlignment labelAlignment = HorizontalAlignment.Left, HorizontalAlignment valueAlignment = HorizontalAlignment.Right, bool isPercentage = false, SystemColor valueColor = SystemColor.ColorDefault, int zOffset = 2, Func<T, SystemColor> getValueColor = null, GameFontType? font = null, Func<T, string> getValueDisplayText = null) {
                 X = x;
                 Y = y;
                 Z = 32501 + zOffset;

@@ -86,8 +86,8 @@ namespace Assets.Scripts.UI.Controls {
             _highlightBackground.GetComponent<SpriteRenderer>().sortingOrder = z + 1;
 
             _highlightIcon = SpriteUtility.CreateSprite(x, y, ResourceUtility.LoadTexture("Menus", highlightIconString), null, z + 10, "Icon", 0.5f);
-            _highlightBorder = SpriteUtility.CreateSprite(x, y, ResourceUtility.LoadTexture("Menus", highlightBorderString), depth: z + 2, layerName: "Icon");
-            _normalBorder = SpriteUtility.CreateSprite(x, y, ResourceUtility.LoadTexture("Menus", normalBorderString), depth: z + 1, layerName: "Icon");
+            _highlightBorder = SpriteUtility.CreateSprite(x, y, ResourceUtility.LoadTexture("Menus", highlightBorderString), null, z + 2, "Icon");
+            _normalBorder = SpriteUtility.CreateSprite(x, y, ResourceUtility.LoadTexture("Menus", normalBorderString), null, z + 1, "Icon");
 
             if (icon != null) {
                 _icon = SpriteUtility.CreateSprite(x + Width / 2 - (int)(icon.width * iconScale / 2f), y + Height / 2 - (int)(icon.height * iconScale / 2f) + iconOffset,

@@ -158,7 +158,7 @@ namespace Assets.Libraries.Streaming.Polls
 			var item = Database.Items.FirstOrDefault(x => x.Id == itemId);
 			var itemSpriteSheet = ResourceUtility.LoadTexture("Icons", "ItemIcons");
 
-			GameScreen.Instance.AddCornerNotification(itemSpriteSheet, item.SpriteRect, item.Name);
+			GameScreen.Instance.AddCornerNotification(itemSpriteSheet, item.SpriteRect, item.Name, 1, false);
 			MainData.PlayerData.AddItem(item.Id, 1);
 
 			AudioInterface.PlaySound("Item1");

@@ -28,7 +28,7 @@ namespace Assets.Scripts.Battle.Skills.Doren
 			int mpCost = MpCost;
 			foreach (Battler validEnemy in BattleScene.Instance.ValidEnemies)
 			{
-				validEnemy.Damage(mpCost, criticalHit: false, instakill: false, ignoreDefense: false, countTowardsOverkill: false, allowSplort: false);
+				validEnemy.Damage(mpCost, false, false);
 			}
 		}
 
@@ -99,7 +99,7 @@ namespace Assets.Scripts.Battle.Skills.Doren
 			int mpCost = MpCost;
 			foreach (Battler validEnemy in BattleScene.Instance.ValidEnemies)
 			{
-				validEnemy.Damage(mpCost, criticalHit: false, instakill: false, ignoreDefense: false, countTowardsOverkill: false, allowSplort: false);
+				validEnemy.Damage(mpCost, false, false);
 			}
 		}
 
@@ -193,7 +193,7 @@ namespace Assets.Scripts.Battle.Skills.Doren
 			int mpCost = MpCost;
 			foreach (Battler validEnemy in BattleScene.Instance.ValidEnemies)
 			{
-				validEnemy.Damage(mpCost, criticalHit: false, instakill: false, ignoreDefense: false, countTowardsOverkill: false, allowSplort: false);
+				validEnemy.Damage(mpCost, false, false);
 			}
 		}
 
@@ -289,7 +289,7 @@ namespace Assets.Scripts.Battle.Skills.Doren
 			int mpCost = MpCost;
 			foreach (Battler validEnemy in BattleScene.Instance.ValidEnemies)
 			{
-				validEnemy.Damage(mpCost, criticalHit: false, instakill: false, ignoreDefense: false, countTowardsOverkill: false, allowSplort: false);
+				validEnemy.Damage(mpCost, false, false);
 			}
 		}
 
@@ -363,7 +363,7 @@ namespace Assets.Scripts.Battle.Skills.Doren
 			int mpCost = MpCost;
 			foreach (Battler validEnemy in BattleScene.Instance.ValidEnemies)
 			{
-				validEnemy.Damage(mpCost, criticalHit: false, instakill: false, ignoreDefense: false, countTowardsOverkill: false, allowSplort: false);
+				validEnemy.Damage(mpCost, false, false);
 			}
 		}
 

@@ -34,14 +34,14 @@ namespace Assets.Scripts.UI.Controls
             _label = new TextBlock(x, y, z, label, GameFont.GetColor(SystemColor.ColorCritical));
             x += GameFont.MeasureStringWidth(label, true) + 4; // pixel padding
 
-            string valueString = _valueLength > 0 ? WindowUtility.PadString(value.ToString(), _valueLength) : value.ToString();
+            string valueString = _valueLength > 0 ? WindowUtility.PadString(value.ToString(), _valueLength, false) : value.ToString();
             _valueLabel = new TextBlock(x, y, z, valueString);
             x += GameFont.MeasureStringWidth(valueString, true);
         }
 
         public void UpdateValue(string newValue)
         {
-            string valueString = _valueLength > 0 ? WindowUtility.PadString(newValue, _valueLength) : newValue.ToString();
+            string valueString = _valueLength > 0 ? WindowUtility.PadString(newValue, _valueLength, false) : newValue.ToString();
             _valueLabel.SetText(valueString);
         }
 

@@ -222,7 +222,7 @@ namespace Assets.Scripts.UI.Menus
 			int num5 = 11;
 			int num6 = num + _tabHeight + num5 * 2 + 2;
 			_contentAreaAlpha = TransitionManager.CreateAlphaWindow(2, num6, 316, 225 - num6 - 2, new Color(0f, 0f, 0f, DARKEN_LAYER_OPACITY));
-			_confirmationWindow = new ConfirmationWindow(new string[1] { "Are you sure?" }, null, 32581, isConversation: false, useClipping: false, showPortrait: false, darkenBackground: true);
+			_confirmationWindow = new ConfirmationWindow(new string[1] { "Are you sure?" }, null, 32581, showAlpha: false);
 			int num7 = 8;
 			int num8 = 23 + _tabHeight;
 			_headerLabel = new TextBlock(num7, num8, num2 + 2, string.Empty, GameFont.GetColor(SystemColor.ColorDefault), GameFontType.MenuHeader);
@@ -330,7 +330,7 @@ namespace Assets.Scripts.UI.Menus
 				new UsableOption<Language>(Language.English, SystemColor.ColorDefault, "English"),
 				new UsableOption<Language>(Language.Japanese, SystemColor.ColorDefault, "Japanese")
 			};
-			controlMenuRow.Content.Add(new SelectableTextBlock(minX, y, backgroundColorKey, "Language:", GameFont.GetColor(SystemColor.ColorCritical), GameFontType.MenuText));
+			controlMenuRow.Content.Add(new SelectableTextBlock(minX, y, backgroundColorKey, "Language:", GameFont.GetColor(SystemColor.ColorCritical), GameFontType.MenuText, false));
 			_languageSelector = new SideScrollSelector<Language>(minX + num3 + num2, y - 1, backgroundColorKey, needValue, GameFont.GetColor(SystemColor.ColorDefault), false, false, delegate
 			{
 				CustomSettings.Language = _languageSelector.SelectedValue;
@@ -351,7 +351,7 @@ namespace Assets.Scripts.UI.Menus
 					new UsableOption<DifficultyMode>(DifficultyMode.Normal, SystemColor.ColorDefault, "Normal"),
 					new UsableOption<DifficultyMode>(DifficultyMode.Story, SystemColor.ColorDefault, "Story")
 				};
-				controlMenuRow2.Content.Add(new SelectableTextBlock(minX, y, backgroundColorKey, "Difficulty Mode:", GameFont.GetColor(SystemColor.ColorCritical), GameFontType.MenuText));
+				controlMenuRow2.Content.Add(new SelectableTextBlock(minX, y, backgroundColorKey, "Difficulty Mode:", GameFont.GetColor(SystemColor.ColorCritical), GameFontType.MenuText, false));
 				_difficultyModeSelector = new SideScrollSelector<DifficultyMode>(minX + num3 + num2, y - 1, backgroundColorKey, needValue2, GameFont.GetColor(SystemColor.ColorDefault), false, false, delegate
 				{
 					OnDifficultyModeChanged();
@@ -558,7 +558,7 @@ namespace Assets.Scripts.UI.Menus
 				new UsableOption<GamepadLayoutType>(GamepadLayoutType.Xbox, SystemColor.ColorDefault, "Xbox"),
 				new UsableOption<GamepadLayoutType>(GamepadLayoutType.Switch, SystemColor.ColorDefault, "Switch")
 			};
-			_gamepadLayoutSelector = new SideScrollSelector<GamepadLayoutType>(MinX + num3 + num4, y - 1, num, options, GameFont.GetColor(SystemColor.ColorDefault), itemsMustFit: false, wrapAround: false, delegate
+			_gamepadLayoutSelector = new SideScrollSelector<GamepadLayoutType>(MinX + num3 + num4, y - 1, num, options, GameFont.GetColor(SystemColor.ColorDefault), false, false, delegate
 			{
 				OnGamepadLayoutChanged();
 			});
@@ -572,7 +572,7 @@ namespace Assets.Scripts.UI.Menus
 			controlMenuRow.Content.Add(_restoreDefaultControlsButtonText);
 			ListColumn item = new ListColumn
 			{
-				CursorBounds = new Rect(MinX + 80 + 12, y + 3, GameFont.MeasureStringWidth("Restore Default Controls", withLatinPassthrough: true) + 8, 13f),
+				CursorBounds = new Rect(MinX + 80 + 12, y + 3, GameFont.MeasureStringWidth("Restore Default Controls", true) + 8, 13f),
 				InputHandler = delegate
 				{
 					_awaitingConfirmation = true;
@@ -601,7 +601,7 @@ namespace Assets.Scripts.UI.Menus
 				new UsableOption<string>("Anchored", SystemColor.ColorDefault, "Anchored"),
 				new UsableOption<string>("Follow Finger", SystemColor.ColorDefault, "Follow Finger")
 			};
-			_touchJoystickPositionSelector = new SideScrollSelector<string>(MinX + num3 + num4, y - 1, num, options2, GameFont.GetColor(SystemColor.ColorDefault), itemsMustFit: false, wrapAround: false, delegate
+			_touchJoystickPositionSelector = new SideScrollSelector<string>(MinX + num3 + num4, y - 1, num, options2, GameFont.GetColor(SystemColor.ColorDefault), false, false, delegate
 			{
 				OnTouchJoystickPositionChanged();
 			});

@@ -31,7 +31,7 @@ namespace Assets.Scripts.UI.Controls.TitleScreen
 		private GameObject CreateBorder(int x, int y, int z, int width, int height, Texture2D texture)
 		{
 			var sprite = SpriteUtility.CreateSprite(x, y, texture, new Rect(0, 0, 1, 1), z, "Tap Control Border");
-			SpriteUtility.SetSpriteColor(sprite, 0, 0, 0);
+			SpriteUtility.SetSpriteColor(sprite, 0, 0, 0, 1);
 			var xscale = height / texture.height;
 			sprite.transform.localScale = new Vector2(width / texture.width, xscale);
 			sprite.transform.position = new Vector3(x * 0.0625f, (y + xscale) * -0.0625f + 15, 1);

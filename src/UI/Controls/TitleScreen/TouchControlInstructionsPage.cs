@@ -22,7 +22,7 @@ namespace Assets.Scripts.UI.Controls.TitleScreen
 			
 			// instructions
 			
-			var textLines = WindowUtility.SplitStringIntoLines(Text.Localization.Localize(rawInstructionsText), GameFontType.MenuText, 320 - x);
+			var textLines = WindowUtility.SplitStringIntoLines(Text.Localization.Localize(rawInstructionsText), GameFontType.MenuText, 320 - x, 0);
 			var labels = textLines.Select((s) =>
 			{
 				var textBlock = new TextBlock((t) => centerInstructions ? 160 - GameFont.MeasureStringWidth(t) / 2 : x, y, textZ, s, UnityEngine.Color.black, GameFontType.MenuText, true);

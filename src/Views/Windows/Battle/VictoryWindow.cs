@@ -65,11 +65,11 @@ namespace Assets.Scripts.UI.Windows.Battle
 
             var contentWidth = width - 2 * padding - borderWidth;
 
-            _gold = new StatRow<int, int>(positionX, positionY, "Coins:", i => i, 0, contentWidth, borderWidth: borderWidth);
+            _gold = new StatRow<int, int>(positionX, positionY, "Coins:", i => i, 0, contentWidth, zOffset: borderWidth);
             _gold.UpdateValue(gold, false);
             positionY += lineHeight;
 
-            _experience = new StatRow<int, int>(positionX, positionY, "Experience:", i => i, 0, contentWidth, borderWidth: borderWidth);
+            _experience = new StatRow<int, int>(positionX, positionY, "Experience:", i => i, 0, contentWidth, zOffset: borderWidth);
             _experience.UpdateValue(experience, false);
             positionY += lineHeight;
 

@@ -137,7 +137,7 @@ namespace Assets.Scripts
 
         private static void ShowErrorModal()
         {
-            GameScene.TransitionToScene(new ErrorNotificationScene(_queuedErrorLines, _queuedErrorParameters, invokeLocalization: true), 0f);
+            GameScene.TransitionToScene(new ErrorNotificationScene(_queuedErrorLines, _queuedErrorParameters), 0f);
             _queuedErrorLines = null;
             _queuedErrorParameters = null;
         }
@@ -507,7 +507,7 @@ namespace Assets.Scripts
                     MainData.PlayerData.AddCraftingRecipe(146);
                 }
 
-                var sceneMap = new SceneMap(loadSave: true, GameMap.Instance, GameScreen.Instance);
+                var sceneMap = new SceneMap(loadedFromSave: true, GameMap.Instance, GameScreen.Instance);
                 GameScene.AddScene(sceneMap);
                 sceneMap.Start();
             }
@@ -521,7 +521,7 @@ namespace Assets.Scripts
             {
                 GameScene.ClearAllScenes();
                 Reset();
-                GameScene.TransitionToScene(new ErrorNotificationScene(PlatformSettings.LoadFailureMessage, invokeLocalization : true), 0f);
+                GameScene.TransitionToScene(new ErrorNotificationScene(PlatformSettings.LoadFailureMessage), 0f);
             }
 
             AchievementHandler.EnableAchievements();
@@ -640,7 +640,7 @@ namespace Assets.Scripts
                     if (!GameConfiguration.StartWithAllSkillStones
                         && (item.Id == 1260 || item.Id == 1259
                             || item.Id == 1262 || item.Id == 1261 || item.Id == 1099)) continue;
-                    MainData.PlayerData.AddItem(item.Id, GameConfiguration.AmountOfEachItem, useMessage: true, currencyMessage: true);
+                    MainData.PlayerData.AddItem(item.Id, GameConfiguration.AmountOfEachItem, true, false);
                 }
             }
         }

@@ -11,18 +11,21 @@ namespace Assets.Scripts.Battle.Skills {
 
     public CustomSkill (EnemyBattler owner, string skillName, bool isScreenAnimation, int animationId, int payloadFrame, SkillScope scope, 
       DamageType damageType, Action<List<Battler>> payload, 
-      bool finishCastingBeforeAnimations = true, int? castingAnimationId = null, bool? hideCasterDuringAnimation = null, bool canBeReflected = true) : this(owner, new Skill {
+      bool finishCastingBeforeAnimations = true, int? castingAnimationId = null, bool? hideCasterDuringAnimation = null, bool canBeReflected = true, bool executeAfterAnimation = false, bool cancelsChanneledSkills = false) : this(owner, new Skill {
         Name               = skillName,
         MainAnimationId    = isScreenAnimation ? animationId : 0,
-        MainAnimationPayloadFrame = isScreenAnimation ? payloadFrame : 0,
+        MainAnimationPayloadFrame = isScreenAnimation && !executeAfterAnimation ? payloadFrame : 0,
         PerTargetAnimationId    = !isScreenAnimation? animationId : 0,
-        PerTargetAnimationPayloadFrame = !isScreenAnimation ? payloadFrame : 0,
+        PerTargetAnimationPayloadFrame = !isScreenAnimation && !executeAfterAnimation ? payloadFrame : 0,
         Scope = scope,
         CanBeReflected = canBeReflected,
         DamageType = damageType,
       CastingAnimationId = castingAnimationId.HasValue ? castingAnimationId.Value : 0,
       HideCasterDuringCastingAnimation = hideCasterDuringAnimation.HasValue ? hideCasterDuringAnimation.Value : castingAnimationId.HasValue
       }, true) {
+      if (cancelsChanneledSkills) {
+        payload += targets => targets.ForEach(t => (t as EnemyBattler)?.AI.InterruptChanneling());
+      }
       if (isScreenAnimation) {
         MainPayloadAction = payload;
       } else {

@@ -38,7 +38,7 @@ namespace Assets.Scripts.UI.Controls
             {
                 _highlighted = value;
                 _buttonIcon.GetComponent<SpriteRenderer>().material = GameScreen.Instance.AlphaBlendMaterial;
-                _buttonIcon.SetSpriteColor(_highlighted ? 0f : 0.5f, _highlighted ? 0.62f : 0.5f, _highlighted ? 0.69f : 0.5f);
+                _buttonIcon.SetSpriteColor(_highlighted ? 0f : 0.5f, _highlighted ? 0.62f : 0.5f, _highlighted ? 0.69f : 0.5f, 1f);
 
                 if (_label != null)
                 {

@@ -544,7 +544,7 @@ namespace Assets.Scripts.UI.Menus
 					_enchantingInfoWindow.Visible = false;
 					if (_currentRecipeListIndex == 0)
 					{
-						_itemInfoWindow.SetItem(selectedRecipe == null ? null : Models.Database.Items.FirstOrDefault(x => x.Id == selectedRecipe.ItemId));
+						_itemInfoWindow.SetItem(selectedRecipe == null ? null : Models.Database.Items.FirstOrDefault(x => x.Id == selectedRecipe.ItemId), null);
 					}
 					else
 					{
@@ -1281,7 +1281,7 @@ namespace Assets.Scripts.UI.Menus
 			}
 
 			var startingY = AbsoluteStartingY - row * (Height + Padding);
-			_craftingResultNotifications.Add(new Notification(GameScreen.MinScreenX - 1, startingY, 32500 + 200 + 1, Height, text, icon, iconSpriteRect, cornerNumber, row));
+			_craftingResultNotifications.Add(new Notification(GameScreen.MinScreenX - 1, startingY, 32500 + 200 + 1, Height, text, icon, iconSpriteRect, cornerNumber, row, false));
 		}
 
 		#endregion

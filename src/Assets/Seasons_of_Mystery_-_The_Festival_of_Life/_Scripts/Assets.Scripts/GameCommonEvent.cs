@@ -45,7 +45,7 @@ namespace Assets.Scripts
             if (data.Length > 0)
             {
                 _interpreter = new GameInterpreter(GameScreen.Instance, 0, false);
-                _interpreter.SetupFromSave(data, GameMap.Instance.MapId, startingCommand: 0);
+                _interpreter.SetupFromSave(data, GameMap.Instance.MapId, listIndex: 0);
             }
             if (_interpreter is {DoneExecuting: true} or {IsRunning: false} && _loadedFromSave)
             {

@@ -65,7 +65,7 @@ namespace Assets.Scripts
 
         private int _autorunDelay;
         
-        public GameEvent(GameMap gameMap, GameScreen screen, int mapId, Event ev, bool interpreterDisabled, bool immediatelyCalculateZWeight = false)
+        public GameEvent(GameMap gameMap, GameScreen screen, int mapId, Event ev, bool interpreterDisabled = false, bool immediatelyCalculateZWeight = false)
             : base(gameMap, screen)
         {
             _interpreterDisabled = interpreterDisabled;
@@ -81,7 +81,7 @@ namespace Assets.Scripts
                 UpdateZValue();
         }
 
-        public GameEvent(GameMap gameMap, GameScreen screen, int mapId, Event ev, EventSaveData data, bool interpreterDisabled)
+        public GameEvent(GameMap gameMap, GameScreen screen, int mapId, Event ev, EventSaveData data, bool interpreterDisabled = false)
             : base(gameMap, screen)
         {
             _event = ev;
@@ -96,7 +96,7 @@ namespace Assets.Scripts
             if (data.RunningEvents is {Length: > 0})
             {
                 _interpreter = new GameInterpreter(screen, 0, false);
-                _interpreter.SetupFromSave(data.RunningEvents, mapId, startingCommand: 0);
+                _interpreter.SetupFromSave(data.RunningEvents, mapId, listIndex: 0);
             }
             
             Refresh(loadedFromSave: true);
@@ -238,7 +238,7 @@ namespace Assets.Scripts
                 _interpreter = new GameInterpreter(GameScreen, 0, false);
         }
 
-        public void Refresh(bool loadedFromSave)
+        public void Refresh(bool loadedFromSave = false)
         {
             if (!Active)
             {

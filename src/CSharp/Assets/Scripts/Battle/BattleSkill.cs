@@ -948,20 +948,20 @@ namespace Assets.Scripts.Battle
             }
         }
 
-        public bool DamageTarget(Battler target, int? overridePotency = null, int? specificDamageAmount = null, bool canApplyEnchantmentDebuffs = false)
+        public bool DamageTarget(Battler target, int? overridePotency = null, int? specificDamageAmount = null, bool canApplyEnchantmentDebuffs = false, bool forceCrit = false)
         {
             var damage = 0;
-            return DamageTarget(target, out damage, overridePotency, specificDamageAmount, canApplyEnchantmentDebuffs);
+            return DamageTarget(target, out damage, overridePotency, specificDamageAmount, canApplyEnchantmentDebuffs, forceCrit);
         }
 
-        public bool DamageTarget(Battler target, out int damage, int? overridePotency = null, int? specificDamageAmount = null, bool canApplyEnchantmentDebuffs = false)
+        public bool DamageTarget(Battler target, out int damage, int? overridePotency = null, int? specificDamageAmount = null, bool canApplyEnchantmentDebuffs = false, bool forceCrit = false)
         {
             var potency = overridePotency ?? Potency;
 
             var damageIsCrit = false;
             var damageIsPierce = false;
             var damageDodged = false;
-            damage = DamageCalculator.CalculateDamage(Caster, target, DamageType, potency, out damageIsCrit, out damageIsPierce, out damageDodged, IgnoreDefense, CannotCrit, CannotBeBlocked, CannotBeDodged, true, false, specificDamageAmount);
+            damage = DamageCalculator.CalculateDamage(Caster, target, DamageType, potency, out damageIsCrit, out damageIsPierce, out damageDodged, IgnoreDefense, CannotCrit, CannotBeBlocked, CannotBeDodged, true, forceCrit, specificDamageAmount);
 
             if (damageDodged)
             {

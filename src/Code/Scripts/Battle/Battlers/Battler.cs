@@ -312,7 +312,7 @@ namespace Assets.Scripts.Battle
 
     public void ApplyEffectAnimation(int animationId)
     {
-      BattleAnimation battleAnimation = new BattleAnimation(GameScreen.BattleScreen, Enumerable.FirstOrDefault<Assets.Scripts.Data.Animation>((IEnumerable<Assets.Scripts.Data.Animation>) Database.Animations, (Func<Assets.Scripts.Data.Animation, bool>) (x => x.Id == animationId)), this.X, this.Y, this.Z + 1, this.GameObject, 0, 0, (List<GameObject>) null, 0, false, CustomSettings.FastBattleAnimations);
+      BattleAnimation battleAnimation = new BattleAnimation(GameScreen.BattleScreen, Enumerable.FirstOrDefault<Assets.Scripts.Data.Animation>((IEnumerable<Assets.Scripts.Data.Animation>) Database.Animations, (Func<Assets.Scripts.Data.Animation, bool>) (x => x.Id == animationId)), this.X, this.Y, this.Z + 1, this.GameObject, 0, 0, (List<IColorable>) null, 0, false, CustomSettings.FastBattleAnimations);
       this._effectAnimations.Add(battleAnimation);
     }
 
@@ -342,7 +342,7 @@ namespace Assets.Scripts.Battle
     public virtual void Revive()
     {
       BattleScene.Instance.TurnQueue.AddBattler(this);
-      this.ApplyStatusEffect(new StatusEffect("Protection", "Damage taken is reduced for 1 turn or the next 2 hits", StatusIcons.StatusEffectIcon_PostReviveTemporaryDamageShield, 1, false, (object[]) null)
+      this.ApplyStatusEffect(new StatusEffect("Protection", "Damage taken is reduced for 1 turn or the next 2 hits", StatusIcons.StatusEffectIcon_PostReviveTemporaryDamageShield, 1, false, (string[]) null)
       {
         IncomingDamageMultiplier = 0.25f,
         ExpireOnHitCount = 2,
@@ -867,7 +867,7 @@ namespace Assets.Scripts.Battle
         int id = this.GetAnimationId(animType);
         if (id > 0)
         {
-          animation = (IAnimation) new BattleAnimation(GameScreen.BattleScreen, Enumerable.FirstOrDefault<Assets.Scripts.Data.Animation>((IEnumerable<Assets.Scripts.Data.Animation>) Database.Animations, (Func<Assets.Scripts.Data.Animation, bool>) (x => x.Id == id)), this.X, this.Y, this.Z, this.GameObject, 0, 0, (List<GameObject>) null, 0, false, this.CanAnimationBeSpedUp(animType) && CustomSettings.FastBattleAnimations);
+          animation = (IAnimation) new BattleAnimation(GameScreen.BattleScreen, Enumerable.FirstOrDefault<Assets.Scripts.Data.Animation>((IEnumerable<Assets.Scripts.Data.Animation>) Database.Animations, (Func<Assets.Scripts.Data.Animation, bool>) (x => x.Id == id)), this.X, this.Y, this.Z, this.GameObject, 0, 0, (List<IColorable>) null, 0, false, this.CanAnimationBeSpedUp(animType) && CustomSettings.FastBattleAnimations);
           this.CachedAnimations[animType] = animation;
         }
       }

@@ -77,7 +77,7 @@ namespace Assets.Scripts.Battle.AI.Bosses
                 3,
                 SkillScope.SingleEnemy,
                 DamageType.Physical,
-                Attack, true, automaticAttackAnimationId: 770, automaticAttackAnimationBackwards: false, useAttackAnimation: true);
+                Attack, true, 770, false, true);
 
             _leftSword = new CustomSkill(Owner,
                 "Serrated Blade",
@@ -86,7 +86,7 @@ namespace Assets.Scripts.Battle.AI.Bosses
                 7,
                 SkillScope.SingleEnemy,
                 DamageType.Physical,
-                BleedSword, true, automaticAttackAnimationId: 770, automaticAttackAnimationBackwards: false, useAttackAnimation: true);
+                BleedSword, true, 770, false, true);
 
             _rightSword = new CustomSkill(Owner,
                 "Poison Blade",
@@ -94,7 +94,7 @@ namespace Assets.Scripts.Battle.AI.Bosses
                 142,
                 7,
                 SkillScope.SingleEnemy, DamageType.Magic,
-                PoisonSword, true, automaticAttackAnimationId: 768, automaticAttackAnimationBackwards: false, useAttackAnimation: true);
+                PoisonSword, true, 768, false, true);
 
             _doubleStrike = new CustomSkill(Owner,
                 "Double Strike",
@@ -102,7 +102,7 @@ namespace Assets.Scripts.Battle.AI.Bosses
                 143,
                 7,
                 SkillScope.AllEnemies, DamageType.Physical,
-                DoubleStrike, true, automaticAttackAnimationId: 770, automaticAttackAnimationBackwards: false, useAttackAnimation: true);
+                DoubleStrike, true, 770, false, true);
 
             _blizzard = new CustomSkill(Owner,
                 "Blizzard",
@@ -110,7 +110,7 @@ namespace Assets.Scripts.Battle.AI.Bosses
                 81,
                 39,
                 SkillScope.AllEnemies, DamageType.Magic,
-                Blizzard, true, automaticAttackAnimationId: 776, automaticAttackAnimationBackwards: false, useAttackAnimation: true);
+                Blizzard, true, 776, false, true);
 
             _iceBlast = new CustomSkill(Owner,
                 "Ice Blast",
@@ -119,7 +119,7 @@ namespace Assets.Scripts.Battle.AI.Bosses
                 34,
                 SkillScope.SingleEnemy,
                 DamageType.Magic,
-                IceBlast, true, automaticAttackAnimationId: 776, automaticAttackAnimationBackwards: false, useAttackAnimation: true);
+                IceBlast, true, 776, false, true);
 
             _vampireBite = new CustomSkill(Owner,
                 "Vampire Bite",
@@ -127,7 +127,7 @@ namespace Assets.Scripts.Battle.AI.Bosses
                 219,
                 14,
                 SkillScope.SingleEnemy, DamageType.Physical,
-                VampireBite, true, automaticAttackAnimationId: 766, automaticAttackAnimationBackwards: false, useAttackAnimation: true);
+                VampireBite, true, 766, false, true);
 
             _shadowStrike = new CustomSkill(Owner,
                 "Shadow Strike",
@@ -136,7 +136,7 @@ namespace Assets.Scripts.Battle.AI.Bosses
                 36,
                 SkillScope.SingleEnemy,
                 DamageType.Physical,
-                ShadowStrike, true, automaticAttackAnimationId: 766, automaticAttackAnimationBackwards: false, useAttackAnimation: true);
+                ShadowStrike, true, 766, false, true);
 
             _phase1SkillPattern = new[] { _blizzard, _leftSword, _rightSword, _iceBlast, _blizzard, _doubleStrike };
 

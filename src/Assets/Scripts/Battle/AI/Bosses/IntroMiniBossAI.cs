@@ -22,9 +22,9 @@ namespace Assets.Scripts.Battle.AI.Bosses
             // The attack is actually a bite... 
             _knifeFlurry = new CustomChannelSkill(owner,
                 "Charge Up",
-                channelingTime: 1,
-                detectionResistance: 1,
-                evasionDownTime: 1,
+                1,
+                1,
+                1,
                 new Skill
                 {
                     Name = "Bite",
@@ -48,7 +48,7 @@ namespace Assets.Scripts.Battle.AI.Bosses
             else
             {
                 _tankBusterNextTurn = false;
-                Owner.UseSkill(this.Battle, _knifeFlurry, includeScopeTargets: true);
+                Owner.UseSkill(this.Battle, _knifeFlurry, true);
 
                 if (_firstTankBuster)
                 {

@@ -22,9 +22,9 @@ namespace Assets.Scripts.Battle.AI.Bosses
         {
             _spellSkill = new CustomChannelSkill(owner,
                 "Charge Up",
-                channelingTime: 2,
-                detectionResistance: 0,
-                evasionDownTime: 0,
+                2,
+                0,
+                0,
                 new Skill
                 {
                     Name = spellName,

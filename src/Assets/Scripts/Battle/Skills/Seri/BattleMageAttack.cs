@@ -41,7 +41,7 @@ namespace Assets.Scripts.Battle.Skills.Seri
                 potency *= 2;
 
             SoundEffects.PlayEnemyAttack();
-            DamageTarget(target, _potency: potency, _forceCrit: true);
+            DamageTarget(target, potency, forceCrit: true);
 
             var hasDazeMark = !target.IsDead && Player.Actor.SpecializationClass == CharacterSpecializationClass.BattleMage
                 && Player.Actor.Skills.First(x => x.SkillId == SkillIds.SeriFire).HasLeftAugmentation
@@ -62,13 +62,13 @@ namespace Assets.Scripts.Battle.Skills.Seri
             if (hasLightMark && !target.IsDead)
             {
                 var existingLightMark = target.StatusEffects.FirstOrDefault(x => x.Name == "Mark of Light");
-                target.RemoveStatusEffect(existingLightMark, executeOnStatusEffects: false, forceRemove: false);
+                target.RemoveStatusEffect(existingLightMark, false, false);
             }
 
             if (hasSilenceMark)
             {
                 var existingLightMark = target.StatusEffects.FirstOrDefault(x => x.Name == "Mark of Light");
-                target.RemoveStatusEffect(existingLightMark, executeOnStatusEffects: false, forceRemove: false);
+                target.RemoveStatusEffect(existingLightMark, false, false);
 
                 var silence = new StatusEffect("Silence", "Cannot use skills", StatusIcons.StatusEffectIcon_Silence, 3, false, null)
                 {
@@ -82,7 +82,7 @@ namespace Assets.Scripts.Battle.Skills.Seri
             if (hasFireMark)
             {
                 var existingFireMark = target.StatusEffects.FirstOrDefault(x => x.Name == "Mark of Fire");
-                target.RemoveStatusEffect(existingFireMark, executeOnStatusEffects: false, forceRemove: false);
+                target.RemoveStatusEffect(existingFireMark, false, false);
                 var enemies = BattleScene.Instance.ValidEnemies;
                 for (int i = 0; i < enemies.Count; i++)
                 {
@@ -97,11 +97,11 @@ namespace Assets.Scripts.Battle.Skills.Seri
             if (hasDazeMark && !target.IsDead)
             {
                 var existingFireMark = target.StatusEffects.FirstOrDefault(x => x.Name == "Mark of Fire");
-                target.RemoveStatusEffect(existingFireMark, executeOnStatusEffects: false, forceRemove: false);
+                target.RemoveStatusEffect(existingFireMark, false, false);
                 var burning = target.StatusEffects.FirstOrDefault(x => x.Name == "Burning");
                 if (burning != null)
                 {
-                    target.RemoveStatusEffect(burning, executeOnStatusEffects: false, forceRemove: false);
+                    target.RemoveStatusEffect(burning, false, false);
                     target.ApplyEffectAnimation(625);
                     var damage = DamageCalculator.CalculateDamage(Caster, target, DamageType.Magic, 15, false, true, true);
                     target.Damage(damage, false, false, true, false, false);
@@ -111,7 +111,7 @@ namespace Assets.Scripts.Battle.Skills.Seri
             if (hasIceMark)
             {
                 var existingIceMark = target.StatusEffects.FirstOrDefault(x => x.Name == "Mark of Ice");
-                target.RemoveStatusEffect(existingIceMark, executeOnStatusEffects: false, forceRemove: false);
+                target.RemoveStatusEffect(existingIceMark, false, false);
                 var enemies = BattleScene.Instance.ValidEnemies;
                 target.ApplyEffectAnimation(625);
                 for (int i = 0; i < enemies.Count; i++)
@@ -128,7 +128,7 @@ namespace Assets.Scripts.Battle.Skills.Seri
             if (hasBurnMark)
             {
                 var existingIceMark = target.StatusEffects.FirstOrDefault(x => x.Name == "Mark of Ice");
-                target.RemoveStatusEffect(existingIceMark, executeOnStatusEffects: false, forceRemove: false);
+                target.RemoveStatusEffect(existingIceMark, false, false);
                 target.ApplyEffectAnimation(626);
 
                 var damageDown = new StatusEffect("Damage Down", "Damage and healing are reduced", StatusIcons.StatusEffectIcon_SeriIceMarkDamageDown, 2, false, null)
@@ -143,7 +143,7 @@ namespace Assets.Scripts.Battle.Skills.Seri
             if (hasDebuffMark)
             {
                 var existingEarthMark = target.StatusEffects.FirstOrDefault(x => x.Name == "Mark of Earth");
-                target.RemoveStatusEffect(existingEarthMark, executeOnStatusEffects: false, forceRemove: false);
+                target.RemoveStatusEffect(existingEarthMark, false, false);
 
                 DazeTarget(target);
             }
@@ -151,7 +151,7 @@ namespace Assets.Scripts.Battle.Skills.Seri
             if (hasDamageDownMark)
             {
                 var existingEarthMark = target.StatusEffects.FirstOrDefault(x => x.Name == "Mark of Earth");
-                target.RemoveStatusEffect(existingEarthMark, executeOnStatusEffects: false, forceRemove: false);
+                target.RemoveStatusEffect(existingEarthMark, false, false);
                 
                 var damageDown = new StatusEffect("Damage Down", "Damage and healing are reduced", StatusIcons.StatusEffectIcon_SeriMarkOfEarthDamageDown, 2, false, null)
                 {

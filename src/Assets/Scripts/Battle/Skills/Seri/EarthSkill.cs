@@ -21,7 +21,7 @@ namespace Assets.Scripts.Battle.Skills.Seri
             for (int i = 0; i < Targets.Count; ++i)
             {
                 Battler battler = Targets[i];
-                bool success = DamageTarget(battler, _potency: potency);
+                bool success = DamageTarget(battler, potency);
                 if (success)
                 {
                     if (!battler.IsDead)

@@ -25,7 +25,7 @@ namespace Assets.Scripts.Battle.Skills.Seri
                 var even = false;
                 var critical = false;
                 var wasCritical = false;
-                if (DamageTarget(battler, _potency: potency))
+                if (DamageTarget(battler, potency))
                 {
                     battler.ApplyStatusEffect(new StatusEffect("Burning", "Deals damage each turn", StatusIcons.StatusEffectIcon_SeriFireDot, 2, false, null)
                     {
@@ -33,7 +33,7 @@ namespace Assets.Scripts.Battle.Skills.Seri
                         DamagePerTurn = DamageCalculator.CalculateDamage(Caster, battler, DamageType.Magic, dotPotency, out even, out wasCritical, out critical, false, true, true, true, true, false, null),
                         IsStackable = true,
                         StatusEffectExpirationTime = StatusEffectExpirationTime.StartOfTurn,
-                    }, cleanup: true);
+                    }, true);
 
                     if (SpecializationClass == CharacterSpecializationClass.BattleMage)
                     {

@@ -22,7 +22,7 @@ namespace Assets.Scripts.Battle.Skills.Seri
             for (int i = 0; i < Targets.Count; ++i)
             {
                 Battler battler = Targets[i];
-                if (DamageTarget(battler, _potency: potency))
+                if (DamageTarget(battler, potency))
                 {
                     var existingChilled = battler.StatusEffects.FirstOrDefault(x => x.Name == "Chilled");
                     if (existingChilled != null)
@@ -36,7 +36,7 @@ namespace Assets.Scripts.Battle.Skills.Seri
                         ActualMagicalDamageMultiplier = 1f - damageDown,
                         IsStackable = true,
                         StatusEffectExpirationTime = StatusEffectExpirationTime.EndOfTurn
-                    }, cleanup: true);
+                    }, true);
 
                     if (SpecializationClass == CharacterSpecializationClass.BattleMage)
                     {

@@ -21,7 +21,7 @@ namespace Assets.Scripts.Battle.Skills.Seri
             for (int i = 0; i < Targets.Count; ++i)
             {
                 Battler battler = Targets[i];
-                if (DamageTarget(battler, _potency: potency))
+                if (DamageTarget(battler, potency))
                 {
                     var shockedStatusEffectCount = SpecializationClass == CharacterSpecializationClass.Elementalist && HasRightAugmentation ? 3 : 1;
                     for (int j = 0; j < shockedStatusEffectCount; ++j)
@@ -31,7 +31,7 @@ namespace Assets.Scripts.Battle.Skills.Seri
                             IncomingDamageMultiplier = 1.15f,
                             ExpireOnHitCount = 1,
                             IsStackable = true,
-                        }, cleanup: j == 0);
+                        }, j == 0);
                     }
 
                     if (SpecializationClass == CharacterSpecializationClass.BattleMage)

@@ -117,7 +117,7 @@ namespace Assets.Scripts.UI.Windows.Battle
 			y += 17;
 			const int BAR_WIDTH = 95;
 			this._hpBarLabel = new TextBlock(x, y, z, "HP:", GameFont.GetColor(SystemColor.ColorCritical));
-			this._hpBarNumberLabel = new DoubleStatRow<Battler, string>(x - 3, y - 6, string.Empty, a => this._hideStats ? "??" : a.BattlerStats.Hp.ToString(), a => this._hideStats ? "??" : a.BattlerStats.MaxHp.ToString(), 53, 53, HorizontalAlignment.Right, HorizontalAlignment.Right, z: backgroundZ);
+			this._hpBarNumberLabel = new DoubleStatRow<Battler, string>(x - 3, y - 6, string.Empty, a => this._hideStats ? "??" : a.BattlerStats.Hp.ToString(), a => this._hideStats ? "??" : a.BattlerStats.MaxHp.ToString(), 53, 53, HorizontalAlignment.Right, HorizontalAlignment.Right, zOffset: backgroundZ);
 			this._hpBar = new ShortHudBar<CharacterStats>(null, x + 11, y, z, BAR_WIDTH,
 				a => a.Hp, a => a.MaxHp, new Color(0f, 0.84f, 0f, 1f));
 			this._hpHiddenBar = new ShortHudBar<CharacterStats>(null, x + 10, y, z, BAR_WIDTH, a => 1, a => 1,

@@ -74,13 +74,13 @@ namespace Assets.Scripts.UI.Windows.Items
             const int lineHeight = 10;
 
             _tierLabel = new TextBlock(s => _x + width - 8 - GameFont.MeasureStringWidth(s, false), y, z, string.Empty, GameFont.GetColor(SystemColor.ColorCritical));
-            _itemIcon = SpriteUtility.CreateSprite((x - 1), y + 8, z + 1, null);
+            _itemIcon = SpriteUtility.CreateSprite((x - 1), y + 8, z + 1, (Sprite)null);
             _itemName = new TextBlock(x + 18, y, z, string.Empty, GameFont.GetColor(SystemColor.ColorCritical));
 
             _upgradeItemName = new TextBlock(s => GetCurrentItemNameTextPosition(), y, z, string.Empty);
-            _upgradeItemIcon = SpriteUtility.CreateSprite(x, y + 8, z + 1, null);
+            _upgradeItemIcon = SpriteUtility.CreateSprite(x, y + 8, z + 1, (Sprite)null);
             _upgradeArrow = SpriteUtility.CreateSprite(x, y - 2, z + 1, ResourceUtility.LoadTexture("Menus", "UpgradeArrow"));
-            _upgradeItemNextIcon = SpriteUtility.CreateSprite(x, y + 8, z + 1, null);
+            _upgradeItemNextIcon = SpriteUtility.CreateSprite(x, y + 8, z + 1, (Sprite)null);
             _upgradeItemNextName = new TextBlock(s => GetUpgradeItemNameTextPosition(), y, z, string.Empty, GameFont.GetColor(SystemColor.ColorCritical));
             y += lineHeight + 5;
             _itemDescriptionLine1 = new TextBlock(x, y, z, string.Empty);

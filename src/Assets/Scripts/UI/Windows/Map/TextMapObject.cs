@@ -14,7 +14,7 @@ namespace Assets.Scripts.UI.Windows.Map
             : base (null, originalPositionX, originalPositionY)
         {
             var fontType = GameFontType.MenuText;
-            _text = new TextBlock(0, 0, z, text, GameFont.GetColor(SystemColor.ColorDefault), fontType, parent: parent);
+            _text = new TextBlock(0, 0, z, text, GameFont.GetColor(SystemColor.ColorDefault), fontType, false, parent);
             GameObject = _text.TextGameObject;
 
             TextureWidth = GameFont.MeasureStringWidth(text, fontType, true);

@@ -55,7 +55,7 @@ namespace Assets.Scripts.UI.Windows.Party
             _plusIcon = SpriteUtility.CreateSprite(x + 16 - plusTexture.width / 2 - 2, y - plusTexture.height / 2 + 1, z + 2, plusTexture);
 
             _tier = new TextBlock((s) => _x - (GameFont.MeasureStringWidth(s, GameFontType.OutlinedMenuText, true) / 2 - 1)
-                                , y + 11 + 1, z + 2, string.Empty, GameFont.GetColor(SystemColor.ColorCritical), GameFontType.OutlinedMenuText, drawOutline: true);
+                                , y + 11 + 1, z + 2, string.Empty, GameFont.GetColor(SystemColor.ColorCritical), GameFontType.OutlinedMenuText);
 
             Refresh();
         }

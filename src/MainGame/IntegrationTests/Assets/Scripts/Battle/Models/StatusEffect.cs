@@ -19,13 +19,14 @@ namespace Assets.Scripts.Battle
         public bool SkipTickingThisTurn { get; set; }
         public bool AlreadyTickedThisTurn { get; set; }
 
-        public StatusEffect(string name, string description, Rect iconRect, int duration = 999, bool persistsBeyondBattle = false, string[] descriptionParameters = null)
+        public StatusEffect(string name, string description, Rect iconRect, int duration = 999, bool persistsBeyondBattle = false, string[] descriptionParameters = null, bool isStackable = false)
         {
             Name = name;
             Description = description;
             DescriptionParameters = descriptionParameters;
             Duration = duration;
             PersistsBeyondBattle = persistsBeyondBattle;
+            IsStackable = isStackable;
             IconRect = iconRect;
             IconSprite = StatusEffectIconFactory.CreateIconSprite(iconRect);
         }

@@ -102,21 +102,21 @@ namespace Assets.Scripts.UI.Menus
         {
             int easelSwitchId = _paintingEaselNumber == 1 ? PAINTING_EASEL_1_SWITCH_ID : (_paintingEaselNumber == 2 ? PAINTING_EASEL_2_SWITCH_ID : PAINTING_EASEL_3_SWITCH_ID);
             if (MainData.GetSwitch(easelSwitchId))
-                MainData.PlayerData.AddItem(PAINTING_GODLIKE_ID, 1, addedFromCutscene: true, unhideInItemMenu: false); // IDs can't be switched to and from depending on which easel. Instead we give back here, based on the easel
+                MainData.PlayerData.AddItem(PAINTING_GODLIKE_ID, 1, true, false); // IDs can't be switched to and from depending on which easel. Instead we give back here, based on the easel
             else if (MainData.GetSwitch(easelSwitchId + 1))
-                MainData.PlayerData.AddItem(PAINTING_PROPHECY_ID, 1, addedFromCutscene: true, unhideInItemMenu: false);
+                MainData.PlayerData.AddItem(PAINTING_PROPHECY_ID, 1, true, false);
             else if (MainData.GetSwitch(easelSwitchId + 2))
-                MainData.PlayerData.AddItem(PAINTING_WITHERED_ID, 1, addedFromCutscene: true, unhideInItemMenu: false);
+                MainData.PlayerData.AddItem(PAINTING_WITHERED_ID, 1, true, false);
             else if (MainData.GetSwitch(easelSwitchId + 3))
-                MainData.PlayerData.AddItem(PAINTING_CANDLES_ID, 1, addedFromCutscene: true, unhideInItemMenu: false);
+                MainData.PlayerData.AddItem(PAINTING_CANDLES_ID, 1, true, false);
             else if (MainData.GetSwitch(easelSwitchId + 4))
-                MainData.PlayerData.AddItem(PAINTING_ARTIFACTS_ID, 1, addedFromCutscene: true, unhideInItemMenu: false);
+                MainData.PlayerData.AddItem(PAINTING_ARTIFACTS_ID, 1, true, false);
             else if (MainData.GetSwitch(easelSwitchId + 5))
-                MainData.PlayerData.AddItem(PAINTING_NIGHT_ID, 1, addedFromCutscene: true, unhideInItemMenu: false);
+                MainData.PlayerData.AddItem(PAINTING_NIGHT_ID, 1, true, false);
             else if (MainData.GetSwitch(easelSwitchId + 6))
-                MainData.PlayerData.AddItem(PAINTING_REFRACT_ID, 1, addedFromCutscene: true, unhideInItemMenu: false);
+                MainData.PlayerData.AddItem(PAINTING_REFRACT_ID, 1, true, false);
             else if (MainData.GetSwitch(easelSwitchId + 7))
-                MainData.PlayerData.AddItem(PAINTING_FOUR_LIGHTS_ID, 1, addedFromCutscene: true, unhideInItemMenu: false);
+                MainData.PlayerData.AddItem(PAINTING_FOUR_LIGHTS_ID, 1, true, false);
             MainData.SetSwitch(easelSwitchId + 0, false);
             MainData.SetSwitch(easelSwitchId + 1, false);
             MainData.SetSwitch(easelSwitchId + 2, false);

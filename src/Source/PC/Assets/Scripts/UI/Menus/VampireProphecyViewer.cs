@@ -99,7 +99,7 @@ namespace Assets.Scripts.UI.Menus
                         continue;
                     }
 
-                    if (String.IsNullOrWhiteSpace(Localize(l)))
+                    if (String.IsNullOrWhiteSpace(l.Localize()))
                         continue;
                     _textLines.Add(new TextBlock(x, y, z, l, col, fonts[i]));
                     y += lineGap;

@@ -1,0 +1,133 @@
+// Does Unity's part for the game: builds what the start scene holds, runs the stand-in's frames, feeds keys from a
+// script (a file named on the command line, or standard input) and prints the screen as text.
+// Script lines: "wait N" (frames), "press KEY", "hold KEY N", "type TEXT", "screen", "# comment".
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Assets.Scripts;
+using Assets.Scripts.Game;
+using Rewired.ComponentControls;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class Program
+{
+    public static int Main(string[] args)
+    {
+        var script = args.Length > 0 ? File.ReadAllLines(args[0]) : Console.In.ReadToEnd().Split('\n');
+        StandIn.LogToStandardError = Environment.GetEnvironmentVariable("HOST_LOG") == "1";
+        var gameManager = BuildStartScene();
+        gameManager.TwitchServerAddress = Environment.GetEnvironmentVariable("TWITCH_CHAT_ADDRESS") ?? "127.0.0.1";
+        gameManager.TwitchServerPort = int.Parse(Environment.GetEnvironmentVariable("TWITCH_CHAT_PORT") ?? "6667");
+        return Run(script, Console.Out) ? 0 : 2;
+    }
+
+    public static bool Run(IEnumerable<string> script, TextWriter output)
+    {
+        foreach (var line in script.Select(l => l.Trim()).Where(l => l.Length > 0 && !l.StartsWith("#")))
+        {
+            var words = line.Split(' ', 2);
+            var argument = words.Length > 1 ? words[1].Trim() : string.Empty;
+            switch (words[0])
+            {
+                case "wait":
+                    StandIn.RunFrames(int.Parse(argument));
+                    break;
+                case "press":
+                    Hold(Enum.Parse<KeyCode>(argument), 1);
+                    break;
+                case "hold":
+                    var parts = argument.Split(' ');
+                    Hold(Enum.Parse<KeyCode>(parts[0]), int.Parse(parts[1]));
+                    break;
+                case "type":
+                    StandIn.TypeText(argument);
+                    StandIn.RunFrame();
+                    break;
+                case "screen":
+                    output.Write(Screen());
+                    break;
+                default:
+                    Console.Error.WriteLine("Unknown script line: " + line);
+                    return false;
+            }
+            if (StandIn.QuitRequested)
+            {
+                break;
+            }
+        }
+        return true;
+    }
+
+    public static GameManager BuildStartScene()
+    {
+        new GameObject("Main Camera").AddComponent<Camera>();
+        new GameObject("Canvas UI").AddComponent<Canvas>();
+        var playerSprite = new GameObject("Player Animation Sprite");
+        playerSprite.AddComponent<SpriteRenderer>();
+        playerSprite.AddComponent<Animator>();
+        playerSprite.SetActive(false);
+
+        var inputCanvas = new GameObject("Input Canvas");
+        inputCanvas.AddComponent<Canvas>();
+        var touchController = Child(inputCanvas, "Touch Controller");
+        Child(touchController, "Touch Joystick").AddComponent<TouchJoystick>();
+        var buttons = Child(touchController, "Buttons");
+        foreach (var name in new[] { "X", "Square", "Circle", "Triangle" })
+        {
+            var button = Child(buttons, name);
+            button.AddComponent<TouchButton>();
+            Child(button, "Image").AddComponent<Image>();
+        }
+        Child(buttons, "Touch Region Buttons").AddComponent<TouchRegion>();
+
+        var gameManager = new GameObject("GameManager").AddComponent<GameManager>();
+        gameManager.InputCanvas = inputCanvas;
+        return gameManager;
+    }
+
+    private static GameObject Child(GameObject parent, string name)
+    {
+        var child = new GameObject(name);
+        child.transform.SetParent(parent.transform);
+        return child;
+    }
+
+    private static void Hold(KeyCode key, int frames)
+    {
+        StandIn.SetKey(key, true);
+        StandIn.RunFrames(frames);
+        StandIn.SetKey(key, false);
+        StandIn.RunFrame();
+    }
+
+    public static string Screen()
+    {
+        var screen = new StringBuilder();
+        var scene = GameScene.Scenes.Count > 0 ? GameScene.Scenes[GameScene.Scenes.Count - 1].GetType().Name : "(none)";
+        var player = MainData.GamePlayer;
+        var where = scene == "SceneMap" && player != null ? $" (map {GameMap.Instance.MapId}, player at {player.X},{player.Y} facing {(Assets.Scripts.Data.Direction)player.Direction})" : string.Empty;
+        screen.AppendLine($"--- frame {Time.frameCount}: {scene}{where} ---");
+        var texts = StandIn.AllObjects
+            .Where(o => o.activeInHierarchy)
+            .Select(o => o.GetComponent<Text>())
+            .Where(t => t != null && t.enabled && !string.IsNullOrWhiteSpace(t.text) && t.color.a > 0)
+            .Select(t => (Position: t.transform.position, t.text))
+            .Where(t => t.Position.x > -1 && t.Position.x < 30 && t.Position.y > -1 && t.Position.y < 16)
+            .OrderByDescending(t => Math.Round(t.Position.y, 1))
+            .ThenBy(t => t.Position.x)
+            .ToList();
+        for (var i = 0; i < texts.Count; i++)
+        {
+            // a text's shadow is the same text one pixel off
+            var isShadow = texts.Take(i).Any(t => t.text == texts[i].text && (t.Position - texts[i].Position).magnitude < 0.2f);
+            if (!isShadow)
+            {
+                screen.AppendLine(texts[i].text);
+            }
+        }
+        return screen.ToString();
+    }
+}
