@@ -18,6 +18,7 @@ public static class Program
     {
         var script = args.Length > 0 ? File.ReadAllLines(args[0]) : Console.In.ReadToEnd().Split('\n');
         StandIn.LogToStandardError = Environment.GetEnvironmentVariable("HOST_LOG") == "1";
+        StandIn.PersistentDataPath = Environment.GetEnvironmentVariable("HOST_PERSISTENT_DATA") ?? StandIn.PersistentDataPath;
         var gameManager = BuildStartScene();
         gameManager.TwitchServerAddress = Environment.GetEnvironmentVariable("TWITCH_CHAT_ADDRESS") ?? "127.0.0.1";
         gameManager.TwitchServerPort = int.Parse(Environment.GetEnvironmentVariable("TWITCH_CHAT_PORT") ?? "6667");

@@ -1,5 +1,4 @@
 using System.IO;
-using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
@@ -9,14 +8,8 @@ namespace Game.Tests
         [Fact]
         public void FirstStartGoesFromLanguageAndTitleThroughDifficultyToWalkingOnTheFirstMap()
         {
-            StandIn.Reset();
-            StandIn.PersistentDataPath = Directory.CreateTempSubdirectory().FullName;
-            Program.BuildStartScene();
-            var screen = new StringWriter();
+            var screens = HostRun.Play(Directory.CreateTempSubdirectory().FullName, HostRun.Example("new-game.txt")).Split("--- frame ");
 
-            Program.Run(File.ReadAllLines(Path.Combine(StandIn.DataPath, "host", "examples", "new-game.txt")), screen);
-
-            var screens = screen.ToString().Split("--- frame ");
             Assert.Contains("TitleScreen ---\nPlease select a language.\nEnglish\n", screens[1]);
             Assert.Contains("TitleScreen ---\nNew\nContinue\nSettings\nQuit\n", screens[2]);
             Assert.Contains("DifficultySelectionScreen ---\nSelect a difficulty:\nStory\nNormal\nHard\nExpert\nA balanced challenge.\n", screens[3]);

@@ -1,0 +1,43 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Runs the game through the host, in its own process as a player starts it, with a key script.
+    /// </summary>
+    public static class HostRun
+    {
+        public static string Play(string persistentData, params string[] script)
+        {
+            var scriptFile = Path.GetTempFileName();
+            File.WriteAllLines(scriptFile, script);
+            var start = new ProcessStartInfo("dotnet", $"\"{Path.Combine(AppContext.BaseDirectory, "Host.dll")}\" \"{scriptFile}\"")
+            {
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+                WorkingDirectory = AppContext.BaseDirectory
+            };
+            start.Environment["HOST_PERSISTENT_DATA"] = persistentData;
+            using var host = Process.Start(start);
+            var screen = host.StandardOutput.ReadToEndAsync();
+            host.StandardError.ReadToEnd();
+            host.WaitForExit();
+            return screen.Result.Replace("\r\n", "\n");
+        }
+
+        public static string[] Example(string name)
+        {
+            for (var folder = new DirectoryInfo(AppContext.BaseDirectory); folder != null; folder = folder.Parent)
+            {
+                var file = Path.Combine(folder.FullName, "host", "examples", name);
+                if (File.Exists(file))
+                {
+                    return File.ReadAllLines(file);
+                }
+            }
+            throw new FileNotFoundException(name);
+        }
+    }
+}
