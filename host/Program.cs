@@ -1,6 +1,7 @@
 // Does Unity's part for the game: builds what the start scene holds, runs the stand-in's frames, feeds keys from a
 // script (a file named on the command line, or standard input) and prints the screen as text.
-// Script lines: "wait N" (frames), "press KEY", "hold KEY N", "type TEXT", "screen", "# comment".
+// Script lines: "wait N" (frames), "press KEY", "hold KEY N", "type TEXT", "screen", "chat VIEWER MESSAGE"
+// (a viewer says it in the Twitch channel, on the chat server the host starts), "# comment".
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -9,24 +10,35 @@ using System.Text;
 using Assets.Scripts;
 using Assets.Scripts.Game;
 using Rewired.ComponentControls;
+using TwitchChat;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 public static class Program
 {
+    private static TwitchChatServer _twitchChat;
+
     public static int Main(string[] args)
     {
         var script = args.Length > 0 ? File.ReadAllLines(args[0]) : Console.In.ReadToEnd().Split('\n');
         StandIn.LogToStandardError = Environment.GetEnvironmentVariable("HOST_LOG") == "1";
         StandIn.PersistentDataPath = Environment.GetEnvironmentVariable("HOST_PERSISTENT_DATA") ?? StandIn.PersistentDataPath;
         var gameManager = BuildStartScene();
-        gameManager.TwitchServerAddress = Environment.GetEnvironmentVariable("TWITCH_CHAT_ADDRESS") ?? "127.0.0.1";
-        gameManager.TwitchServerPort = int.Parse(Environment.GetEnvironmentVariable("TWITCH_CHAT_PORT") ?? "6667");
-        return Run(script, Console.Out) ? 0 : 2;
+        var code = Run(script, Console.Out) ? 0 : 2;
+
+        // Quitting: the scene is destroyed (the GameManager shuts the game's services down), then the process ends
+        // whatever threads the game left running, as a player's application does.
+        UnityEngine.Object.Destroy(gameManager.gameObject);
+        StandIn.RunFrame();
+        Console.Out.Flush();
+        Environment.Exit(code);
+        return code;
     }
 
     public static bool Run(IEnumerable<string> script, TextWriter output)
     {
+        var gameManager = GameObject.Find("GameManager").GetComponent<GameManager>();
         foreach (var line in script.Select(l => l.Trim()).Where(l => l.Length > 0 && !l.StartsWith("#")))
         {
             var words = line.Split(' ', 2);
@@ -50,6 +62,16 @@ public static class Program
                 case "screen":
                     output.Write(Screen());
                     break;
+                case "chat":
+                    // frames run faster than real time: give the game's chat connection real time to join and to read
+                    var chat = argument.Split(' ', 2);
+                    for (var waited = 0; waited < 5000 && !_twitchChat.HasJoined(gameManager.TwitchChannel); waited += 20)
+                    {
+                        System.Threading.Thread.Sleep(20);
+                    }
+                    _twitchChat.Say(gameManager.TwitchChannel, chat[0], chat[1]);
+                    System.Threading.Thread.Sleep(100);
+                    break;
                 default:
                     Console.Error.WriteLine("Unknown script line: " + line);
                     return false;
@@ -69,7 +91,6 @@ public static class Program
         var playerSprite = new GameObject("Player Animation Sprite");
         playerSprite.AddComponent<SpriteRenderer>();
         playerSprite.AddComponent<Animator>();
-        playerSprite.SetActive(false);
 
         var inputCanvas = new GameObject("Input Canvas");
         inputCanvas.AddComponent<Canvas>();
@@ -84,8 +105,14 @@ public static class Program
         }
         Child(buttons, "Touch Region Buttons").AddComponent<TouchRegion>();
 
+        new GameObject("EventSystem").AddComponent<EventSystem>();
+
+        // Twitch mode's chat: the replacement chat server on this machine, where "chat VIEWER MESSAGE" says things.
+        _twitchChat = new TwitchChatServer();
         var gameManager = new GameObject("GameManager").AddComponent<GameManager>();
         gameManager.InputCanvas = inputCanvas;
+        gameManager.TwitchServerAddress = "127.0.0.1";
+        gameManager.TwitchServerPort = _twitchChat.Port;
         return gameManager;
     }
 

@@ -109,8 +109,9 @@ namespace TwitchChat
                     }
                 }
             }
-            catch (IOException)
+            catch (Exception)
             {
+                // the connection closed
             }
             lock (_clients)
             {
@@ -152,8 +153,9 @@ namespace TwitchChat
                     {
                         _writer.WriteLine(line);
                     }
-                    catch (IOException)
+                    catch (Exception)
                     {
+                        // the connection closed
                     }
                 }
             }

@@ -22,8 +22,11 @@ namespace Game.Tests
             start.Environment["HOST_PERSISTENT_DATA"] = persistentData;
             using var host = Process.Start(start);
             var screen = host.StandardOutput.ReadToEndAsync();
-            host.StandardError.ReadToEnd();
-            host.WaitForExit();
+            host.StandardError.ReadToEndAsync();
+            if (!host.WaitForExit(120000))
+            {
+                host.Kill(true);
+            }
             return screen.Result.Replace("\r\n", "\n");
         }
 

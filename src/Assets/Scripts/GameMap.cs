@@ -1069,7 +1069,7 @@ namespace Assets.Scripts
 			MainData.SaveData.Screen.ActiveAnimationCharacterId = characterId;
 			MainData.SaveData.Screen.ActiveAnimationIsScreenScope = screenScope;
 
-			Data.Animation animation = Database.Animations[animationId - 1];
+			Data.Animation animation = Database.Animations.FirstOrDefault(x => x.Id == animationId);
 
 			GameCharacter character = GetCharacter(characterId);
 			if (character == null)

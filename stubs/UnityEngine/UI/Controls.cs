@@ -1,5 +1,5 @@
 // Stand-in for Unity UI's controls: Button (onClick), Toggle, Dropdown and InputField, and UnityEvent.
-// They keep their state; a click or typing is done by calling onClick.Invoke() or setting text.
+// They keep their state; a click is done by calling onClick.Invoke(); the selected InputField takes the typed text.
 // Leaves out navigation, transitions, pointer handling and caret editing.
 using System;
 using System.Collections.Generic;
@@ -58,16 +58,45 @@ namespace UnityEngine.UI
         }
     }
 
-    public class InputField : Behaviour
+    public class InputField : MonoBehaviour
     {
         private string _text = "";
+
+        public Text textComponent;
 
         public string text
         {
             get => _text;
-            set => _text = value ?? "";
+            set
+            {
+                _text = value ?? "";
+                if (textComponent)
+                {
+                    textComponent.text = _text;
+                }
+            }
         }
 
         public bool isFocused => EventSystem.current != null && EventSystem.current.currentSelectedGameObject == gameObject;
+
+        // Typing into the selected field: the frame's typed characters, a backspace removes the last one.
+        private void Update()
+        {
+            if (!isFocused)
+            {
+                return;
+            }
+            foreach (var character in Input.inputString)
+            {
+                if (character == '\b')
+                {
+                    text = text.Length > 0 ? text.Substring(0, text.Length - 1) : text;
+                }
+                else if (character != '\n' && character != '\r')
+                {
+                    text += character;
+                }
+            }
+        }
     }
 }
