@@ -25,7 +25,7 @@ public static class Program
         StandIn.LogToStandardError = Environment.GetEnvironmentVariable("HOST_LOG") == "1";
         StandIn.PersistentDataPath = Environment.GetEnvironmentVariable("HOST_PERSISTENT_DATA") ?? StandIn.PersistentDataPath;
         var gameManager = BuildStartScene();
-        var code = Run(script, Console.Out) ? 0 : 2;
+        var code = Run(script, gameManager) ? 0 : 2;
 
         // Quitting: the scene is destroyed (the GameManager shuts the game's services down), then the process ends
         // whatever threads the game left running, as a player's application does.
@@ -36,9 +36,8 @@ public static class Program
         return code;
     }
 
-    public static bool Run(IEnumerable<string> script, TextWriter output)
+    private static bool Run(IEnumerable<string> script, GameManager gameManager)
     {
-        var gameManager = GameObject.Find("GameManager").GetComponent<GameManager>();
         foreach (var line in script.Select(l => l.Trim()).Where(l => l.Length > 0 && !l.StartsWith("#")))
         {
             var words = line.Split(' ', 2);
@@ -60,7 +59,7 @@ public static class Program
                     StandIn.RunFrame();
                     break;
                 case "screen":
-                    output.Write(Screen());
+                    Console.Write(Screen());
                     break;
                 case "chat":
                     // frames run faster than real time: give the game's chat connection real time to join and to read
@@ -84,7 +83,7 @@ public static class Program
         return true;
     }
 
-    public static GameManager BuildStartScene()
+    private static GameManager BuildStartScene()
     {
         new GameObject("Main Camera").AddComponent<Camera>();
         new GameObject("Canvas UI").AddComponent<Canvas>();
@@ -131,7 +130,7 @@ public static class Program
         StandIn.RunFrame();
     }
 
-    public static string Screen()
+    private static string Screen()
     {
         var screen = new StringBuilder();
         var scene = GameScene.Scenes.Count > 0 ? GameScene.Scenes[GameScene.Scenes.Count - 1].GetType().Name : "(none)";
