@@ -38,9 +38,16 @@ public static class Program
 
     private static bool Run(IEnumerable<string> script, GameManager gameManager)
     {
+        var chatSaid = false;
         foreach (var line in script.Select(l => l.Trim()).Where(l => l.Length > 0 && !l.StartsWith("#")))
         {
             var words = line.Split(' ', 2);
+            if (words[0] != "chat" && chatSaid)
+            {
+                // the votes said together reach the game's chat connection before the next frames run
+                System.Threading.Thread.Sleep(200);
+            }
+            chatSaid = words[0] == "chat";
             var argument = words.Length > 1 ? words[1].Trim() : string.Empty;
             switch (words[0])
             {
@@ -69,7 +76,6 @@ public static class Program
                         System.Threading.Thread.Sleep(20);
                     }
                     _twitchChat.Say(gameManager.TwitchChannel, chat[0], chat[1]);
-                    System.Threading.Thread.Sleep(100);
                     break;
                 default:
                     Console.Error.WriteLine("Unknown script line: " + line);

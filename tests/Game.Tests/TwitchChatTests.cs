@@ -19,17 +19,16 @@ namespace Game.Tests
             WaitFor(() => server.HasJoined("arafell"));
             service.RegisterCommands(new[] { "!left", "!right" });
 
-            foreach (var (viewer, message) in new[] { ("alice", "!left please"), ("bob", "hello everyone"), ("carol", "!right") })
-            {
-                // one chat line per packet, as the service reads one line each time data arrives
-                server.Say("arafell", viewer, message);
-                Thread.Sleep(100);
-            }
+            // three viewers in the same instant: their lines reach the service together
+            server.Say("arafell", "alice", "!left please");
+            server.Say("arafell", "bob", "hello everyone");
+            server.Say("arafell", "carol", "!right");
+            server.Say("arafell", "dave", "!left");
             var votes = new List<StreamingPollEntry>();
-            WaitFor(() => { votes.AddRange(service.GetChatMessages()); return votes.Count >= 2; });
+            WaitFor(() => { votes.AddRange(service.GetChatMessages()); return votes.Count >= 3; });
             service.Disconnect();
 
-            Assert.Equal(new[] { "alice:!left", "carol:!right" }, votes.Select(v => v.Username + ":" + v.Vote));
+            Assert.Equal(new[] { "alice:!left", "carol:!right", "dave:!left" }, votes.Select(v => v.Username + ":" + v.Vote));
         }
 
         private static void WaitFor(System.Func<bool> condition)

@@ -49,6 +49,7 @@ namespace Assets.Libraries.Streaming
 
             chatWrite.Flush();
 
+            _messagesToSend = new Queue<string>();
             Thread thr1 = new Thread(() => ChatMessageSendThread(chatWrite));
             Thread thr2 = new Thread(() => ChatMessageRecievedThread(chatReader, networkStream));
 
@@ -100,9 +101,11 @@ namespace Assets.Libraries.Streaming
 
         private void ChatMessageRecievedThread(StreamReader chatReader, NetworkStream networkStream)
         {
+            try
+            {
             while (IsConnected)
             {
-                if (networkStream.DataAvailable)
+                if (networkStream.DataAvailable || chatReader.Peek() >= 0)
                 {
                     string rawPacket = chatReader.ReadLine();
                     if(rawPacket.Split(' ')[1] == "001"){
@@ -145,12 +148,15 @@ namespace Assets.Libraries.Streaming
                     }
                 }
             }
+            }
+            catch (System.Exception e) when (e is System.ObjectDisposedException || e is IOException)
+            {
+                // the socket was closed by Disconnect while this thread was reading
+            }
         }
 
         private void ChatMessageSendThread(StreamWriter chatWrite)
         {
-            _messagesToSend = new Queue<string>();
-
             while (IsConnected)
             {
                 lock (_messagesToSend)
