@@ -99,7 +99,7 @@ namespace Assets.Scripts.Testing
             //store a unique name for the time that they filed the report.
             _bugName = DateTime.Now.ToString("yyyy-MM-dd h mm ss tt");
             //copy a unique name for this folder
-            _bugFolderPath = IOWrapper.CombinePaths(Application.persistentDataPath, "Bug Reports\\" + _bugName + "\\");
+            _bugFolderPath = IOWrapper.CombinePaths(Application.persistentDataPath, IOWrapper.CombinePaths("Bug Reports", _bugName + "/"));
             Directory.CreateDirectory(_bugFolderPath);
 
             //try to take a screenshot.
