@@ -1,7 +1,8 @@
 // Does Unity's part for the game: builds what the start scene holds, runs the stand-in's frames, feeds keys from a
 // script (a file named on the command line, or standard input) and prints the screen as text.
 // Script lines: "wait N" (frames), "press KEY", "hold KEY N", "type TEXT", "screen", "chat VIEWER MESSAGE"
-// (a viewer says it in the Twitch channel, on the chat server the host starts), "# comment".
+// (a viewer says it in the Twitch channel, on the chat server the host starts), "click NAME" (a mouse click on the active
+// object of that name), "cards" (the cards the Trello replacement got from the bug report), "# comment".
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -10,6 +11,7 @@ using System.Text;
 using Assets.Scripts;
 using Assets.Scripts.Game;
 using Rewired.ComponentControls;
+using Trello;
 using TwitchChat;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -18,12 +20,15 @@ using UnityEngine.UI;
 public static class Program
 {
     private static TwitchChatServer _twitchChat;
+    private static TrelloServer _trello;
 
     public static int Main(string[] args)
     {
         var script = args.Length > 0 ? File.ReadAllLines(args[0]) : Console.In.ReadToEnd().Split('\n');
         StandIn.LogToStandardError = Environment.GetEnvironmentVariable("HOST_LOG") == "1";
         StandIn.PersistentDataPath = Environment.GetEnvironmentVariable("HOST_PERSISTENT_DATA") ?? StandIn.PersistentDataPath;
+        // as in a Unity build, the data folder sits beside the game (the host's folder, where the build copies the localization file)
+        StandIn.DataPath = Path.Combine(AppContext.BaseDirectory, "Host_Data");
         var gameManager = BuildStartScene();
         var code = Run(script, gameManager) ? 0 : 2;
 
@@ -71,6 +76,17 @@ public static class Program
                     _twitchChat.Say(gameManager.TwitchChannel, chat[0], chat[1]);
                     System.Threading.Thread.Sleep(100);
                     break;
+                case "click":
+                    if (!Click(argument))
+                    {
+                        Console.Error.WriteLine("Nothing to click: " + argument);
+                        return false;
+                    }
+                    StandIn.RunFrame();
+                    break;
+                case "cards":
+                    Console.Write(Cards());
+                    break;
                 default:
                     Console.Error.WriteLine("Unknown script line: " + line);
                     return false;
@@ -112,6 +128,10 @@ public static class Program
         gameManager.InputCanvas = inputCanvas;
         gameManager.TwitchServerAddress = "127.0.0.1";
         gameManager.TwitchServerPort = _twitchChat.Port;
+
+        // The bug report's cards: the Trello replacement on this machine, where the game's Trello address leads.
+        _trello = new TrelloServer();
+        StandIn.HostAddresses["api.trello.com"] = _trello.Address;
         return gameManager;
     }
 
@@ -128,6 +148,60 @@ public static class Program
         StandIn.RunFrames(frames);
         StandIn.SetKey(key, false);
         StandIn.RunFrame();
+    }
+
+    // As a mouse click: selects the active object of that name (a text field then takes typed text) and presses its Button;
+    // an exception in the click's handler is logged, as Unity's event system does.
+    private static bool Click(string name)
+    {
+        var target = StandIn.AllObjects.LastOrDefault(o => o.name == name && o.activeInHierarchy
+            && (o.GetComponent<Button>() != null || o.GetComponent<InputField>() != null));
+        if (target == null)
+        {
+            return false;
+        }
+        EventSystem.current?.SetSelectedGameObject(target);
+        try
+        {
+            target.GetComponent<Button>()?.onClick.Invoke();
+        }
+        catch (Exception e)
+        {
+            Debug.LogException(e);
+        }
+        return true;
+    }
+
+    private static string Cards()
+    {
+        // frames run faster than real time: run them in real time until no upload has arrived for a second
+        var arrived = -1;
+        for (var quiet = 0; quiet < 100; quiet++)
+        {
+            StandIn.RunFrame();
+            System.Threading.Thread.Sleep(10);
+            lock (_trello.Cards)
+            {
+                var count = _trello.Cards.Sum(c => 1 + c.Attachments.Count);
+                quiet = count == arrived ? quiet : 0;
+                arrived = count;
+            }
+        }
+        var cards = new StringBuilder();
+        lock (_trello.Cards)
+        {
+            cards.AppendLine($"--- Trello cards: {_trello.Cards.Count} ---");
+            foreach (var card in _trello.Cards)
+            {
+                cards.AppendLine(card.Fields.GetValueOrDefault("name")).AppendLine(card.Fields.GetValueOrDefault("desc"));
+                foreach (var file in card.Attachments)
+                {
+                    var text = Encoding.Latin1.GetString(file, 0, Math.Min(file.Length, 40));
+                    cards.AppendLine($"attachment: {(text.StartsWith("\u0089PNG") ? "PNG image" : text.Split('\n')[0] + "...")} ({file.Length} bytes)");
+                }
+            }
+        }
+        return cards.ToString();
     }
 
     private static string Screen()
