@@ -1,7 +1,10 @@
 using System.IO;
+using System.Linq;
 using Assets.Scripts;
+using Assets.Scripts.Game;
 using Assets.Scripts.Serialization;
 using Assets.Scripts.Testing;
+using Rewired.ComponentControls;
 using Trello;
 using UnityEngine;
 using Xunit;
@@ -10,32 +13,68 @@ namespace Game.Tests
 {
     public class BugReportTests
     {
-        private class CoroutineRunner : MonoBehaviour
-        {
-        }
-
         [Fact]
-        public void AddCardPostsTheCardThenEachFileToTheNewCard()
+        public void ASubmittedReportReachesTrelloWithItsScreenshotAndSaveAndAnEmptyOneIsRefused()
         {
             StandIn.Reset();
+            StandIn.PersistentDataPath = Directory.CreateTempSubdirectory().FullName;
             IOWrapper.Init(new IOHandler());
+            BuildInputCanvas();
+            new GameInput();
             using var trello = new TrelloServer();
             StandIn.HostAddresses["api.trello.com"] = trello.Address;
-            var log = Path.Combine(StandIn.PersistentDataPath, "output_log.json");
-            File.WriteAllText(log, "{\"frame\":1}");
+            MainData.PlaythroughId = "bug-report-test";
+            File.WriteAllText(Path.Combine(StandIn.PersistentDataPath, "Autosave - bug-report-test.json"), "{\"frame\":1}");
 
-            var runner = new GameObject("runner").AddComponent<CoroutineRunner>();
-            runner.StartCoroutine(new TrelloApi().AddCard("Stuck in wall", "Walked into the well", new[] { log }));
-            for (var frame = 0; frame < 600 && (trello.Cards.Count == 0 || trello.Cards[0].Attachments.Count == 0); frame++)
+            BugReportHandler.ShowBugReportModal();
+            StandIn.RunFrames(2);
+            var report = GameObject.Find("BugReport(Clone)").GetComponent<BugReportHandler>();
+            report.SubmitButton.onClick.Invoke();
+            Assert.Equal("Please enter a title or description.", report.ErrorModalText.text);
+            Assert.True(report.ErrorModal.activeSelf);
+
+            report.TitleTextbox.text = "Stuck in wall";
+            report.SubmitButton.onClick.Invoke();
+            for (var frame = 0; frame < 2000 && (trello.Cards.Count == 0 || trello.Cards[0].Attachments.Count < 2); frame++)
             {
                 StandIn.RunFrame();
-                System.Threading.Thread.Sleep(1);
+                System.Threading.Thread.Sleep(2);
             }
 
             var card = Assert.Single(trello.Cards);
-            Assert.Equal("Stuck in wall", card.Fields["name"]);
-            Assert.Equal("Walked into the well", card.Fields["desc"]);
-            Assert.Equal("{\"frame\":1}", System.Text.Encoding.UTF8.GetString(Assert.Single(card.Attachments)));
+            Assert.Equal("Stuck in wall (Steam Disabled)", card.Fields["name"]);
+            Assert.Equal(2, card.Attachments.Count);
+            Assert.Contains(card.Attachments, a => a.Take(4).SequenceEqual(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }));
+            Assert.Contains(card.Attachments, a => System.Text.Encoding.UTF8.GetString(a) == "{\"frame\":1}");
+            Assert.False(report.BugReportContent.activeSelf);
+        }
+
+        // What the game's input looks up in the start scene (the host builds the same): the camera and the GameManager's
+        // touch-input canvas.
+        private static void BuildInputCanvas()
+        {
+            new GameObject("Main Camera").AddComponent<Camera>();
+            var canvas = new GameObject("Input Canvas");
+            var controller = Child(canvas, "Touch Controller");
+            Child(controller, "Touch Joystick").AddComponent<TouchJoystick>();
+            var buttons = Child(controller, "Buttons");
+            foreach (var name in new[] { "X", "Square", "Circle", "Triangle" })
+            {
+                var button = Child(buttons, name);
+                button.AddComponent<TouchButton>();
+                Child(button, "Image");
+            }
+            Child(buttons, "Touch Region Buttons").AddComponent<TouchRegion>();
+            var gameManager = new GameObject("GameManager").AddComponent<GameManager>();
+            gameManager.enabled = false;
+            gameManager.InputCanvas = canvas;
+        }
+
+        private static GameObject Child(GameObject parent, string name)
+        {
+            var child = new GameObject(name);
+            child.transform.SetParent(parent.transform);
+            return child;
         }
     }
 }
