@@ -9,7 +9,13 @@ namespace Game.Tests
     /// </summary>
     public static class HostRun
     {
-        public static string Play(string persistentData, params string[] script)
+        public static string Play(string persistentData, params string[] script) => PlayWithData(null, persistentData, script);
+
+        /// <summary>
+        /// The same with a folder of data files (the host's HOST_RESOURCES) in front of Resources/, e.g. its own
+        /// Data/gameConfiguration.json for one of the game's debug starts.
+        /// </summary>
+        public static string PlayWithData(string resources, string persistentData, params string[] script)
         {
             var scriptFile = Path.GetTempFileName();
             File.WriteAllLines(scriptFile, script);
@@ -20,6 +26,10 @@ namespace Game.Tests
                 WorkingDirectory = AppContext.BaseDirectory
             };
             start.Environment["HOST_PERSISTENT_DATA"] = persistentData;
+            if (resources != null)
+            {
+                start.Environment["HOST_RESOURCES"] = resources;
+            }
             using var host = Process.Start(start);
             var screen = host.StandardOutput.ReadToEndAsync();
             host.StandardError.ReadToEndAsync();
