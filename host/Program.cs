@@ -29,6 +29,10 @@ public static class Program
         StandIn.PersistentDataPath = Environment.GetEnvironmentVariable("HOST_PERSISTENT_DATA") ?? StandIn.PersistentDataPath;
         // as in a Unity build, the data folder sits beside the game (the host's folder, where the build copies the localization file)
         StandIn.DataPath = Path.Combine(AppContext.BaseDirectory, "Host_Data");
+        if (Environment.GetEnvironmentVariable("HOST_RESOURCES") is { Length: > 0 } resources)
+        {
+            StandIn.ResourceFolders.Insert(0, resources);
+        }
         var gameManager = BuildStartScene();
         var code = Run(script, gameManager) ? 0 : 2;
 
