@@ -67,7 +67,7 @@ namespace Game.Tests
         public void AfterChoosingASpecClassASkillIsUpgradedAndAugmentedWithTheTrainersStones()
         {
             var screens = Play("hold LeftArrow 48; press UpArrow; press Return; wait 60; press Return; wait 250; "
-                + "press LeftArrow; wait 20; press Return; wait 20; press Return; wait 60; "
+                + "press LeftArrow; wait 20; press Return; wait 20; press Return; wait 60; press Return; wait 60; "
                 + "press Tab; wait 60; press DownArrow; press DownArrow; press DownArrow; press Return; wait 60; "
                 + "press Return; wait 30; hold Return 90; wait 10; press DownArrow; wait 10; hold Return 90; wait 10; press Escape; wait 30; screen");
 
@@ -80,7 +80,7 @@ namespace Game.Tests
         [Fact]
         public void TheOpenedWayStoneTeleportsToAloriaAndTheRoadLeadsBack()
         {
-            var screens = Play("hold RightArrow 8; press UpArrow; press Return; wait 60; press Return; wait 30; "
+            var screens = Play("hold RightArrow 8; press UpArrow; press Return; wait 60; press Return; wait 60; press Return; wait 30; "
                 + "hold RightArrow 8; press UpArrow; press Return; wait 60; screen; press Return; wait 150; screen; "
                 + "hold DownArrow 16; wait 120; screen");
 
