@@ -24,6 +24,10 @@ public static class Program
         var script = args.Length > 0 ? File.ReadAllLines(args[0]) : Console.In.ReadToEnd().Split('\n');
         StandIn.LogToStandardError = Environment.GetEnvironmentVariable("HOST_LOG") == "1";
         StandIn.PersistentDataPath = Environment.GetEnvironmentVariable("HOST_PERSISTENT_DATA") ?? StandIn.PersistentDataPath;
+        if (Environment.GetEnvironmentVariable("HOST_RESOURCES") is string resources)
+        {
+            StandIn.ResourceFolders.Insert(0, resources);
+        }
         var gameManager = BuildStartScene();
         var code = Run(script, gameManager) ? 0 : 2;
 

@@ -9,7 +9,12 @@ namespace Game.Tests
     /// </summary>
     public static class HostRun
     {
-        public static string Play(string persistentData, params string[] script)
+        public static string Play(string persistentData, params string[] script) => PlayWithResources(persistentData, null, script);
+
+        /// <summary>
+        /// Plays with a folder put in front of Resources/ (the host's HOST_RESOURCES), e.g. a debug start's own data.
+        /// </summary>
+        public static string PlayWithResources(string persistentData, string resources, params string[] script)
         {
             var scriptFile = Path.GetTempFileName();
             File.WriteAllLines(scriptFile, script);
@@ -20,6 +25,10 @@ namespace Game.Tests
                 WorkingDirectory = AppContext.BaseDirectory
             };
             start.Environment["HOST_PERSISTENT_DATA"] = persistentData;
+            if (resources != null)
+            {
+                start.Environment["HOST_RESOURCES"] = resources;
+            }
             using var host = Process.Start(start);
             var screen = host.StandardOutput.ReadToEndAsync();
             host.StandardError.ReadToEndAsync();
@@ -30,14 +39,19 @@ namespace Game.Tests
             return screen.Result.Replace("\r\n", "\n");
         }
 
-        public static string[] Example(string name)
+        public static string[] Example(string name) => File.ReadAllLines(ExamplePath(name));
+
+        /// <summary>
+        /// The path of a file or folder in host/examples.
+        /// </summary>
+        public static string ExamplePath(string name)
         {
             for (var folder = new DirectoryInfo(AppContext.BaseDirectory); folder != null; folder = folder.Parent)
             {
-                var file = Path.Combine(folder.FullName, "host", "examples", name);
-                if (File.Exists(file))
+                var path = Path.Combine(folder.FullName, "host", "examples", name);
+                if (File.Exists(path) || Directory.Exists(path))
                 {
-                    return File.ReadAllLines(file);
+                    return path;
                 }
             }
             throw new FileNotFoundException(name);
