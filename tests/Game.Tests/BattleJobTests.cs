@@ -1,0 +1,79 @@
+using System.IO;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class BattleJobTests
+    {
+        [Fact]
+        public void ThePartyUsesEachCharactersSkillsDrinksPotionsAndTheUltimateOnlyOnceTheBarIsFull()
+        {
+            var screens = HostRun.PlayWithResources(Directory.CreateTempSubdirectory().FullName, HostRun.ExamplePath("party"),
+                HostRun.Example("battle-skills.txt")).Split("--- frame ");
+
+            // round 1: with the ultimate bar empty, Last Stand is refused and the skill list stays (no target to choose)
+            Assert.Contains("BattleScene ---\nLast Stand\nAdrian\n", screens[1]);
+            Assert.DoesNotContain("Adrian Omani", screens[1]);
+            Assert.Contains("BattleScene ---\nMark\nMarked\n", screens[2]);
+            Assert.Contains("Charges the\nultimate bar\n", screens[3]);
+            Assert.Contains("BattleScene ---\nChannel\n", screens[7]);
+            Assert.Contains("BattleScene ---\nReflect\nReflect\n", screens[8]);
+            Assert.Contains("BattleScene ---\nScout\nStats Revealed\n", screens[11]);
+            // round 3: two Aether Potions, Channel and two rounds filled the bar
+            Assert.Contains("BattleScene ---\nLast Stand\nLast Stand\nTaunted\n", screens[13]);
+            Assert.Contains("BattleScene ---\nHaste\nDefense Up\n", screens[14]);
+            Assert.Contains("Restores 125 HP\nto one ally.\n", screens[15]);
+            Assert.Contains("BattleScene ---\nLife Potion\n125\n", screens[16]);
+            Assert.Contains("BattleScene ---\nFire\nBurning\n", screens[17]);
+        }
+
+        [Fact]
+        public void TheBossOnTheFirstMapChargesItsBiteDiesAndLitaLevelsUp()
+        {
+            var screens = HostRun.Play(Directory.CreateTempSubdirectory().FullName, HostRun.Example("boss.txt")).Split("--- frame ");
+
+            Assert.Contains("SceneMap (map 219, player at 2,7 facing Left) ---\nThe Dire Wolf blocks the way!\n", screens[2]);
+            Assert.Contains("Charge Up\n", screens[4]);
+            Assert.Contains("BattleScene ---\nBite\n", screens[6]);
+            Assert.Contains("BattleScene ---\nVICTORY\n", screens[12]);
+            Assert.Contains("Experience:\n150\n", screens[12]);
+            Assert.Contains("Level 2\nLevel Up!\n", screens[13]);
+            Assert.Contains("LevelUpScreen ---\nAllocations Remaining: 10\nLevel: 2\n", screens[14]);
+            Assert.Contains("LevelUpScreen ---\nAllocations Remaining: 0\nLevel: 2\n", screens[15]);
+            // back on the map the boss is gone: the player walks onto its tile
+            Assert.Contains("SceneMap (map 219, player at 1,7 facing Left)", screens[16]);
+        }
+
+        [Fact]
+        public void TheTwitchMinibossFightsWithItsPatternUntilItDies()
+        {
+            var screens = HostRun.Play(Directory.CreateTempSubdirectory().FullName, HostRun.Example("twitch-miniboss.txt")).Split("--- frame ");
+
+            Assert.Contains("Spawn Miniboss\nDrain Aether\n", screens[3]);
+            // Swipe, Bash, Swipe, Swipe, Bash, Bash, then again
+            var moves = new[] { "Swipe", "Bash", "Swipe", "Swipe", "Bash", "Bash", "Swipe", "Bash", "Swipe" };
+            for (var i = 0; i < moves.Length; i++)
+            {
+                Assert.Contains("BattleScene ---\n" + moves[i] + "\n", screens[6 + i]);
+            }
+            Assert.Contains("BattleScene ---\nVICTORY\n", screens[15]);
+            Assert.Contains("SceneMap (map 219", screens[16]);
+        }
+
+        [Fact]
+        public void ViewersVoteForAPotionThatArrivesAndForAnEnemyThatComesForThePlayer()
+        {
+            var screens = HostRun.Play(Directory.CreateTempSubdirectory().FullName, HostRun.Example("twitch-polls.txt")).Split("--- frame ");
+
+            Assert.Contains("Spawn Miniboss\nDrain Aether\n", screens[3]);
+            Assert.Contains("Life Potion\nInjury\n", screens[4]);
+            Assert.Contains("SceneMap (map 219, player at 18,8 facing Right) ---\nLife Potion\n", screens[5]);
+            Assert.Contains("ItemMenu ---", screens[6]);
+            Assert.Contains("All Items\nLife Potion\n : \n1\n", screens[6]);
+            Assert.Contains("Aether Potion\nSpawn Enemy\n", screens[7]);
+            // troop 334: the spawned enemy is the Bat
+            Assert.Contains("BattleScene ---\nAttack\n", screens[8]);
+            Assert.Contains("BattleScene ---\nBat\n", screens[9]);
+        }
+    }
+}
