@@ -40,14 +40,19 @@ namespace Game.Tests
             return screen.Result.Replace("\r\n", "\n");
         }
 
-        public static string[] Example(string name)
+        public static string[] Example(string name) => File.ReadAllLines(ExamplePath(name));
+
+        /// <summary>
+        /// The path of a file or folder in host/examples.
+        /// </summary>
+        public static string ExamplePath(string name)
         {
             for (var folder = new DirectoryInfo(AppContext.BaseDirectory); folder != null; folder = folder.Parent)
             {
-                var file = Path.Combine(folder.FullName, "host", "examples", name);
-                if (File.Exists(file))
+                var path = Path.Combine(folder.FullName, "host", "examples", name);
+                if (File.Exists(path) || Directory.Exists(path))
                 {
-                    return File.ReadAllLines(file);
+                    return path;
                 }
             }
             throw new FileNotFoundException(name);
