@@ -84,6 +84,10 @@ namespace UnityEngine
             {
                 StandIn.Behaviours.Add(behaviour);
             }
+            if (component is Animator animator && !IsAsset)
+            {
+                StandIn.Animators.Add(animator);
+            }
         }
 
         public T GetComponent<T>()

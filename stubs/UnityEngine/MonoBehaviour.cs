@@ -53,7 +53,8 @@ namespace UnityEngine
             }
         }
 
-        internal void Call(string message)
+        // Calls the message's method if this behaviour has one; true when it has.
+        internal bool Call(string message)
         {
             var key = (GetType(), message);
             if (!_messages.TryGetValue(key, out var method))
@@ -66,7 +67,7 @@ namespace UnityEngine
             }
             if (method == null)
             {
-                return;
+                return false;
             }
             try
             {
@@ -80,6 +81,7 @@ namespace UnityEngine
             {
                 Debug.LogException(e.InnerException);
             }
+            return true;
         }
 
         internal override void DestroyNow()

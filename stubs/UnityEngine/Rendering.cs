@@ -1,6 +1,6 @@
 // Stand-in for Unity's rendering-side types: Sprite, renderers, Material, MaterialPropertyBlock, Camera, Canvas,
-// ParticleSystem, Animator and Font. They keep the state the game sets and reads back; nothing is drawn, no particle
-// is simulated and an Animator's state only runs for one second after each trigger.
+// ParticleSystem and Font (the Animator is in Animator.cs). They keep the state the game sets and reads back; nothing
+// is drawn and no particle is simulated.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -205,33 +205,6 @@ namespace UnityEngine
         public void SetParticles(Particle[] particles, int size)
         {
         }
-    }
-
-    public struct AnimatorStateInfo
-    {
-        public float normalizedTime { get; internal set; }
-
-        public float length => Animator.StateLength;
-    }
-
-    public sealed class Animator : Behaviour
-    {
-        internal const float StateLength = 1f;
-        private readonly Dictionary<string, object> _parameters = new Dictionary<string, object>();
-        private float _stateStart;
-
-        public void SetInteger(string name, int value) => _parameters[name] = value;
-
-        public void SetBool(string name, bool value) => _parameters[name] = value;
-
-        public void SetTrigger(string name) => _stateStart = Time.time;
-
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
-        {
-            return new AnimatorStateInfo { normalizedTime = (Time.time - _stateStart) / StateLength };
-        }
-
-        public bool IsInTransition(int layerIndex) => false;
     }
 
     public sealed class Font : Object

@@ -1,7 +1,10 @@
 // Stand-in for Unity's Resources and TextAsset: loads from the folders in StandIn.ResourceFolders, in order.
-// Text assets come from .json/.txt/.xml/.csv/.bytes files, prefabs from .prefab JSON descriptions (see Prefab.cs);
-// textures, sprites, fonts, materials, audio clips and the like come back as blank placeholders (a texture takes its
-// size from a .png of that name when there is one). Leaves out asset bundles and asynchronous loading.
+// Text assets come from .json/.txt/.xml/.csv/.bytes files, prefabs from .prefab JSON descriptions (see Prefab.cs),
+// animator controllers from .controller JSON descriptions (see Animator.cs); textures, sprites, fonts, materials,
+// audio clips and the like come back as blank placeholders: a texture is 16 pixels square, so that art the code measures
+// to lay out text keeps the text on screen, and a sheet cut into sprites is 256 pixels square, as GameSprite cuts
+// character sheets; either takes its size from a .png of that name when there is one. Leaves out asset bundles and
+// asynchronous loading.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -40,7 +43,8 @@ namespace UnityEngine
 
     public static class Resources
     {
-        private const int DefaultTextureSize = 256;
+        private const int DefaultTextureSize = 16;
+        private const int SheetSize = 256;
         private const int SliceSize = 16;
         private static readonly string[] _textExtensions = { ".json", ".txt", ".xml", ".csv", ".bytes" };
         private static readonly Dictionary<(string, Type), Object> _cache = new Dictionary<(string, Type), Object>();
@@ -80,7 +84,7 @@ namespace UnityEngine
                 var single = Load<T>(path);
                 return single == null ? new T[0] : new[] { single };
             }
-            var texture = Load<Texture2D>(path);
+            var texture = FindFile(path, ".png") != null ? Load<Texture2D>(path) : new Texture2D(SheetSize, SheetSize) { name = Path.GetFileName(path) };
             var sprites = new List<T>();
             for (var x = 0; x + SliceSize <= texture.width; x += SliceSize)
             {
@@ -132,6 +136,11 @@ namespace UnityEngine
                     return null;
                 }
                 type = typeof(Texture2D);
+            }
+            if (type == typeof(RuntimeAnimatorController))
+            {
+                var controller = FindFile(path, ".controller");
+                return controller == null ? null : RuntimeAnimatorController.Read(File.ReadAllText(controller));
             }
             if (type == typeof(Texture2D))
             {

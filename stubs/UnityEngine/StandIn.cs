@@ -10,6 +10,7 @@ namespace UnityEngine
     {
         internal static readonly List<GameObject> Objects = new List<GameObject>();
         internal static readonly List<MonoBehaviour> Behaviours = new List<MonoBehaviour>();
+        internal static readonly List<Animator> Animators = new List<Animator>();
         internal static readonly List<Coroutine> Coroutines = new List<Coroutine>();
         internal static readonly List<(Object Target, float Time)> PendingDestroys = new List<(Object, float)>();
         internal static readonly List<AudioSource> PlayingAudio = new List<AudioSource>();
@@ -56,6 +57,11 @@ namespace UnityEngine
                 }
             }
             Coroutines.RemoveAll(c => c.Finished);
+            Animators.RemoveAll(a => a.Destroyed);
+            foreach (var animator in Animators.ToArray())
+            {
+                animator.Advance();
+            }
             CallAll("LateUpdate");
             foreach (var pending in PendingDestroys.ToArray())
             {
@@ -119,6 +125,7 @@ namespace UnityEngine
             }
             Objects.Clear();
             Behaviours.Clear();
+            Animators.Clear();
             Coroutines.Clear();
             PendingDestroys.Clear();
             PlayingAudio.Clear();

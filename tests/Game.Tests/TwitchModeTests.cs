@@ -14,7 +14,7 @@ namespace Game.Tests
             Assert.Contains("Twitch:\narafell\n", screens[2]);
             Assert.Contains("SceneMap (map 219, player at 18,8 facing Right) ---\n#A\n#B\n28\nSpawn Miniboss\nDrain Aether\n", screens[3]);
             // two votes to one for the miniboss, which comes for the player
-            Assert.Contains("BattleScene ---\nAttack\n", screens[5]);
+            Assert.Contains("BattleScene ---\nLita\nAttack\n", screens[5]);
         }
     }
 }
