@@ -1,14 +1,20 @@
 // Does Unity's part for the game: builds what the start scene holds, runs the stand-in's frames, feeds keys from a
 // script (a file named on the command line, or standard input) and prints the screen as text.
 // Script lines: "wait N" (frames), "press KEY", "hold KEY N", "type TEXT", "screen", "chat VIEWER MESSAGE"
-// (a viewer says it in the Twitch channel, on the chat server the host starts), "# comment".
+// (a viewer says it in the Twitch channel, on the chat server the host starts), "pad KIND" (connects a gamepad: Xbox,
+// Playstation or Switch), "padpress BUTTON", "padhold BUTTON N" (a button of that gamepad by the game's name for it),
+// "tap X Y", "touch X Y N" (a finger on a screen pixel, from the bottom left, for one or N frames), "# comment".
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
 using Assets.Scripts;
+using Assets.Scripts.Config;
 using Assets.Scripts.Game;
+using Assets.Scripts.Input;
+using Assets.Scripts.Player;
+using Rewired;
 using Rewired.ComponentControls;
 using TwitchChat;
 using UnityEngine;
@@ -18,12 +24,18 @@ using UnityEngine.UI;
 public static class Program
 {
     private static TwitchChatServer _twitchChat;
+    private static SavedGamepadConfig _padLayout;
+    private static int _padNumber;
 
     public static int Main(string[] args)
     {
         var script = args.Length > 0 ? File.ReadAllLines(args[0]) : Console.In.ReadToEnd().Split('\n');
         StandIn.LogToStandardError = Environment.GetEnvironmentVariable("HOST_LOG") == "1";
         StandIn.PersistentDataPath = Environment.GetEnvironmentVariable("HOST_PERSISTENT_DATA") ?? StandIn.PersistentDataPath;
+        if (Environment.GetEnvironmentVariable("HOST_RESOURCES") is string resources)
+        {
+            StandIn.ResourceFolders.Insert(0, resources);
+        }
         var gameManager = BuildStartScene();
         var code = Run(script, gameManager) ? 0 : 2;
 
@@ -61,6 +73,21 @@ public static class Program
                 case "screen":
                     Console.Write(Screen());
                     break;
+                case "pad":
+                    ConnectGamepad(Enum.Parse<GamepadLayoutType>(argument));
+                    break;
+                case "padpress":
+                    HoldPadButton(Enum.Parse<GamepadMapping.GamepadButton>(argument), 1);
+                    break;
+                case "padhold":
+                    var pad = argument.Split(' ');
+                    HoldPadButton(Enum.Parse<GamepadMapping.GamepadButton>(pad[0]), int.Parse(pad[1]));
+                    break;
+                case "tap":
+                case "touch":
+                    var point = argument.Split(' ');
+                    Touch(new Vector2(float.Parse(point[0]), float.Parse(point[1])), words[0] == "tap" ? 1 : int.Parse(point[2]));
+                    break;
                 case "chat":
                     // frames run faster than real time: give the game's chat connection real time to join and to read
                     var chat = argument.Split(' ', 2);
@@ -85,11 +112,16 @@ public static class Program
 
     private static GameManager BuildStartScene()
     {
-        new GameObject("Main Camera").AddComponent<Camera>();
+        // the camera looks at the middle of the game's 320x240 screen, whose top left is the world's (0, 15)
+        var mainCamera = new GameObject("Main Camera");
+        mainCamera.transform.position = new Vector3(10f, 7.5f, -10f);
+        mainCamera.AddComponent<Camera>();
+        mainCamera.AddComponent<ForceAspectRatio>();
         new GameObject("Canvas UI").AddComponent<Canvas>();
         var playerSprite = new GameObject("Player Animation Sprite");
         playerSprite.AddComponent<SpriteRenderer>();
-        playerSprite.AddComponent<Animator>();
+        playerSprite.AddComponent<Animator>().runtimeAnimatorController = Resources.Load<RuntimeAnimatorController>("Animations/PlayerAnimationSprite");
+        playerSprite.AddComponent<PlayerAnimationEvents>();
 
         var inputCanvas = new GameObject("Input Canvas");
         inputCanvas.AddComponent<Canvas>();
@@ -128,6 +160,47 @@ public static class Program
         StandIn.RunFrames(frames);
         StandIn.SetKey(key, false);
         StandIn.RunFrame();
+    }
+
+    // A gamepad as the system names it (InputDevice's default name for its kind). Rewired has no map for it, so the game
+    // reads it through Unity's joystick buttons and axes; its buttons sit where its kind's default config says.
+    private static void ConnectGamepad(GamepadLayoutType kind)
+    {
+        var name = CustomSettings.DefaultGamepadConfigurations.First(c => c.LayoutType == kind).GamepadName;
+        ReInput.controllers.Controllers.Add(new Joystick { hardwareName = name });
+        StandIn.Joysticks.Add(name);
+        _padNumber = StandIn.Joysticks.Count;
+        _padLayout = JsonUtility.FromJson<SavedGamepadConfig>(Resources.Load<TextAsset>($"Input/Configs/Default {kind} Gamepad Config").text);
+    }
+
+    private static void HoldPadButton(GamepadMapping.GamepadButton button, int frames)
+    {
+        var axis = _padLayout.AxisMappings.FirstOrDefault(a => a.Button == button);
+        if (axis != null)
+        {
+            var axisName = $"joystick {_padNumber} axis {axis.AxisCode}";
+            StandIn.SetAxis(axisName, Math.Abs(axis.AxisActiveValueMax) > Math.Abs(axis.AxisActiveValueMin) ? axis.AxisActiveValueMax : axis.AxisActiveValueMin);
+            StandIn.RunFrames(frames);
+            StandIn.SetAxis(axisName, 0f);
+        }
+        else
+        {
+            var buttonName = $"joystick {_padNumber} button {_padLayout.ButtonMappings.First(b => b.Button == button).ButtonCode}";
+            StandIn.SetButton(buttonName, true);
+            StandIn.RunFrames(frames);
+            StandIn.SetButton(buttonName, false);
+        }
+        StandIn.RunFrame();
+    }
+
+    private static void Touch(Vector2 position, int frames)
+    {
+        for (var i = 0; i <= frames; i++)
+        {
+            StandIn.SetTouches(new Touch { position = position, phase = i == 0 ? TouchPhase.Began : i < frames ? TouchPhase.Stationary : TouchPhase.Ended });
+            StandIn.RunFrame();
+        }
+        StandIn.SetTouches();
     }
 
     private static string Screen()

@@ -26,7 +26,7 @@ namespace Rewired
 
         public class ControllerHelper
         {
-            // Connected controllers; empty unless a test adds a Joystick.
+            // Connected controllers; empty unless the host or a test adds a Joystick.
             public List<Controller> Controllers { get; } = new List<Controller>();
         }
     }
