@@ -1,7 +1,4 @@
-using System;
-using System.Diagnostics;
 using System.IO;
-using System.Text.Json.Nodes;
 using Xunit;
 
 namespace Game.Tests
@@ -17,27 +14,12 @@ namespace Game.Tests
         [Fact]
         public void PickingAnAnimatedGatheringNodePlaysTheMiningAnimationWhoseEventsGiveTheItemAndFreeThePlayer()
         {
-            // the test's own data: one mining node yielding two potions, on the tile below the start tile of the first map
-            var resources = Directory.CreateTempSubdirectory().FullName;
-            Directory.CreateDirectory(Path.Combine(resources, "Data", "Maps"));
-            File.WriteAllText(Path.Combine(resources, "Data", "gatheringNodes.json"), @"{ ""Data"": [ { ""Id"": 1, ""EditorName"": ""Test Ore"", ""ItemId"": 1,
-                ""NodeType"": 0, ""MinYield"": 2, ""MaxYield"": 2, ""NewPlayerDirectionBeforeHarvesting"": -1, ""EventLayerBeforeHarvesting"": 1,
-                ""UnspoiledSpritesheetName"": ""Nodes"", ""UnspoiledAnyPatternOrDirection"": true, ""HarvestedSpriteName"": ""Nodes"", ""HarvestedSpritesheetFrame"": 1 } ] }");
-            var map = JsonNode.Parse(File.ReadAllText(ShippedResource("Data", "Maps", "Map0219.json")));
-            var events = map["Events"].AsArray();
-            var node = events[0].DeepClone();
-            node["Id"] = events.Count + 100;
-            node["TileX"] = 15;
-            node["TileY"] = 9;
-            node["EventPages"][0]["SpriteName"] = "Nodes";
-            node["EventPages"][0]["EventCommands"] = new JsonArray();
-            events.Add(node);
-            File.WriteAllText(Path.Combine(resources, "Data", "Maps", "Map0219.json"), map.ToJsonString());
+            // the Iron Ore vein at 12,2 of the first map is a mining node: its item comes from the animation's events
+            var screens = HostRun.Play(Directory.CreateTempSubdirectory().FullName, [.. NewGame, "hold UpArrow 60", "wait 10", "hold LeftArrow 22",
+                "wait 10", "press UpArrow", "wait 10", "press Return", "wait 120", "screen", "press Return", "wait 30", "hold RightArrow 10", "wait 10", "screen"]).Split("--- frame ");
 
-            var screens = Play(resources, [.. NewGame, "press Return", "wait 80", "screen", "hold RightArrow 20", "wait 10", "screen"]).Split("--- frame ");
-
-            Assert.Contains("SceneMap (map 219, player at 15,8 facing Down) ---\nPotion\n2\n", screens[1]);
-            Assert.Contains("SceneMap (map 219, player at 18,8 facing Right)", screens[2]);
+            Assert.Contains("SceneMap (map 219, player at 12,3 facing Up) ---\nIron Ore\n2\n", screens[1]);
+            Assert.Contains("SceneMap (map 219, player at 14,3 facing Right)", screens[2]);
         }
 
         [Fact]
@@ -48,42 +30,6 @@ namespace Game.Tests
 
             Assert.Contains("DifficultySelectionScreen ---\nSelect a difficulty:\n", screens[1]);
             Assert.Contains("SceneMap (map 219, player at 18,8 facing Right)", screens[2]);
-        }
-
-        // Like HostRun.Play, with a resource folder of the test's own in front of Resources/.
-        private static string Play(string resources, params string[] script)
-        {
-            var scriptFile = Path.GetTempFileName();
-            File.WriteAllLines(scriptFile, script);
-            var start = new ProcessStartInfo("dotnet", $"\"{Path.Combine(AppContext.BaseDirectory, "Host.dll")}\" \"{scriptFile}\"")
-            {
-                RedirectStandardOutput = true,
-                RedirectStandardError = true,
-                WorkingDirectory = AppContext.BaseDirectory
-            };
-            start.Environment["HOST_PERSISTENT_DATA"] = Directory.CreateTempSubdirectory().FullName;
-            start.Environment["HOST_RESOURCES"] = resources;
-            using var host = Process.Start(start);
-            var screen = host.StandardOutput.ReadToEndAsync();
-            host.StandardError.ReadToEndAsync();
-            if (!host.WaitForExit(120000))
-            {
-                host.Kill(true);
-            }
-            return screen.Result.Replace("\r\n", "\n");
-        }
-
-        private static string ShippedResource(params string[] path)
-        {
-            for (var folder = new DirectoryInfo(AppContext.BaseDirectory); folder != null; folder = folder.Parent)
-            {
-                var file = Path.Combine(folder.FullName, "Resources", Path.Combine(path));
-                if (File.Exists(file))
-                {
-                    return file;
-                }
-            }
-            throw new FileNotFoundException(Path.Combine(path));
         }
     }
 }
