@@ -71,9 +71,9 @@ namespace Game.Tests
             Assert.Contains("ItemMenu ---", screens[6]);
             Assert.Contains("All Items\nLife Potion\n : \n1\n", screens[6]);
             Assert.Contains("Aether Potion\nSpawn Enemy\n", screens[7]);
-            // troop 334: the spawned enemy is the Bat
-            Assert.Contains("BattleScene ---\nAttack\n", screens[8]);
-            Assert.Contains("BattleScene ---\nBat\n", screens[9]);
+            // troop 334: the spawned enemy is the Bat (after the first battle's combat tutorial)
+            Assert.Contains("BattleScene ---\nLita\nAttack\n", screens[9]);
+            Assert.Contains("BattleScene ---\nBat\n", screens[10]);
         }
     }
 }
