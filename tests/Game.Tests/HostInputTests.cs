@@ -5,17 +5,11 @@ namespace Game.Tests
 {
     public class HostInputTests
     {
-        private static readonly string[] NewGame =
-        {
-            "wait 330", "press Return", "wait 1000", "press DownArrow", "wait 5", "press UpArrow", "wait 5", "press Return",
-            "wait 400", "press Return", "wait 600"
-        };
-
         [Fact]
         public void PickingAnAnimatedGatheringNodePlaysTheMiningAnimationWhoseEventsGiveTheItemAndFreeThePlayer()
         {
             // the Iron Ore vein at 12,2 of the first map is a mining node: its item comes from the animation's events
-            var screens = HostRun.Play(Directory.CreateTempSubdirectory().FullName, [.. NewGame, "hold UpArrow 60", "wait 10", "hold LeftArrow 22",
+            var screens = HostRun.Play(Directory.CreateTempSubdirectory().FullName, [.. HostRun.NewGame, "hold UpArrow 60", "wait 10", "hold LeftArrow 22",
                 "wait 10", "press UpArrow", "wait 10", "press Return", "wait 120", "screen", "press Return", "wait 30", "hold RightArrow 10", "wait 10", "screen"]).Split("--- frame ");
 
             Assert.Contains("SceneMap (map 219, player at 12,3 facing Up) ---\nIron Ore\n2\n", screens[1]);

@@ -9,6 +9,15 @@ namespace Game.Tests
     /// </summary>
     public static class HostRun
     {
+        /// <summary>
+        /// A first start: the language, the title's intro, a new game on Normal; the player then stands on the first map at 15,8.
+        /// </summary>
+        public static readonly string[] NewGame =
+        {
+            "wait 330", "press Return", "wait 1000", "press DownArrow", "wait 5", "press UpArrow", "wait 5", "press Return",
+            "wait 400", "press Return", "wait 600"
+        };
+
         public static string Play(string persistentData, params string[] script) => PlayWithData(null, persistentData, script);
 
         /// <summary>

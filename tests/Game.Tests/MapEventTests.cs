@@ -7,11 +7,7 @@ namespace Game.Tests
     public class MapEventTests
     {
         // A new game on Normal, then up from the start (15,8) until the party's event at (15,2) stops Lita at (15,3).
-        private static readonly string[] NewGameToTheNorthRow =
-        {
-            "wait 330", "press Return", "wait 1000", "press DownArrow", "wait 5", "press UpArrow", "wait 5", "press Return",
-            "wait 400", "press Return", "wait 600", "hold UpArrow 60", "wait 10"
-        };
+        private static readonly string[] NewGameToTheNorthRow = [.. HostRun.NewGame, "hold UpArrow 60", "wait 10"];
 
         private static string[] Play(params string[] script)
         {

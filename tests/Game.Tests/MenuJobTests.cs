@@ -9,8 +9,7 @@ namespace Game.Tests
     public class MenuJobTests
     {
         // New game on Normal, then down to the row of events: the player stands at 15,12.
-        private const string NewGame = "wait 330; press Return; wait 1000; press DownArrow; wait 5; press UpArrow; wait 5; press Return; wait 400; "
-            + "press Return; wait 600; hold DownArrow 32; wait 10; ";
+        private static readonly string NewGame = string.Join("; ", HostRun.NewGame) + "; hold DownArrow 32; wait 10; ";
 
         private static string[] Play(string steps)
         {
