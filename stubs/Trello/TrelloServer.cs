@@ -21,7 +21,7 @@ namespace Trello
 
     public class TrelloServer : IDisposable
     {
-        private readonly HttpListener _listener = new HttpListener();
+        private HttpListener _listener;
         private readonly Thread _thread;
 
         public List<TrelloCard> Cards { get; } = new List<TrelloCard>();
@@ -29,18 +29,33 @@ namespace Trello
 
         public TrelloServer(int port = 0)
         {
-            if (port == 0)
+            for (var attempt = 1; ; attempt++)
             {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
+                var listening = port == 0 ? FreePort() : port;
+                _listener = new HttpListener();
+                _listener.Prefixes.Add($"http://127.0.0.1:{listening}/");
+                try
+                {
+                    _listener.Start();
+                    Address = $"http://127.0.0.1:{listening}";
+                    break;
+                }
+                catch (HttpListenerException) when (port == 0 && attempt < 5)
+                {
+                    // another program took the free port before this listener could: try another
+                }
             }
-            Address = $"http://127.0.0.1:{port}";
-            _listener.Prefixes.Add(Address + "/");
-            _listener.Start();
             _thread = new Thread(Serve) { IsBackground = true };
             _thread.Start();
+        }
+
+        private static int FreePort()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
         }
 
         private void Serve()
