@@ -34,14 +34,16 @@ namespace Game.Tests
 
             Assert.Contains("SceneMap (map 219, player at 2,7 facing Left) ---\nThe Dire Wolf blocks the way!\n", screens[2]);
             Assert.Contains("Charge Up\n", screens[4]);
-            Assert.Contains("BattleScene ---\nBite\n", screens[6]);
-            Assert.Contains("BattleScene ---\nVICTORY\n", screens[12]);
-            Assert.Contains("Experience:\n150\n", screens[12]);
-            Assert.Contains("Level 2\nLevel Up!\n", screens[13]);
-            Assert.Contains("LevelUpScreen ---\nAllocations Remaining: 10\nLevel: 2\n", screens[14]);
-            Assert.Contains("LevelUpScreen ---\nAllocations Remaining: 0\nLevel: 2\n", screens[15]);
+            Assert.Contains("BattleScene ---\n4\nBite\n", screens[6]);
+            // the Bite hits Lita (99 / 100 after the wolf's first attack), not the wolf
+            Assert.Contains("Lita LeCotta\n95 / 100\n", screens[7]);
+            Assert.Contains("BattleScene ---\nVICTORY\n", screens[14]);
+            Assert.Contains("Experience:\n150\n", screens[14]);
+            Assert.Contains("Level 2\nLevel Up!\n", screens[15]);
+            Assert.Contains("LevelUpScreen ---\nAllocations Remaining: 10\nLevel: 2\n", screens[16]);
+            Assert.Contains("LevelUpScreen ---\nAllocations Remaining: 0\nLevel: 2\n", screens[17]);
             // back on the map the boss is gone: the player walks onto its tile
-            Assert.Contains("SceneMap (map 219, player at 1,7 facing Left)", screens[16]);
+            Assert.Contains("SceneMap (map 219, player at 1,7 facing Left)", screens[18]);
         }
 
         [Fact]

@@ -50,6 +50,7 @@ namespace Assets.Scripts.Battle.AI.Bosses {
       _enrageSkill = new CustomChannelSkill(owner, "Charge Up", 1, 4, 0, new Skill {
         Name = "Trample",
         MainAnimationId = 126,
+        Scope = SkillScope.SingleEnemy,
       }, null, Trample, true, true);
 
       Owner.Skills.Add(_swipeSkill);

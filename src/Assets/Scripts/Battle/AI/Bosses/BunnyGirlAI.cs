@@ -16,6 +16,7 @@ namespace Assets.Scripts.Battle.AI.Bosses {
           Name = "Blade Flurry",
           PerTargetAnimationId = 621,
           PerTargetAnimationPayloadFrame = 49,
+          Scope = Data.SkillScope.SingleEnemy,
           CanBeReflected = true
         },
         KnifeFlurry, null, true, true);

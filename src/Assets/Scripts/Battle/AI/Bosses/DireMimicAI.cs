@@ -68,6 +68,7 @@ namespace Assets.Scripts.Battle.AI.Bosses
                 Name = "Devour",
                 PerTargetAnimationId = 131,
                 PerTargetAnimationPayloadFrame = 4,
+                Scope = SkillScope.SingleEnemy,
                 CanBeReflected = true
             }, null, Devour, true, true);
             _summon = new CustomSkill(Owner, "Loot", true, 673, 3, SkillScope.Self, DamageType.Magic, Summon, true);

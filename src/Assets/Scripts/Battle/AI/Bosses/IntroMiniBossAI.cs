@@ -30,6 +30,7 @@ namespace Assets.Scripts.Battle.AI.Bosses
                     Name = "Bite",
                     PerTargetAnimationId = 151,
                     PerTargetAnimationPayloadFrame = 10,
+                    Scope = SkillScope.SingleEnemy,
                     CanBeReflected = true
                 },
                 KnifeFlurry, null, true, true);
