@@ -295,7 +295,9 @@ public static class Program
             .Select(o => o.GetComponent<Text>())
             .Where(t => t != null && t.enabled && !string.IsNullOrWhiteSpace(t.text) && t.color.a > 0)
             .Select(t => (Position: t.transform.position, t.text))
-            .Where(t => t.Position.x > -1 && t.Position.x < 30 && t.Position.y > -1 && t.Position.y < 16)
+            // the game lays texts out at ((x + 160) / 16, 15 - (y + 20) / 16) for screen pixels x, y; x runs from MinScreenX to MaxScreenX
+            .Where(t => t.Position.x > (GameScreen.MinScreenX + 159) * 0.0625f && t.Position.x < (GameScreen.MaxScreenX + 160) * 0.0625f
+                && t.Position.y > -1 && t.Position.y < 16)
             .OrderByDescending(t => Math.Round(t.Position.y, 1))
             .ThenBy(t => t.Position.x)
             .ToList();
