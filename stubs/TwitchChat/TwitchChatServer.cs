@@ -29,13 +29,19 @@ namespace TwitchChat
         {
             lock (_clients)
             {
-                return _clients.Exists(c => c.Channels.Contains(channel.TrimStart('#')));
+                return _clients.Exists(c => c.Channels.Contains(Channel(channel)));
             }
         }
 
         public void Say(string channel, string viewer, string message)
         {
-            Send(channel.TrimStart('#'), $":{viewer}!{viewer}@{viewer}.tmi.twitch.tv PRIVMSG #{channel.TrimStart('#')} :{message}");
+            Send(Channel(channel), $":{viewer}!{viewer}@{viewer}.tmi.twitch.tv PRIVMSG #{Channel(channel)} :{message}");
+        }
+
+        // IRC channel names don't depend on case; Twitch's are lower case
+        private static string Channel(string name)
+        {
+            return name.TrimStart('#').ToLowerInvariant();
         }
 
         private void Send(string channel, string line)
@@ -89,14 +95,14 @@ namespace TwitchChat
                         case "JOIN":
                             lock (_clients)
                             {
-                                client.Channels.Add(argument.TrimStart('#'));
+                                client.Channels.Add(Channel(argument));
                             }
                             client.Write($":{client.Nick}!{client.Nick}@{client.Nick}.tmi.twitch.tv JOIN {argument}");
                             break;
                         case "PART":
                             lock (_clients)
                             {
-                                client.Channels.Remove(argument.TrimStart('#'));
+                                client.Channels.Remove(Channel(argument));
                             }
                             break;
                         case "PING":
@@ -104,7 +110,7 @@ namespace TwitchChat
                             break;
                         case "PRIVMSG":
                             var message = argument.Split(' ', 2);
-                            Send(message[0].TrimStart('#'), $":{client.Nick}!{client.Nick}@{client.Nick}.tmi.twitch.tv PRIVMSG {argument}");
+                            Send(Channel(message[0]), $":{client.Nick}!{client.Nick}@{client.Nick}.tmi.twitch.tv PRIVMSG {argument}");
                             break;
                     }
                 }

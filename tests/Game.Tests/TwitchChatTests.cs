@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using Assets.Libraries.Streaming;
@@ -29,6 +30,17 @@ namespace Game.Tests
             service.Disconnect();
 
             Assert.Equal(new[] { "alice:!left", "carol:!right", "dave:!left" }, votes.Select(v => v.Username + ":" + v.Vote));
+        }
+
+        [Fact]
+        public void VotesCountInAChannelTypedWithCapitals()
+        {
+            var script = HostRun.Example("twitch.txt").Select(l => l == "type arafell" ? "type AraFell" : l).ToArray();
+            var screens = HostRun.Play(Directory.CreateTempSubdirectory().FullName, script).Split("--- frame ");
+
+            // the game joins "arafell"; two votes to one for the miniboss, which comes for the player
+            Assert.Contains("Twitch:\nAraFell\n", screens[2]);
+            Assert.Contains("BattleScene ---", screens[5]);
         }
 
         private static void WaitFor(System.Func<bool> condition)
