@@ -91,6 +91,11 @@ namespace UnityEngine
             if (down && Input.Held.Add(key))
             {
                 Input.DownFrame[key] = Time.frameCount;
+                if (key == KeyCode.Backspace)
+                {
+                    // as Unity, Backspace puts a '\b' in the frame's inputString
+                    TypeText("\b");
+                }
             }
             else if (!down && Input.Held.Remove(key))
             {
