@@ -2,7 +2,8 @@
 // script (a file named on the command line, or standard input) and prints the screen as text.
 // Script lines: "wait N" (frames), "press KEY", "hold KEY N", "type TEXT", "screen", "chat VIEWER MESSAGE"
 // (a viewer says it in the Twitch channel, on the chat server the host starts), "click NAME" (a mouse click on the active
-// object of that name), "cards" (the cards the Trello replacement got from the bug report), "pad KIND" (connects a gamepad:
+// object of that name), "choose NAME OPTION" (picks the option of that text in the active dropdown of that name, as a
+// user's clicks), "cards" (the cards the Trello replacement got from the bug report), "pad KIND" (connects a gamepad:
 // Xbox, Playstation or Switch), "padpress BUTTON", "padhold BUTTON N" (a button of that gamepad by the game's name for it),
 // "tap X Y", "touch X Y N" (a finger on a screen pixel, from the bottom left, for one or N frames), "# comment".
 using System;
@@ -117,6 +118,14 @@ public static class Program
                     }
                     StandIn.RunFrame();
                     break;
+                case "choose":
+                    if (!Choose(argument.Split(' ', 2)))
+                    {
+                        Console.Error.WriteLine("Nothing to choose: " + argument);
+                        return false;
+                    }
+                    StandIn.RunFrame();
+                    break;
                 case "cards":
                     Console.Write(Cards());
                     break;
@@ -207,6 +216,20 @@ public static class Program
         {
             Debug.LogException(e);
         }
+        return true;
+    }
+
+    // As a user's click on a dropdown and then on its option: selects the active dropdown of that name and the option of that text.
+    private static bool Choose(string[] nameAndOption)
+    {
+        var dropdown = StandIn.AllObjects.LastOrDefault(o => o.name == nameAndOption[0] && o.activeInHierarchy && o.GetComponent<Dropdown>() != null)?.GetComponent<Dropdown>();
+        var index = nameAndOption.Length > 1 && dropdown != null ? dropdown.options.FindIndex(o => o.text == nameAndOption[1]) : -1;
+        if (index < 0)
+        {
+            return false;
+        }
+        EventSystem.current?.SetSelectedGameObject(dropdown.gameObject);
+        dropdown.value = index;
         return true;
     }
 

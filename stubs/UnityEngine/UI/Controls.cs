@@ -40,11 +40,13 @@ namespace UnityEngine.UI
 
     public class Dropdown : Behaviour
     {
+        // serialized as Unity's: a prefab's options carry their text
+        [Serializable]
         public class OptionData
         {
-            public OptionData(string text) => this.text = text;
+            public string text;
 
-            public string text { get; set; }
+            public OptionData(string text) => this.text = text;
         }
 
         private int _value;
