@@ -1,6 +1,6 @@
 // Stand-in for Steamworks.NET (the Steam client's API): only what the game calls.
 // No Steam client, sign-in, callbacks or servers; Init always succeeds and
-// achievements live in memory for the run.
+// achievements live in memory for the run; each new one is logged, as the overlay's popup shows it.
 using System.Collections.Generic;
 
 namespace Steamworks
@@ -42,7 +42,11 @@ namespace Steamworks
             {
                 return false;
             }
-            _achieved.Add(name);
+            if (_achieved.Add(name))
+            {
+                // as the Steam overlay's popup
+                UnityEngine.Debug.Log("Steam: Achievement Unlocked! " + name);
+            }
             return true;
         }
 
