@@ -145,18 +145,7 @@ public static class Program
         playerSprite.AddComponent<Animator>().runtimeAnimatorController = Resources.Load<RuntimeAnimatorController>("Animations/PlayerAnimationSprite");
         playerSprite.AddComponent<PlayerAnimationEvents>();
 
-        var inputCanvas = new GameObject("Input Canvas");
-        inputCanvas.AddComponent<Canvas>();
-        var touchController = Child(inputCanvas, "Touch Controller");
-        Child(touchController, "Touch Joystick").AddComponent<TouchJoystick>();
-        var buttons = Child(touchController, "Buttons");
-        foreach (var name in new[] { "X", "Square", "Circle", "Triangle" })
-        {
-            var button = Child(buttons, name);
-            button.AddComponent<TouchButton>();
-            Child(button, "Image").AddComponent<Image>();
-        }
-        Child(buttons, "Touch Region Buttons").AddComponent<TouchRegion>();
+        var inputCanvas = BuildInputCanvas();
 
         new GameObject("EventSystem").AddComponent<EventSystem>();
 
@@ -173,11 +162,41 @@ public static class Program
         return gameManager;
     }
 
+    // The touch-input canvas: each touch control at its place on the 1280x720 screen with the Rewired actions it presses,
+    // the stick on the left pushing the d-pad (left, right, down, up), the buttons on the right as on a gamepad.
+    public static GameObject BuildInputCanvas()
+    {
+        var inputCanvas = new GameObject("Input Canvas");
+        inputCanvas.AddComponent<Canvas>();
+        var touchController = Child(inputCanvas, "Touch Controller");
+        var joystick = Child(touchController, "Touch Joystick");
+        Place(joystick, 200, 200, 300);
+        joystick.AddComponent<TouchJoystick>().actionIds = new[] { 4, 7, 10, 9 };
+        var buttons = Child(touchController, "Buttons");
+        foreach (var (name, action, x, y) in new[] { ("X", 2, 1080, 90), ("Square", 3, 960, 200), ("Circle", 1, 1200, 200), ("Triangle", 0, 1080, 310) })
+        {
+            var button = Child(buttons, name);
+            Place(button, x, y, 110);
+            button.AddComponent<TouchButton>().actionId = action;
+            Child(button, "Image").AddComponent<Image>();
+        }
+        Child(buttons, "Touch Region Buttons").AddComponent<TouchRegion>();
+        return inputCanvas;
+    }
+
     private static GameObject Child(GameObject parent, string name)
     {
         var child = new GameObject(name);
         child.transform.SetParent(parent.transform);
         return child;
+    }
+
+    // A control's place on the overlay canvas: its centre in screen pixels and its size.
+    private static void Place(GameObject control, float x, float y, float size)
+    {
+        var rect = control.AddComponent<RectTransform>();
+        rect.position = new Vector3(x, y, 0f);
+        rect.sizeDelta = new Vector2(size, size);
     }
 
     private static void Hold(KeyCode key, int frames)

@@ -1,9 +1,11 @@
 // Stand-in for Rewired, the Unity input plug-in: only what the game calls.
 // Leaves out axes, mouse, controller maps for joysticks (a joystick's button n is action n),
 // map editing, saving and the Input Manager object; the keyboard map is read from
-// Resources/Rewired/KeyboardMap.json and key state comes from UnityEngine.Input.
+// Resources/Rewired/KeyboardMap.json, key state comes from UnityEngine.Input and the touch controls press their actions.
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using Rewired.ComponentControls;
 using Rewired.Data;
 using UnityEngine;
 
@@ -67,7 +69,7 @@ namespace Rewired
                     return true;
                 }
             }
-            return false;
+            return TouchControl.Touched.Any(c => c.Presses(actionId));
         }
     }
 
