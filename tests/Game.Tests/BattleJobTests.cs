@@ -28,6 +28,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ThePotionAndTheElixirFromTheChestHealLitaInTheFirstBattle()
+        {
+            // the chest (14,9) below the start, then left into the wolf and the bat; each round Lita drinks the first item
+            var item = "press DownArrow; wait 5; press DownArrow; wait 5; press Return; wait 20; press Return; wait 20; screen; "
+                + "press Return; wait 60; screen; ";
+            var steps = "press DownArrow; wait 20; press LeftArrow; wait 10; press Return; wait 60; press Return; wait 30; "
+                + "press UpArrow; wait 20; hold LeftArrow 40; wait 200; press Return; wait 210; " + item + "wait 400; " + item;
+            var screens = HostRun.Play(Directory.CreateTempSubdirectory().FullName, [.. HostRun.NewGame, .. steps.Split("; ")])
+                .Split("--- frame ");
+
+            // the wolf and the bat hurt Lita before each of her turns; the Elixir (1223) heals all, the Potion (1245) 40 and Regen
+            Assert.Contains("Lita LeCotta\n98 / 100\n", screens[1]);
+            Assert.Contains("BattleScene ---\nElixir\n100\n", screens[2]);
+            Assert.Contains("Lita LeCotta\n98 / 100\n", screens[3]);
+            Assert.Contains("BattleScene ---\nPotion\nRegen\n40\n", screens[4]);
+        }
+
+        [Fact]
         public void TheBossOnTheFirstMapChargesItsBiteDiesAndLitaLevelsUp()
         {
             var screens = HostRun.Play(Directory.CreateTempSubdirectory().FullName, HostRun.Example("boss.txt")).Split("--- frame ");
