@@ -77,6 +77,25 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void OnceThePartyJoinsTheMentorBesideTheTrainerLetsDorenBecomeABerserkerWithAnAxeAndSeriChooseToo()
+        {
+            // up to the party's event (15,2), then to the Mentor (10,11): Doren takes his right-hand class, then Seri her left
+            var screens = Play("hold UpArrow 80; wait 10; press Return; wait 60; press Return; wait 60; press Return; wait 30; "
+                + "hold DownArrow 72; wait 10; hold LeftArrow 40; wait 10; press UpArrow; press Return; wait 60; "
+                + "press DownArrow; press Return; wait 250; press RightArrow; wait 20; press Return; wait 20; press Return; wait 60; "
+                + "press Return; wait 60; press Return; wait 60; press DownArrow; press DownArrow; press Return; wait 250; "
+                + "press LeftArrow; wait 20; press Return; wait 20; press Return; wait 60; "
+                + "press Tab; wait 60; press DownArrow; press DownArrow; press DownArrow; press DownArrow; press Return; wait 60; "
+                + "press E; wait 30; press E; wait 30; screen; press E; wait 30; screen");
+
+            // the Berserker's offhand is the tier 1 axe (1270) in place of Doren's Hymnal
+            Assert.Contains("Doren Indiel\n", screens[1]);
+            Assert.Contains("Berserker\nWeapon:\nOak Staff\nHelm:\nCleric Hood\nOffhand:\nHand Axe\n", screens[1]);
+            Assert.Contains("Seri Kesu\n", screens[2]);
+            Assert.Contains("Occultist\nWeapon:\nApprentice Wand\n", screens[2]);
+        }
+
+        [Fact]
         public void TheOpenedWayStoneTeleportsToAloriaAndTheRoadLeadsBack()
         {
             var screens = Play("hold RightArrow 8; press UpArrow; press Return; wait 60; press Return; wait 60; press Return; wait 30; "
