@@ -75,5 +75,20 @@ namespace Game.Tests
             Assert.Contains("BattleScene ---\nLita\nAttack\n", screens[9]);
             Assert.Contains("BattleScene ---\nBat\n", screens[10]);
         }
+
+        [Fact]
+        public void TheOgreOnRiversideBeatsLitaAndAfterTheGameOverScreenTheGameGoesBackToTheLastSave()
+        {
+            // save at the crystal (6,2), through the transfer (18,3) to Riverside, down into the Ogre (2,12); it strikes once
+            var screens = HostRun.Play(Directory.CreateTempSubdirectory().FullName, [.. HostRun.NewGame,
+                "hold UpArrow 60", "wait 10", "hold LeftArrow 66", "wait 10", "press UpArrow", "wait 10", "press Return", "wait 60",
+                "press Return", "wait 60", "hold RightArrow 100", "wait 60", "hold DownArrow 80", "wait 200", "press Return", "wait 150",
+                "press Return", "wait 30", "press Return", "wait 270", "screen", "press Return", "wait 300", "screen",
+                "press Return", "wait 400", "screen"]).Split("--- frame ");
+
+            Assert.Contains("BattleScene ---\n                   D E F E A T\n", screens[1]);
+            Assert.Contains("SceneGameOver ---", screens[2]);
+            Assert.Contains("SceneMap (map 219, player at 6,3 facing Up)", screens[3]);
+        }
     }
 }

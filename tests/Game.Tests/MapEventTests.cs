@@ -63,5 +63,31 @@ namespace Game.Tests
             Assert.Contains("ItemMenu ---", screens[2]);
             Assert.Contains("Wild Herb\n : \n1\n", screens[2]);
         }
+
+        [Fact]
+        public void AfterTheWindFeathersFlightLitaLandsOnRiversidesFlyingCircleAndWalksBackThroughTheTransfer()
+        {
+            // to Riverside (2,3), along row 3 to the feather (17,4), fly left; Return lands on the circle (10,6)
+            var screens = Play(
+                "hold RightArrow 20", "wait 60", "hold RightArrow 116", "wait 10", "press DownArrow", "wait 10",
+                "press Return", "wait 60", "press Return", "wait 60", "hold LeftArrow 15", "wait 30", "screen",
+                "press Return", "wait 200", "screen", "hold UpArrow 24", "wait 10", "hold LeftArrow 80", "wait 60", "screen");
+
+            Assert.Contains("SceneMap (map 220, player at 14,3 facing Down)", screens[1]);
+            Assert.Contains("SceneMap (map 220, player at 10,6 facing Left)", screens[2]);
+            Assert.Contains("SceneMap (map 219, player at 17,3 facing Left)", screens[3]);
+        }
+
+        [Fact]
+        public void TheCursedStoneCountsItsVariableUpToTwentyOneAndThenItsCurseIsBroken()
+        {
+            // below the start, facing the stone at (15,13): each touch adds one to variable 340 (the Steam achievement's)
+            var touches = Enumerable.Repeat(new[] { "press Return", "wait 40", "press Return", "wait 20" }, 20).SelectMany(x => x);
+            var screens = HostRun.Play(Directory.CreateTempSubdirectory().FullName, [.. HostRun.NewGame, "hold DownArrow 40", "wait 10",
+                .. touches, "press Return", "wait 40", "screen", "press Return", "wait 20", "press Return", "wait 40", "screen"]).Split("--- frame ");
+
+            Assert.Contains("(map 219, player at 15,12 facing Down) ---\nA cursed stone: 21 of its 21 seals are broken.\n", screens[1]);
+            Assert.Contains("(map 219, player at 15,12 facing Down) ---\nThe stone's curse is broken.\n", screens[2]);
+        }
     }
 }
