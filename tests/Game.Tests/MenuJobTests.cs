@@ -77,22 +77,26 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void OnceThePartyJoinsTheMentorBesideTheTrainerLetsDorenBecomeABerserkerWithAnAxeAndSeriChooseToo()
+        public void OnceThePartyJoinsTheMentorBesideTheTrainerLetsDorenBecomeABerserkerWithAnAxeAndSeriChooseTooEachOnce()
         {
-            // up to the party's event (15,2), then to the Mentor (10,11): Doren takes his right-hand class, then Seri her left
-            var screens = Play("hold UpArrow 80; wait 10; press Return; wait 60; press Return; wait 60; press Return; wait 30; "
+            // the Mentor (10,11) before the party joins, up to the party's event (15,2), back to the Mentor: Doren takes his right-hand class,
+            // then Seri her left; at last the Mentor only offers Adrian
+            var screens = Play("hold LeftArrow 40; wait 10; press UpArrow; press Return; wait 60; screen; press Return; wait 30; hold RightArrow 40; wait 10; "
+                + "hold UpArrow 80; wait 10; press Return; wait 60; press Return; wait 60; press Return; wait 30; "
                 + "hold DownArrow 72; wait 10; hold LeftArrow 40; wait 10; press UpArrow; press Return; wait 60; "
                 + "press DownArrow; press Return; wait 250; press RightArrow; wait 20; press Return; wait 20; press Return; wait 60; "
                 + "press Return; wait 60; press Return; wait 60; press DownArrow; press DownArrow; press Return; wait 250; "
                 + "press LeftArrow; wait 20; press Return; wait 20; press Return; wait 60; "
                 + "press Tab; wait 60; press DownArrow; press DownArrow; press DownArrow; press DownArrow; press Return; wait 60; "
-                + "press E; wait 30; press E; wait 30; screen; press E; wait 30; screen");
+                + "press E; wait 30; press E; wait 30; screen; press E; wait 30; screen; press Escape; wait 30; press Escape; wait 60; press Escape; wait 60; press Return; wait 60; screen");
 
+            Assert.Contains("(map 219, player at 10,12 facing Up) ---\nGather your party, then come back to me.\n", screens[1]);
             // the Berserker's offhand is the tier 1 axe (1270) in place of Doren's Hymnal
-            Assert.Contains("Doren Indiel\n", screens[1]);
-            Assert.Contains("Berserker\nWeapon:\nOak Staff\nHelm:\nCleric Hood\nOffhand:\nHand Axe\n", screens[1]);
-            Assert.Contains("Seri Kesu\n", screens[2]);
-            Assert.Contains("Occultist\nWeapon:\nApprentice Wand\n", screens[2]);
+            Assert.Contains("Doren Indiel\n", screens[2]);
+            Assert.Contains("Berserker\nWeapon:\nOak Staff\nHelm:\nCleric Hood\nOffhand:\nHand Axe\n", screens[2]);
+            Assert.Contains("Seri Kesu\n", screens[3]);
+            Assert.Contains("Occultist\nWeapon:\nApprentice Wand\n", screens[3]);
+            Assert.EndsWith("(map 219, player at 10,12 facing Up) ---\nWhose path will you choose?\nAdrian\n", screens[4]);
         }
 
         [Fact]
