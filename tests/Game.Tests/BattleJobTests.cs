@@ -28,13 +28,14 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ThePotionAndTheElixirFromTheChestHealLitaInTheFirstBattle()
+        public void ThePotionAndTheElixirFromTheChestHealLitaInTheFirstBattleAndRegenShowsItsAmount()
         {
             // the chest (14,9) below the start, then left into the wolf and the bat; each round Lita drinks the first item
             var item = "press DownArrow; wait 5; press DownArrow; wait 5; press Return; wait 20; press Return; wait 20; screen; "
                 + "press Return; wait 60; screen; ";
             var steps = "press DownArrow; wait 20; press LeftArrow; wait 10; press Return; wait 60; press Return; wait 30; "
-                + "press UpArrow; wait 20; hold LeftArrow 40; wait 200; press Return; wait 210; " + item + "wait 400; " + item;
+                + "press UpArrow; wait 20; hold LeftArrow 40; wait 200; press Return; wait 210; " + item + "wait 400; " + item
+                + "wait 300; press UpArrow; wait 10; press Return; wait 30; press I; wait 30; press M; wait 10; screen";
             var screens = HostRun.Play(Directory.CreateTempSubdirectory().FullName, [.. HostRun.NewGame, .. steps.Split("; ")])
                 .Split("--- frame ");
 
@@ -43,6 +44,8 @@ namespace Game.Tests
             Assert.Contains("BattleScene ---\nElixir\n100\n", screens[2]);
             Assert.Contains("Lita LeCotta\n98 / 100\n", screens[3]);
             Assert.Contains("BattleScene ---\nPotion\nRegen\n40\n", screens[4]);
+            // Status > More > Effects: Regen's text with its number
+            Assert.EndsWith("Restores 200 HP over 5 turns\n", screens[5]);
         }
 
         [Fact]
