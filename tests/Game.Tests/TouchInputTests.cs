@@ -31,6 +31,27 @@ namespace Game.Tests
             Assert.True(Tap(340, 200, GameButton.Right));
         }
 
+        // Where touch input is on, the InputManager hands the gesture handler ("Enable Tap for OK") only the frames no touch
+        // control is pressed: a tap on a button it first sees as the finger lifts, and that is no OK, nor is the next tap there.
+        [Fact]
+        public void ATapOnATouchButtonIsNoOkButAQuickTapElsewhereIs()
+        {
+            StandIn.Reset();
+            var gestures = new TouchGestureHandler { Enabled = true };
+
+            Assert.False(Gesture(gestures, TouchPhase.Ended));
+            Assert.False(Gesture(gestures, TouchPhase.Ended));
+            Assert.False(Gesture(gestures, TouchPhase.Began));
+            Assert.True(Gesture(gestures, TouchPhase.Ended));
+        }
+
+        private static bool Gesture(TouchGestureHandler gestures, TouchPhase phase)
+        {
+            StandIn.SetTouches(new Touch { position = new Vector2(640, 500), phase = phase });
+            gestures.Update(Vector2.zero);
+            return gestures.GetButton(GameButton.Action);
+        }
+
         // A finger on the screen pixel for a frame: whether the game saw the button triggered.
         private static bool Tap(float x, float y, GameButton button)
         {

@@ -35,6 +35,11 @@ namespace Assets.Scripts.Input
 
             foreach (var touch in Touches)
             {
+                if (!_touchDurations.ContainsKey(touch.fingerId) && (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled))
+                {
+                    continue; // a touch first seen as it lifts was on the on-screen controls until then
+                }
+
                 if (touch.phase == TouchPhase.Began || !_touchDurations.ContainsKey(touch.fingerId))
                 {
                     _touchDurations[touch.fingerId] = 0;
