@@ -337,8 +337,9 @@ public static class Program
             .Select(o => o.GetComponent<Text>())
             .Where(t => t != null && t.enabled && !string.IsNullOrWhiteSpace(t.text) && t.color.a > 0)
             .Select(t => (Position: t.transform.position, t.text))
-            // the game lays texts out at ((x + 160) / 16, 15 - (y + 20) / 16) for screen pixels x, y; x runs from MinScreenX to MaxScreenX
-            .Where(t => t.Position.x > (GameScreen.MinScreenX + 159) * 0.0625f && t.Position.x < (GameScreen.MaxScreenX + 160) * 0.0625f
+            // the game lays texts out at ((x + 160) / 16, 15 - (y + 20) / 16) for screen pixels x, y up to MaxScreenX; the beta
+            // tools' canvas (the LQA tools) lies left of that, from 0
+            .Where(t => t.Position.x > -1 && t.Position.x < (GameScreen.MaxScreenX + 160) * 0.0625f
                 && t.Position.y > -1 && t.Position.y < 16)
             .OrderByDescending(t => Math.Round(t.Position.y, 1))
             .ThenBy(t => t.Position.x)
