@@ -9,7 +9,7 @@ namespace Assets.Scripts.Battle.AI.Bosses
 	{
 		CustomSkill _skill;
 
-		const string DebuffDescription = "";
+		const string DebuffDescription = "Healing reduced by 50%";
 
 		public MimicEarlyFloatingPotionAI(EnemyBattler owner) : base(owner)
 		{
