@@ -170,6 +170,10 @@ namespace Assets.Scripts.Battle.AI
             if (_channelingTarget != null && _channelingTarget.IsDead)
             {
                 InterruptChanneling();
+                if (IsChanneling)
+                {
+                    StopChanneling();
+                }
                 return;
             }
             _channelingTurnsElapsed++;
@@ -376,7 +380,11 @@ namespace Assets.Scripts.Battle.AI
         {
             if (skill != null && skill.IsPrimarilyDebuff)
             {
-                viableTargets = GetTargetsWithoutEffect(viableTargets, skill.EffectType).ToList();
+                var targetsWithoutEffect = GetTargetsWithoutEffect(viableTargets, skill.EffectType).ToList();
+                if (targetsWithoutEffect.Count > 0)
+                {
+                    viableTargets = targetsWithoutEffect;
+                }
             }
 
             return viableTargets[UnityEngine.Random.Range(0, viableTargets.Count)];
@@ -387,11 +395,18 @@ namespace Assets.Scripts.Battle.AI
             if (skill != null && skill.IsHeal)
             {
                 var targetsNeedingHealing = viableTargets.Where(x => x.BattlerStats.Hp < x.BattlerStats.MaxHp).ToList();
-                return targetsNeedingHealing[UnityEngine.Random.Range(0, targetsNeedingHealing.Count)];
+                if (targetsNeedingHealing.Count > 0)
+                {
+                    return targetsNeedingHealing[UnityEngine.Random.Range(0, targetsNeedingHealing.Count)];
+                }
             }
             if (skill != null && skill.IsBuff)
             {
-                viableTargets = GetTargetsWithoutEffect(viableTargets, skill.EffectType).ToList();
+                var targetsWithoutEffect = GetTargetsWithoutEffect(viableTargets, skill.EffectType).ToList();
+                if (targetsWithoutEffect.Count > 0)
+                {
+                    viableTargets = targetsWithoutEffect;
+                }
             }
 
             return viableTargets[UnityEngine.Random.Range(0, viableTargets.Count)];
