@@ -22,7 +22,7 @@ namespace Assets.Scripts.Battle.Skills {
         DamageType = damageType,
       CastingAnimationId = castingAnimationId.HasValue ? castingAnimationId.Value : 0,
       HideCasterDuringCastingAnimation = hideCasterDuringAnimation.HasValue ? hideCasterDuringAnimation.Value : castingAnimationId.HasValue
-      }, true) {
+      }, finishCastingBeforeAnimations) {
       if (cancelsChanneledSkills) {
         payload += targets => targets.ForEach(t => (t as EnemyBattler)?.AI.InterruptChanneling());
       }
