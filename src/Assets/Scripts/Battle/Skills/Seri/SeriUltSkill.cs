@@ -33,7 +33,7 @@ namespace Assets.Scripts.Battle.Skills.Seri
                 {
                     if (!_skillUseInProgress)
                         return 152;
-                    switch (_strikesRemaining)
+                    switch (_strikesRemaining - 1)
                     {
                         case 7:
                             return 23;
