@@ -315,7 +315,7 @@ namespace Assets.Scripts
 				SpriteUtility.SetSpriteColor(spriteRenderer, tintColor.r, tintColor.g, tintColor.b, tintColor.a, tintSaturation);
 				spriteRenderer.sortingOrder = z + currentXCellCount;
 
-				animationCell.SetActive(true);
+				animationCell.SetActive(_visible);
 
 				activeCells.Add(animationCell);
 				currentXCellCount++;
@@ -495,7 +495,10 @@ namespace Assets.Scripts
 				for (int i = 0; i < _targetSprites.Count; i++)
 				{
 					IColorable targetSprite = _targetSprites[i];
-					targetSprite.Color = new Color(_targetFlashColorAdjuster.CurrentColor.r, _targetFlashColorAdjuster.CurrentColor.g, _targetFlashColorAdjuster.CurrentColor.b, targetSprite.Color.a);
+					if (targetSprite != null)
+					{
+						targetSprite.Color = new Color(_targetFlashColorAdjuster.CurrentColor.r, _targetFlashColorAdjuster.CurrentColor.g, _targetFlashColorAdjuster.CurrentColor.b, targetSprite.Color.a);
+					}
 				}
 
 				if (!_targetFlashColorAdjuster.IsChangingColor && _flashPendingFadeOut)
