@@ -251,7 +251,7 @@ namespace Assets.Scripts.Config
                 HideTouchButtons = HideTouchButtons,
                 EnableTouchForOk = EnableTouchForOk,
 
-                MapScrollSpeed = 7,
+                MapScrollSpeed = MapScrollSpeed,
                 MasterVolume = MasterVolume,
                 MusicVolume = MusicVolume,
                 AmbientVolume = AmbientVolume,
