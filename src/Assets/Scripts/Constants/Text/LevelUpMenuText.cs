@@ -37,11 +37,11 @@ namespace Assets.Scripts.Constants.Text {
     /// <summary>
     /// The wisdom per point info.
     /// </summary>
-    public const string WisdomPerPointInfo = "+0.1 rage regen, +1% critical damage";
+    public const string WisdomPerPointInfo = "+0.5 MP, +0.1 MP regen, +1% critical damage";
     /// <summary>
     /// The wisdom berserker per point info.
     /// </summary>
-    public const string WisdomBerserkerPerPointInfo = "+0.5 MP, +0.1 MP regen, +1% critical damage";
+    public const string WisdomBerserkerPerPointInfo = "+0.1 rage regen, +1% critical damage";
     #endregion
   }
 }
