@@ -19,6 +19,9 @@ namespace Assets.Scripts.Data.Classes
 
         private Skill _skill;
 
+        [NonSerialized]
+        private int _overrideCastingAnimationId;
+
         public CharacterSpecializationClass SpecializationClass
         {
             get
@@ -172,7 +175,7 @@ namespace Assets.Scripts.Data.Classes
                     return ActiveAugmentation.CastingAnimationIdOverride;
                 }
 
-                return Skill.CastingAnimationId;
+                return _overrideCastingAnimationId > 0 ? _overrideCastingAnimationId : Skill.CastingAnimationId;
             }
         }
 
@@ -434,7 +437,7 @@ namespace Assets.Scripts.Data.Classes
 
             if (overrideCastingAnimationId > 0)
             {
-                _skill.CastingAnimationId = overrideCastingAnimationId;
+                _overrideCastingAnimationId = overrideCastingAnimationId;
             }
         }
     }
