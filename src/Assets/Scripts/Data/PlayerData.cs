@@ -237,7 +237,7 @@ namespace Assets.Scripts.Data
             {
                 for (var i = 0; i < Items.Length; i++)
                 {
-                    if (!DiscoveredItems.Contains(Items[i].ItemId))
+                    if (Items[i] != null && !DiscoveredItems.Contains(Items[i].ItemId))
                     {
                         DiscoveredItems = DiscoveredItems.Add(Items[i].ItemId);
                     }
