@@ -30,6 +30,7 @@ namespace Assets.Scripts
             set
             {
                 _sprite.SetActive(value);
+                _glowingSprite.SetActive(value);
             }
         }
 
