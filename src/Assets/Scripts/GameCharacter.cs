@@ -975,7 +975,7 @@ namespace Assets.Scripts
             var isDiagonal = (int)dir > 3;
 
             // Set the "through" attribute if it's currently on forceThrough MoveOption
-            var through = Through || option == MoveOption.ThroughIfCantMove;
+            var through = Through || option == MoveOption.ForceThrough;
 
             if (!IsJumping) MoveFailed = !MakeWay(X, Y, (int)dir, through); // Check it if isn't currently jumping
 
