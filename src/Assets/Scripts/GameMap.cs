@@ -385,6 +385,8 @@ namespace Assets.Scripts
 				// Note: the x offset is temporarily 50 greater since the test to see what chests have been opened
 				// checks for keys in the same position and the test fails since the key enters this position from
 				// off screen.  This won't always work for various screen resolutions.
+				_keyDisplays.ForEach(x => { x.Dispose(); });
+				_keyDisplays.Clear();
 				_keyDisplays.Add(new KeyDisplay(GameScreen.MaxScreenX - 52, 8, 28900, DUNGEON_KEY_ITEM_ID));
 			}
 			else
