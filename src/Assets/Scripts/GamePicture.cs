@@ -275,7 +275,7 @@ namespace Assets.Scripts
                 const float subpixel = 1 / 32f;
                 float mapX = (screen.ScreenX / 16f) * 0.0625f;
                 float mapY = (screen.ScreenY / 16f - _spriteHeight) * 0.0625f + 15;
-                mapX += mapX % subpixel;
+                mapX -= mapX % subpixel;
                 mapY -= mapY % subpixel;
                 _sprite.transform.localPosition = new Vector3(-mapX, mapY, 1);
             }
