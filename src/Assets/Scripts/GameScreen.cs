@@ -1652,7 +1652,7 @@ namespace Assets.Scripts
             int weatherStrength = _data.WeatherStrength;
             WeatherType = WeatherType.None;
             WeatherStrength = 0;
-            SetWeatherEffect(weatherType, weatherStrength);
+            SetWeatherEffect((WeatherType)weatherType, weatherStrength);
         }
         #endregion
 
