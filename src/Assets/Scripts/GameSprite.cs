@@ -669,7 +669,7 @@ namespace Assets.Scripts
                     _lightOverlay.SetActive(false);
                 }
             }
-            else if (_gameObject.activeSelf != _character.Visible)
+            else if (!AlwaysHidden && _gameObject.activeSelf != _character.Visible)
             {
                 _gameObject.SetActive(_character.Visible);
                 if (_glowOverlay != null)
