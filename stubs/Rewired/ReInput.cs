@@ -2,6 +2,7 @@
 // Leaves out axes, mouse, controller maps for joysticks (a joystick's button n is action n),
 // map editing, saving and the Input Manager object; the keyboard map is read from
 // Resources/Rewired/KeyboardMap.json, key state comes from UnityEngine.Input and the touch controls press their actions.
+// GetButtonDown reads the keys only: the frame a joystick button or a touch control goes down is left out.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -70,6 +71,11 @@ namespace Rewired
                 }
             }
             return TouchControl.Touched.Any(c => c.Presses(actionId));
+        }
+
+        public bool GetButtonDown(int actionId)
+        {
+            return _keys.TryGetValue(actionId, out var keys) && keys.Any(UnityEngine.Input.GetKeyDown);
         }
     }
 

@@ -238,6 +238,11 @@ namespace Assets.Scripts.Input
 
         public bool GetButton(GamepadButton button)
         {
+            return GetButton(button, false);
+        }
+
+        private bool GetButton(GamepadButton button, bool down)
+        {
             if (!PlatformSettings.UseRewired)
                 return false;
 
@@ -322,12 +327,12 @@ namespace Assets.Scripts.Input
                     break;
             }
 
-            return _player.GetButton(buttonId);
+            return down ? _player.GetButtonDown(buttonId) : _player.GetButton(buttonId);
         }
 
         public bool GetButtonDown(GamepadButton button)
         {
-            return GetButton(button);
+            return GetButton(button, true);
         }
 
         public bool TouchButtonsVisible => _xTouchButton.visible || _squareTouchButton.visible || _circleTouchButton.visible || _triangleTouchButton.visible;
