@@ -54,7 +54,7 @@ namespace Assets.Scripts.Serialization
 		{
 			IOWrapper.BeginOperation();
 			SaveFile result = null;
-			filename = IOWrapper.CombinePaths(IOWrapper.GetSaveFilePath(), filename);
+			filename = IOWrapper.CombinePaths(_saveFolderPath, filename);
 			if (IOWrapper.FileExists(filename + ".json"))
 			{
 				result = JsonUtility.FromJson<SaveFile>(IOWrapper.GetFileContents(filename + ".json"));
@@ -65,7 +65,7 @@ namespace Assets.Scripts.Serialization
 		public SaveMetaData LoadSaveMetaData(string filename)
 		{
 			SaveMetaData result = null;
-			filename = IOWrapper.CombinePaths(IOWrapper.GetSaveFilePath(), filename) + ".json";
+			filename = IOWrapper.CombinePaths(_saveFolderPath, filename) + ".json";
 			if (IOWrapper.FileExists(filename + ".meta"))
 			{
 				result = JsonUtility.FromJson<SaveMetaData>(IOWrapper.GetFileContents(filename + ".meta"));
