@@ -28,7 +28,7 @@ namespace Game.Tests
 
             BugReportHandler.ShowBugReportModal();
             StandIn.RunFrames(2);
-            var report = GameObject.Find("BugReport(Clone)").GetComponent<BugReportHandler>();
+            var report = GameObject.Find("BugReport").GetComponent<BugReportHandler>();
             report.SubmitButton.onClick.Invoke();
             Assert.Equal("Please enter a title or description.", report.ErrorModalText.text);
             Assert.True(report.ErrorModal.activeSelf);
@@ -47,6 +47,11 @@ namespace Game.Tests
             Assert.Contains(card.Attachments, a => a.Take(4).SequenceEqual(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }));
             Assert.Contains(card.Attachments, a => System.Text.Encoding.UTF8.GetString(a) == "{\"frame\":1}");
             Assert.False(report.BugReportContent.activeSelf);
+
+            BugReportHandler.ShowBugReportModal("Again");
+            StandIn.RunFrames(2);
+            Assert.True(report.BugReportContent.activeSelf);
+            Assert.Equal("Again", report.TitleTextbox.text);
         }
 
         // What the game's input looks up in the start scene (the host builds the same): the camera and the GameManager's

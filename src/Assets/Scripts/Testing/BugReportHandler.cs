@@ -69,6 +69,12 @@ namespace Assets.Scripts.Testing
                 //Otherwise, load the modal prefab.  It will automatically attach itself to the UI component of the scene graph.
                 _bugReportModal =
                     Instantiate(Resources.Load("Testing/BugReport")) as GameObject;
+                _bugReportModal.name = "BugReport";
+            }
+            else
+            {
+                //the modal already ran Start earlier, so gather a fresh report here.
+                _bugReportModal.GetComponent<BugReportHandler>().Display();
             }
             _bugReportModal.GetComponent<BugReportHandler>().TitleTextbox.text = title;
             _bugReportModal.GetComponent<BugReportHandler>().DescriptionTextbox.text = description;
@@ -265,7 +271,7 @@ namespace Assets.Scripts.Testing
                 _setContentToVisible = false;
             }
             //tie the escape key to closing the modal
-            if (UnityEngine.Input.GetKeyDown(KeyCode.Escape))
+            if ((BugReportContent.activeSelf || ErrorModal.activeSelf) && UnityEngine.Input.GetKeyDown(KeyCode.Escape))
             {
                 CloseModal();
                 return;
