@@ -64,6 +64,12 @@ namespace Assets.Scripts.Tiles
             var abFramerate = mapSettings == null ? 6 : mapSettings.ABTileFramerate;
             var cFramerate = mapSettings == null ? 6 : mapSettings.CTileFramerate;
 
+            if (chipset == null)
+            {
+                _hasNoTiles = true;
+                return;
+            }
+
             _lowerLayer = new TilemapLayer(_screen, 0, map.Width, map.Height, map.LowerLayerTiles, chipset.LowerPassability, chipset.AnimationType, abFramerate, cFramerate);
 
             _upperLayer = new TilemapLayer(_screen, 1, map.Width, map.Height, map.UpperLayerTiles, chipset.UpperPassability, chipset.AnimationType, abFramerate, cFramerate);
