@@ -110,6 +110,8 @@ namespace Assets.Scripts.UI.Controls
 
         public void ResetSelection()
         {
+            if (_titles.Count == 0)
+                return;
             int currentYCoord = _titles.Keys.Min(x => x.y);
             int currentXCoord = _titles.Keys.Where(x => x.y == currentYCoord).Min(x => x.x);
             _currentXCoord = currentXCoord;
