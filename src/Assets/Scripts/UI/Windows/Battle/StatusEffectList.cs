@@ -44,7 +44,7 @@ namespace Assets.Scripts.UI.Windows.Battle
 			set
 			{
 				this._visible = value;
-				this._icons.ForEach(x => x.Visible = false);
+				this._icons.ForEach(x => x.Visible = this._visible);
 				for (int i = 0; i < this._names.Count; i++)
 				{
 					this._names[i].Visible = this._visible && i < this._effects.Count;
@@ -131,9 +131,9 @@ namespace Assets.Scripts.UI.Windows.Battle
 				}
 				else
 				{
-					this._index = 0;
 					if (this._effects.Count > 0)
 						this._names[this._index].SetColor(GameFont.GetColor(SystemColor.ColorDefault));
+					this._index = 0;
 				}
 			}
 		}
