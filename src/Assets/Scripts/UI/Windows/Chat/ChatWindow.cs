@@ -395,7 +395,7 @@ namespace Assets.Scripts.UI.Windows.Chat
             {
                 charIndex++;
                 string value = MainData.GetVariable(int.Parse(ParseTextCommandParameter(text, ref charIndex))).ToString();
-                charIndex += value.ToString().Length;
+                charIndex++;
                 return value;
             }
 
