@@ -309,6 +309,7 @@ namespace Assets.Scripts.UI.Windows.Items
             }
             if (currentItem != null)
             {
+                _itemDescriptionLine3.Visible = false;
                 _upgradeItemIcon.SetActive(false);
                 _upgradeItemNextIcon.SetActive(false);
                 _upgradeArrow.SetActive(false);
