@@ -85,6 +85,8 @@ namespace Assets.Scripts.UI.Windows.Items {
 
 			this._accessoryIcon.GetComponent<SpriteRenderer>().sprite = Sprite.Create(itemIconTexture, accessory.SpriteRect, Vector2.zero, 16);
 			this._accessoryName.SetText(accessory.Name);
+			this._accessoryIcon.SetActive(this._visible);
+			this._accessoryName.Visible = this._visible;
 		}
 
 		public bool CanCraftEnchantment(CraftingRecipe recipe) {
