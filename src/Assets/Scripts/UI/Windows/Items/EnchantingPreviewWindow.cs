@@ -117,6 +117,7 @@ namespace Assets.Scripts.UI.Windows.Items {
 				return;
 			}
 
+			this._newEnchantmentName.Visible = true;
 			this._newEnchantmentName.UpdateValue(newEnchantment);
 
 			string[] lines = newEnchantmentItem.CraftingMenuDescriptionLines;
