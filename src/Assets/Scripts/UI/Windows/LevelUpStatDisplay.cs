@@ -247,6 +247,7 @@ namespace Assets.Scripts.UI.Windows
 			CurrentValue = _startingValue;
 			Disabled = _disableStat(newActor);
 			_statValueDisplay.SetText(_startingValue.ToString());
+			_statValueDisplay.SetColor(Color.white);
 			UpdateSecondaryStats();
 			Highlighted = false;
 		}
@@ -264,6 +265,15 @@ namespace Assets.Scripts.UI.Windows
 			for (var i = 0; i < _secondaryStatChanges.Count; i++)
 			{
 				_secondaryStatChanges[i].Visible = Highlighted && _color.a >= 1;
+			}
+			if (_mpRegenRow != null && _currentActor != null)
+			{
+				var show = Highlighted && _color.a >= 1;
+				var berserker = _currentActor.SpecializationClass == CharacterSpecializationClass.Berserker;
+				_mpRegenRow.Visible = show && !berserker;
+				_rageRegenRow.Visible = show && berserker;
+				_mpRow.Visible = show && !berserker;
+				_rageRow.Visible = show && berserker;
 			}
 		}
 
