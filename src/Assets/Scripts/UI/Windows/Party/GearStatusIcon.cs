@@ -30,8 +30,8 @@ namespace Assets.Scripts.UI.Windows.Party
             {
                 _visible = value;
                 _background.SetActive(value);
-                _icon.SetActive(value);
-                _plusIcon.SetActive(value);
+                _icon.SetActive(value && _actor.GetEquippedItem(_itemSlot) != null);
+                _plusIcon.SetActive(value && _actor.CanUpgrade(_itemSlot));
                 _tier.Visible = value;
             }
         }
@@ -65,7 +65,7 @@ namespace Assets.Scripts.UI.Windows.Party
             var item = _actor.GetEquippedItem(_itemSlot);
 
             _tier.SetText(item == null ? string.Empty : item.TierDisplayText);
-            _icon.SetActive(item != null);
+            _icon.SetActive(_visible && item != null);
 
             if (item != null)
             {
@@ -73,7 +73,7 @@ namespace Assets.Scripts.UI.Windows.Party
             }
 
             bool canUpgrade = _actor.CanUpgrade(_itemSlot);
-            _plusIcon.SetActive(canUpgrade);
+            _plusIcon.SetActive(_visible && canUpgrade);
         }
 
         public void Dispose()
