@@ -35,7 +35,7 @@ namespace Assets.Scripts.Utilities
                     // if we still haven't matched one and we reach the end of the new array, the item wasn't found, just return
                     return array;
                 }
-                if (array[i] != item)
+                if (newArrayIndex == 1 || array[i] != item)
                 {
                     newArray[i - newArrayIndex] = array[i];
                 } else
