@@ -150,7 +150,7 @@ namespace Assets.Scripts
 		}
 		public void Resume()
 		{
-			_waitingToBeDisposed = true;
+			_waitingToBeDisposed = false;
 			for (int i = 0; i < _particleSystems.Count; i++)
 			{
 				_particleSystems[i].Resume();
