@@ -34,7 +34,7 @@ namespace Assets.Scripts
 				spaces += " ";
 			}
 			string paddedSuffix = "   " + suffix;
-			return (prefix + spaces).Substring(0, length - paddedSuffix.Length) + paddedSuffix.Substring(paddedSuffix.Length - 3, 3);
+			return (prefix + spaces).Substring(0, length - 3) + paddedSuffix.Substring(paddedSuffix.Length - 3, 3);
 		}
 
 		public static string[] SplitStringIntoLines(string text, GameFontType font, int width, int fixedLineAmount)
