@@ -573,7 +573,7 @@ namespace Assets.Scripts.Battle
 
         protected virtual void CreateMainAnimation()
         {
-            if (_mainAnimation == null)
+            if (_mainAnimation == null && _mainBattleAnimation == BattleAnimations.None)
             {
                 return;
             }
@@ -600,7 +600,7 @@ namespace Assets.Scripts.Battle
         
         protected virtual void PostMainAnimation()
         {
-            if (_mainAnimation == null)
+            if (_activeMainAnimation == null)
             {
                 return;
             }
@@ -635,7 +635,7 @@ namespace Assets.Scripts.Battle
                     var xPos = PerTargetAnimation.PerTargetPosition == AnimationPosition.Feet ? Targets[i].FeetAnimationX : PerTargetAnimation.PerTargetPosition == AnimationPosition.Head ? Targets[i].HeadAnimationX : Targets[i].CenterAnimationX;
                     var yPos = PerTargetAnimation.PerTargetPosition == AnimationPosition.Feet ? Targets[i].FeetAnimationY : PerTargetAnimation.PerTargetPosition == AnimationPosition.Head ? Targets[i].HeadAnimationY : Targets[i].CenterAnimationY;
                     var useDoubleStrike = Targets.Count > 1 && i > 0;
-                    var battlerView = Targets[i] == Caster && _castingAnimation != null ? (IColorable)_activeCastingAnimation : (IColorable)Targets[i];
+                    var battlerView = Targets[i] == Caster && _activeCastingAnimation != null ? (IColorable)_activeCastingAnimation : (IColorable)Targets[i];
                     var perTargetAnimation = new BattleAnimation(GameScreen.BattleScreen, PerTargetAnimation, xPos, yPos, 27700, null, 0, 0, new[] { battlerView }, i, useDoubleStrike, CustomSettings.FastBattleAnimations);
 
                     _activePerTargetAnimations.Add(perTargetAnimation);
@@ -1006,7 +1006,7 @@ namespace Assets.Scripts.Battle
 
             for (var i = 0; i < target.StatusEffects.Count; i++)
             {
-                if (target.StatusEffects[i].CounterAttack)
+                if (target.StatusEffects[i].CounterAttack && Caster != null)
                 {
                     if (target.StatusEffects[i].ExpireOnCounterAttack)
                     {
@@ -1021,12 +1021,12 @@ namespace Assets.Scripts.Battle
             healBack += (int)(target.StatusEffects.Sum(x => x.LifeTapPercentage) * damage);
             restoreMpBack += (int) (target.StatusEffects.Sum(x => x.ManaTapPercentage) * damage);
 
-            if (healBack > 0)
+            if (healBack > 0 && Caster != null)
             {
                 Caster.Heal(healBack);
             }
 
-            if (restoreMpBack > 0)
+            if (restoreMpBack > 0 && Caster != null)
             {
                 Caster.RestoreMp(restoreMpBack);
             }
