@@ -168,7 +168,7 @@ namespace Assets.Scripts.UI.Controls
 
         public void SetSelectedIndex(int index)
         {
-            if (SelectedIndex < _options.Count)
+            if (SelectedOption != null && SelectedIndex < _options.Count)
                 ListItems[SelectedIndex].SetColor(SelectedOption.Color);
 
             Index = index;
