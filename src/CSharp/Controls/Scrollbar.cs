@@ -72,7 +72,7 @@ namespace Assets.Scripts.UI.Controls
         /// </summary>
         public void UpdateScrollMarkerPosition(float percentage)
         {
-            float scrollMarkerHeightPixels = percentage * (_windowContentsHeight - (_scrollbarArrowHeight * 2));
+            float scrollMarkerHeightPixels = percentage * ((_scrollMarkerBottomY - _y) - (_scrollbarArrowHeight * 2));
             float y = (_y + _scrollbarArrowHeight + _scrollbarMarkerHeight + scrollMarkerHeightPixels - 3) * -.0625f + 15;
 
             _scrollMarker.transform.position = new Vector3(_scrollMarker.transform.position.x, y);
