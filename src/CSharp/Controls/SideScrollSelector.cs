@@ -226,6 +226,7 @@ namespace Assets.Scripts.UI.Controls
             _leftArrow.transform.position = new Vector3(x * .0625f, (y + _leftArrowTexture.height) * -.0625f + 15);
             x += _leftArrowTexture.width + padding;
 
+            _xPositionToCenterTextOn = x + lengthPixels / 2;
             _text.Y = y + 1;
 
             x += lengthPixels + padding;
