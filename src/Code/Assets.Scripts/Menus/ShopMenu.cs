@@ -796,7 +796,7 @@ namespace Assets.Scripts.UI.Menus
         {
             return (useSellValue ? item.Item.SellValue : ((int)(item.Item.BuyValue * _inventory.PriceMultiplier))) <= MainData.PlayerData.Gold
                 && MainData.PlayerData.TotalOfItem(item.ShopItem.ItemId) + MainData.PlayerData.TotalOfItemEquipped(item.ShopItem.ItemId) < 99
-                && item.ShopItem.Quantity > 0
+                && (item.ShopItem.UnlimitedQuantity || item.ShopItem.Quantity > 0)
                 && !ItemIsRecipeAndPlayerAlreadyHasIt(item.Item.Id);
         }
 
@@ -1052,14 +1052,14 @@ namespace Assets.Scripts.UI.Menus
                         FirstOrDefault();
 
                     int playerBuybackQuantity = _localBuybackList.
-                        Where(x => x.ItemId == SelectedItem.Item.Id).
+                        Where(x => x == SelectedItem.ShopItem).
                         Select(x => x.Quantity).
                         FirstOrDefault();
 
-                    int maxByStockQuantity = IsBuybackMode ? playerBuybackQuantity : playerSellQuantity;
+                    int maxByStockQuantity = IsBuybackMode ? playerBuybackQuantity : SelectedItem.ShopItem.UnlimitedQuantity ? int.MaxValue : playerSellQuantity;
                     int maxByWallet = Math.Min(99 - maxByInventoryQuantity, MainData.PlayerData.Gold / Mathf.Max(1, goldAtomSize));
                     int maxQuantity = Math.Min(maxByStockQuantity, maxByWallet);
-                    int minQuantity = maxByInventoryQuantity;
+                    int minQuantity = MainData.PlayerData.TotalOfItem(SelectedItem.Item.Id);
                     int maxSellQuantity = IsSellMode ? minQuantity : maxQuantity;
                     int initialQuantity = _confirmationQuantity;
 
