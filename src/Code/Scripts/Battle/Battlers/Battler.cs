@@ -615,7 +615,7 @@ namespace Assets.Scripts.Battle
         if (showFloatingText)
           this.ShowAddStatusEffectText(statusEffectDisplay != null ? statusEffectDisplay.IconSprite : (Sprite) null, effect.Name, effect.IsBeneficial);
       }
-      if (this.CurrentAnimationType == this.DefaultAnimation)
+      if (this.CurrentAnimationType != this.DefaultAnimation)
         this.SetAnimation(this.DefaultAnimation);
       if (BattleScene.Instance.TurnQueue == null)
         return;
