@@ -33,11 +33,11 @@ namespace Assets.Scripts.UI.Controls {
         }
         public bool Visible
         {
-            get { return _icon.activeSelf; }
+            get { return _icon != null ? _icon.activeSelf : _normalBorder.activeSelf; }
             set
             {
                 //sets the highlight & icon visibility to the supplied state
-                _icon.SetActive(value);
+                if (_icon != null) { _icon.SetActive(value); }
                 _highlightBackground.SetActive(value);
                 _highlightIcon.SetActive(value);
                 _highlightBorder.SetActive(value);
