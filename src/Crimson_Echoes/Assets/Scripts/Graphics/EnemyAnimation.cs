@@ -81,7 +81,7 @@ namespace Assets.Scripts.Graphics {
 
             var gameScreen = GameScreen.Instance;
 
-            for (var i = 0; i < numberOfCells; i++) {
+            for (var i = 0; _animationTexture != null && i < numberOfCells; i++) {
                 var cellDefinition = new Rect(firstCellX + (i * cellWidth), _animationTexture.height - firstCellY - cellHeight, cellWidth, cellHeight);
                 var sprite = SpriteUtility.CreateSprite(x, y, _animationTexture, cellDefinition, 8252, "Enemy Animation Cell");
                 sprite.GetComponent<SpriteRenderer>().material = gameScreen.AlphaBlendMaterial;
@@ -144,6 +144,7 @@ namespace Assets.Scripts.Graphics {
 
         private void SetColor() {
             if (_disposed) { return; }
+            if (_activeCell == null) { return; }
 
 
             var spriteRenderer = _activeCell.GetComponent<SpriteRenderer>();
