@@ -133,7 +133,7 @@ namespace Assets.Libraries.Streaming
 
 			for (int i = 0; i < _inactivePolls.Count; i++)
 			{
-				_inactivePolls[i].Update(null);
+				_inactivePolls[i].Update(new StreamingPollEntry[0]);
 
 				if (!_inactivePolls[i].ShowUI)
 				{
