@@ -94,9 +94,12 @@ namespace Assets.Libraries.Streaming
 
         public StreamingPollEntry[] GetChatMessages()
         {
-            var messages = _chatMessagesReceived.ToArray();
-            _chatMessagesReceived.Clear();
-            return messages;
+            lock (_chatMessagesReceived)
+            {
+                var messages = _chatMessagesReceived.ToArray();
+                _chatMessagesReceived.Clear();
+                return messages;
+            }
         }
 
         private void ChatMessageRecievedThread(StreamReader chatReader, NetworkStream networkStream)
@@ -132,7 +135,10 @@ namespace Assets.Libraries.Streaming
                         {
                             if (vote == _registeredCommands[i])
                             {
-                                _chatMessagesReceived.Add(new StreamingPollEntry(voter, vote));
+                                lock (_chatMessagesReceived)
+                                {
+                                    _chatMessagesReceived.Add(new StreamingPollEntry(voter, vote));
+                                }
                                 break;
                             }
                         }
