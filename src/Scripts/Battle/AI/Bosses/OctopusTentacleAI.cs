@@ -327,6 +327,12 @@ namespace Assets.Scripts.Battle.AI.Bosses
 
             _normalAnimation.Dispose();
             _grabbedAnimation.Dispose();
+
+            // The shared cooldown outlives this tentacle, so the last one to use grab clears it
+            if (_sharedGrabCooldownSetterId == Owner.Id)
+            {
+                _sharedGrabCooldown = 0;
+            }
         }
     }
 }
