@@ -983,11 +983,11 @@ namespace Assets.Scripts.Battle
             }
             else if (GameInput.Instance.IsTriggered(GameButton.Left))
             {
-                if (_targetSelectionMode == TargetType.Anyone && _targetSelectedBattler is PlayerBattler)
+                if (_targetSelectionMode == TargetType.Anyone && _targetSelectedBattler is PlayerBattler && _battle.ValidEnemies.Count > 0)
                 {
                     PlayCursorSound();
                     _battle.TurnQueue.UnhighlightAll();
-                    _targetSelectedBattler = _battle.Enemies[0];
+                    _targetSelectedBattler = _battle.ValidEnemies.First();
                     _allTargetSelectionEnemyCursor.Visible = true;
                     _allTargetSelectionPlayerCursor.Visible = false;
                     UpdateTargetCursorPosition();
