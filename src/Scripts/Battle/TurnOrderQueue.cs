@@ -465,7 +465,7 @@ namespace Assets.Scripts.Battle
                 }
 
                 _currentRoundTurnOrderIcons[i].GameObject.GetComponent<SpriteRenderer>().color = Color.white;
-                _currentRoundTurnOrderIcons[i].GameObject.SetActive(_currentRoundTurnOrder[i] != null && !_currentRoundTurnOrder[i].IsDead);
+                _currentRoundTurnOrderIcons[i].GameObject.SetActive(_visible && _currentRoundTurnOrder[i] != null && !_currentRoundTurnOrder[i].IsDead);
 
                 bool canAct = true;
                 if (!_currentRoundTurnOrder[i].CanAct)
@@ -520,7 +520,7 @@ namespace Assets.Scripts.Battle
                 }
 
                 _nextRoundTurnOrderIcons[i].GameObject.GetComponent<SpriteRenderer>().color = Color.white;
-                _nextRoundTurnOrderIcons[i].GameObject.SetActive(true);
+                _nextRoundTurnOrderIcons[i].GameObject.SetActive(_visible);
 
                 bool canAct = true;
                 if (!_nextRoundTurnOrder[i].CanAct)
