@@ -148,6 +148,11 @@ namespace Assets.Scripts
 		/// </summary>
 		private static bool _skipNextTransitionUpdate;
 
+		/// <summary>
+		/// Whether the post transition callback should wait until the fade in has finished: the call only fades in.
+		/// </summary>
+		private static bool _callbackAfterFadeIn;
+
 		#endregion
 
 		#region Constructor
@@ -247,6 +252,7 @@ namespace Assets.Scripts
 
 			_fadeInDuration = transitionInTime;
 			_postTransitionCallback = callback;
+			_callbackAfterFadeIn = !fadeOut && transitionOutTime == 0;
 
 			if (_transitionGameObject == null)
 			{
@@ -398,6 +404,10 @@ namespace Assets.Scripts
 					_fadingIn = true;
 					_fadeTimeRemaining = _fadeInDuration;
 					_skipNextTransitionUpdate = true;
+					if (_callbackAfterFadeIn)
+					{
+						return;
+					}
 				}
 				else
 				{
