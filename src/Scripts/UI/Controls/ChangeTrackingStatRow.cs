@@ -22,12 +22,12 @@ namespace Assets.Scripts.UI.Controls
 
                 if (ChangeLabel != null)
                 {
-                    ChangeLabel.Visible = value;
+                    ChangeLabel.Visible = value && PotentialNewValue != CurrentValue;
                 }
 
                 if (ChangeLabelPrefix != null)
                 {
-                    ChangeLabelPrefix.Visible = value;
+                    ChangeLabelPrefix.Visible = value && PotentialNewValue != CurrentValue;
                 }
             }
         }
