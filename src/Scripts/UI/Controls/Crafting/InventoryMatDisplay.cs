@@ -18,7 +18,7 @@ namespace Assets.Scripts.UI.Controls.Crafting {
         private bool _hideItem;
 
         public bool Visible {
-            get { return _sprite.activeSelf; }
+            get { return _sprite != null ? _sprite.activeSelf : _iconBorder.activeSelf; }
             set {
                 if (_sprite != null)
                     _sprite.SetActive(value);
