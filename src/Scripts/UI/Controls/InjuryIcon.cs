@@ -13,7 +13,10 @@ namespace Assets.Scripts.UI.Controls
             : base(x, y, z, text, color, font, icon, false, 0.5f)
         {
             _iconImage = Icon == null ? null : Icon.GetComponent<Image>();
-            _iconImage.material = UnityEngine.Object.Instantiate(GameScreen.Instance.AlphaBlendMaterial);
+            if (_iconImage != null)
+            {
+                _iconImage.material = UnityEngine.Object.Instantiate(GameScreen.Instance.AlphaBlendMaterial);
+            }
         }
 
         public override void SetColor(Color color)
