@@ -38,7 +38,7 @@ namespace Assets.Scripts.UI.Windows
 
 		private List<WindowSprite> _contents;
 
-		private bool _showFrameAndBackground;
+		private bool _showFrameAndBackground = true;
 
 		protected bool ShowPauseArrow;
 		private int _opacity;
