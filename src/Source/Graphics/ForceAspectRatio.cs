@@ -158,7 +158,7 @@ public class ForceAspectRatio : MonoBehaviour
         {
             cameraRatio = CustomSettings.ForcedAspectRatio;
             float scaleTargetWidth = cameraRatio == AspectRatio.Ratio16x9 ? width16x9 : cameraRatio == AspectRatio.Ratio4x3 ? width4x3 : width16x10;
-            horizontalScale = Mathf.Max(MIN_SCALE, Mathf.FloorToInt(screenWidth / scaleTargetWidth));
+            horizontalScale = Mathf.Max(MIN_SCALE, Mathf.Min(Mathf.FloorToInt(screenWidth / scaleTargetWidth), Mathf.FloorToInt(screenHeight / targetHeight)));
         }
 
         horizontalScale = Mathf.Max(horizontalScale, 1);
