@@ -46,6 +46,15 @@ namespace Assets.Scripts.UI.Windows.Battle
             }
         }
 
+        private int LastIndex
+        {
+            get
+            {
+                int last = _listOptions.FindLastIndex(x => x.Visible);
+                return last < 0 ? _listOptions.Count - 1 : last;
+            }
+        }
+
         // ===================================================================================================================
         //  CONSTRUCTOR
         // ===================================================================================================================
@@ -122,14 +131,14 @@ namespace Assets.Scripts.UI.Windows.Battle
                 {
                     SoundEffects.PlayCursor();
                     _listOptions[i].Highlighted = false;
-                    _listOptions[_listOptions.Count - 1].Highlighted = true;
-                    _selectedValue = _listOptions[_listOptions.Count - 1].Value;
+                    _listOptions[LastIndex].Highlighted = true;
+                    _selectedValue = _listOptions[LastIndex].Value;
                 }
             }
             else if (GameInput.Instance.IsTriggered(Input.GameButton.Down) || GameInput.Instance.IsRepeated(Input.GameButton.Down))
             {
                 int i = SelectedIndex;
-                if (i < _listOptions.Count - 1)
+                if (i < LastIndex)
                 {
                     SoundEffects.PlayCursor();
                     _listOptions[i].Highlighted = false;
