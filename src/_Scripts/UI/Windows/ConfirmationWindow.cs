@@ -30,7 +30,7 @@ namespace Assets.Scripts.UI.Windows
         {
             _defaultSelectionIsNo = defaultSelectionIsNo;
 
-            if (!showAlpha)
+            if (showAlpha)
             {
                 _backgroundAlpha = TransitionManager.CreateAlphaWindow(GameScreen.MinPossibleScreenX, 0, GameScreen.MaxPossibleWidth, 240, new Color(0, 0, 0, 0.75f), z);
             }
