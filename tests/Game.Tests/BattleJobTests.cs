@@ -28,6 +28,16 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ThePresetPartyStartsAtThePresetsLevels()
+        {
+            // Status > More in the first round: Adrian's preset (party) is level 4
+            var screens = HostRun.PlayWithData(HostRun.ExamplePath("party"), Directory.CreateTempSubdirectory().FullName,
+                "wait 300", "press UpArrow", "wait 5", "press Return", "wait 30", "press I", "wait 30", "screen").Split("--- frame ");
+
+            Assert.Contains("BattleScene ---\nAdrian Omani\nLevel: 4\n", screens[1]);
+        }
+
+        [Fact]
         public void ThePotionAndTheElixirFromTheChestHealLitaInTheFirstBattleAndRegenShowsItsAmount()
         {
             // the chest (14,9) below the start, then left into the wolf and the bat; each round Lita drinks the first item

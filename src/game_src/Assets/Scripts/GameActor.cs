@@ -416,7 +416,7 @@ namespace Assets.Scripts
             var newLevel = 99;
             for (var i = 0; i < _levelExperienceRequirements.Length; i++)
             {
-                if (Experience <= _levelExperienceRequirements[i])
+                if (Experience < _levelExperienceRequirements[i])
                 {
                     newLevel = i;
                     break;
