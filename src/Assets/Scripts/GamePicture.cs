@@ -104,21 +104,21 @@ namespace Assets.Scripts
         {
             get
             {
-                // #671: Rescale frames need to ignore the screen position because they span the
+                // Rescale frames need to ignore the screen position because they span the
                 // entire screen.
                 if (_spriteWidth >= 426f && _spriteWidth <= 432f)
                 {
                     return 0;
                 }
 
-                // #450: If a picture is scrolling with a map, it scrolls with the screen position
+                // If a picture is scrolling with a map, it scrolls with the screen position
                 // so the offset should never be changed.
                 if (Data.ScrollWithMap)
                 {
                     return 0;
                 }
 
-                // #128: Map 0 pictures start at coordinate (160, 120) instead of (0, 0). This
+                // Map 0 pictures start at coordinate (160, 120) instead of (0, 0). This
                 // prevents the ZoomData Status Screen graykit zoom-in effect.
                 if (Data.Position.x == 160f)
                 {
@@ -268,7 +268,7 @@ namespace Assets.Scripts
             // Update sprite position
             if (Data.ScrollWithMap)
             {
-                // #450: If a picture scrolls with a map, the picture's position does not reference
+                // If a picture scrolls with a map, the picture's position does not reference
                 // the screen's position, but the tilesets since the picture is the backdrop.
                 // Since it's not the actual event, this must be computed manually instead of
                 // referencing _map.*Offset or OffsetX.

@@ -156,7 +156,7 @@ namespace Assets.Scripts
         /// </summary>
         private static GameObject _parentGameObject;
 
-        // #620: Minimizes copying textures every frame
+        // Minimizes copying textures every frame
         private static Dictionary<string, Sprite[]> _cachedSprites = new Dictionary<string, Sprite[]>();
 
         /// <summary>
@@ -737,8 +737,6 @@ namespace Assets.Scripts
             {
                 return;
             }
-
-            // Explore #507 for an explanation on why these transformations are necessary
 
             float spriteX = X * 0.0625f;
             float spriteY = (Y - SpriteHeight + _offsetY) * -0.0625f + 15;
