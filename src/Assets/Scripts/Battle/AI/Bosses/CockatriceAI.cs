@@ -122,9 +122,9 @@ namespace Assets.Scripts.Battle.AI.Bosses
         {
             foreach (Battler item in targets)
             {
-                int num = DamageCalculator.CalculateDamage(Owner, item, DamageType.Magic, 3, true, false, false);
-                item.Damage(num, false, false, true, false, false);
-                if (!item.IsDead && num > 0)
+                int damage = DamageCalculator.CalculateDamage(Owner, item, DamageType.Magic, 3, true, false, false);
+                item.Damage(damage, false, false, true, false, false);
+                if (!item.IsDead && damage > 0)
                 {
                     item.ApplyStatusEffect(new StatusEffect("Damage Down", "Damage and healing are reduced", StatusIcons.StatusEffectIcon_SeriIceMarkDamageDown, 4, false, null)
                     {
