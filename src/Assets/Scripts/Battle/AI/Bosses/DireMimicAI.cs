@@ -135,13 +135,13 @@ namespace Assets.Scripts.Battle.AI.Bosses
         {
             foreach (Battler item in targets)
             {
-                int num = DamageCalculator.CalculateDamage(Owner, item, DamageType.Magic, 6, true, false, false);
-                item.Damage(num, false, false, true, false, false);
-                if (num > 0 && !item.IsDead)
+                int damage = DamageCalculator.CalculateDamage(Owner, item, DamageType.Magic, 6, true, false, false);
+                item.Damage(damage, false, false, true, false, false);
+                if (damage > 0 && !item.IsDead)
                 {
                     item.ApplyStatusEffect(new StatusEffect("Poison", "Deals damage each turn", StatusIcons.StatusEffectIcon_MimicPoisonSpit, 3, false, null)
                     {
-                        DamagePerTurn = num,
+                        DamagePerTurn = damage,
                         StatusEffectType = StatusEffectType.Poison,
                         IsStackable = true,
                         StatusEffectExpirationTime = StatusEffectExpirationTime.StartOfTurn
@@ -154,10 +154,10 @@ namespace Assets.Scripts.Battle.AI.Bosses
         {
             foreach (Battler item in targets)
             {
-                int num = DamageCalculator.CalculateDamage(Owner, item, DamageType.Magic, 3, true, false, true);
+                int damage = DamageCalculator.CalculateDamage(Owner, item, DamageType.Magic, 3, true, false, true);
                 item.ApplyStatusEffect(new StatusEffect("Poison", "Deals damage each turn", StatusIcons.StatusEffectIcon_MimicPoisonMist, 3, false, null)
                 {
-                    DamagePerTurn = num,
+                    DamagePerTurn = damage,
                     StatusEffectType = StatusEffectType.Poison,
                     IsStackable = true,
                     StatusEffectExpirationTime = StatusEffectExpirationTime.StartOfTurn
