@@ -138,10 +138,10 @@ namespace Assets.Scripts.Battle.Skills.Adrian
 
 		protected override void HandlePerTargetPayloadFrame()
 		{
-			float num = 1.15f;
+			float incomingDamageMultiplier = 1.15f;
 			if (base.SpecializationClass == CharacterSpecializationClass.Berserker && base.HasLeftAugmentation)
 			{
-				num += 0.05f;
+				incomingDamageMultiplier += 0.05f;
 			}
 			int duration = base.IsUpgraded ? 4 : 3;
 			Battler battler = base.Targets[0];
@@ -187,7 +187,7 @@ namespace Assets.Scripts.Battle.Skills.Adrian
 			}
 			battler.ApplyStatusEffect(new StatusEffect("Marked", "Amplifies damage taken", StatusIcons.StatusEffectIcon_AdrianMark, duration)
 			{
-				IncomingDamageMultiplier = num,
+				IncomingDamageMultiplier = incomingDamageMultiplier,
 				StatusEffectExpirationTime = StatusEffectExpirationTime.EndOfTurn
 			});
 			base.HandlePerTargetPayloadFrame();
