@@ -35,11 +35,11 @@ namespace Assets.Scripts.Battle.Skills.Doren
 		protected override void HandlePerTargetPayloadFrame()
 		{
 			float d = base.Potency * ((base.Targets.Count == 1) ? 1f : ((base.Targets.Count == 2) ? 0.75f : ((base.Targets.Count == 3) ? 0.55f : 0.35f)));
-			int num = 0;
+			int totalHealed = 0;
 			for (int i = 0; i < base.Targets.Count; i++)
 			{
 				Battler target = base.Targets[i];
-				num += HealTarget(target, false, (int)d);
+				totalHealed += HealTarget(target, false, (int)d);
 			}
 			if (base.SpecializationClass == CharacterSpecializationClass.Occultist)
 			{
@@ -49,7 +49,7 @@ namespace Assets.Scripts.Battle.Skills.Doren
 					Battler battler = validEnemies[UnityEngine.Random.Range(0, validEnemies.Count)];
 					if (base.HasLeftAugmentation)
 					{
-						DamageTarget(battler, 0, (int)((float)num * 0.1f));
+						DamageTarget(battler, 0, (int)((float)totalHealed * 0.1f));
 					}
 					else if (base.HasRightAugmentation)
 					{
@@ -215,11 +215,11 @@ namespace Assets.Scripts.Battle.Skills.Doren
 			else
 			{
 				bool criticalHit = default(bool);
-				int num = DamageCalculator.CalculateHeal(base.Caster, battler, base.Potency, out criticalHit, UseHighestDamageStat);
-				battler.Heal(num);
+				int healAmount = DamageCalculator.CalculateHeal(base.Caster, battler, base.Potency, out criticalHit, UseHighestDamageStat);
+				battler.Heal(healAmount);
 				StatusEffect statusEffect = new StatusEffect("Regen", "Restores HP every turn", StatusIcons.StatusEffectIcon_DorenRegen, duration)
 				{
-					HealPerTurn = num,
+					HealPerTurn = healAmount,
 					IsBeneficial = true,
 					StatusEffectExpirationTime = StatusEffectExpirationTime.StartOfTurn,
 					SkipTickingThisTurn = false
@@ -249,15 +249,15 @@ namespace Assets.Scripts.Battle.Skills.Doren
 						}
 					});
 				}
-				if ((base.SpecializationClass == CharacterSpecializationClass.Healer && base.HasLeftAugmentation) && num > 0)
+				if ((base.SpecializationClass == CharacterSpecializationClass.Healer && base.HasLeftAugmentation) && healAmount > 0)
 				{
-					int num2 = (int)((float)num / 2f);
-					if (num2 > 0)
+					int mpAmount = (int)((float)healAmount / 2f);
+					if (mpAmount > 0)
 					{
-						battler.RestoreMp(num2);
+						battler.RestoreMp(mpAmount);
 						StatusEffect statusEffect2 = new StatusEffect("Refresh", "Restores MP each turn", StatusIcons.StatusEffectIcon_PotionRefreshI, duration)
 						{
-							MpPerTurn = num2,
+							MpPerTurn = mpAmount,
 							IsBeneficial = true,
 							StatusEffectExpirationTime = StatusEffectExpirationTime.StartOfTurn,
 							SkipTickingThisTurn = false
@@ -298,14 +298,14 @@ namespace Assets.Scripts.Battle.Skills.Doren
 			Battler battler = base.Targets[0];
 			if (battler.IsDead)
 			{
-				int num = (int)((float)battler.BattlerStats.MaxHp * (base.IsUpgraded ? 0.75f : 0.25f));
-				base.Targets[0].Heal(num, false, true);
+				int healAmount = (int)((float)battler.BattlerStats.MaxHp * (base.IsUpgraded ? 0.75f : 0.25f));
+				base.Targets[0].Heal(healAmount, false, true);
 				if (base.SpecializationClass == CharacterSpecializationClass.Occultist && base.HasLeftAugmentation)
 				{
 					List<Battler> validEnemies = BattleScene.Instance.ValidEnemies;
 					if (validEnemies.Count > 0)
 					{
-						validEnemies[UnityEngine.Random.Range(0, validEnemies.Count)].Damage(num, false, false, true);
+						validEnemies[UnityEngine.Random.Range(0, validEnemies.Count)].Damage(healAmount, false, false, true);
 					}
 				}
 				else if (base.SpecializationClass == CharacterSpecializationClass.Occultist && base.HasRightAugmentation)
