@@ -187,12 +187,12 @@ namespace Assets.Scripts
 				}
 				if (continuation != null)
 				{
-					bool flag;
+					bool proceed;
 					if (index >= list.Count)
-						flag = continuation(null);
+						proceed = continuation(null);
 					else
-						flag = continuation(list[index]);
-					if (!flag)
+						proceed = continuation(list[index]);
+					if (!proceed)
 						break;
 				}
 				else
@@ -1666,12 +1666,12 @@ namespace Assets.Scripts
 
 		private bool CheckKey(bool wait, GameButton button)
 		{
-			bool flag;
+			bool pressed;
 			if (!wait)
-				flag = GameInput.Instance.IsPressed(button);
+				pressed = GameInput.Instance.IsPressed(button);
 			else
-				flag = GameInput.Instance.IsTriggered(button);
-			return flag;
+				pressed = GameInput.Instance.IsTriggered(button);
+			return pressed;
 		}
 
 		protected bool CommandKeyInputProcessing(Assets.Scripts.Data.EventCommand com)
@@ -1794,11 +1794,11 @@ namespace Assets.Scripts
 			
 		protected bool CommandConditionalBranch(Assets.Scripts.Data.EventCommand com)
 		{
-			bool flag = false;
+			bool conditionMet = false;
 			switch (com.CommandParameters[0])
 			{
 				case 0:
-					flag = MainData.GetSwitch(com.CommandParameters[1]) == (com.CommandParameters[2] == 0);
+					conditionMet = MainData.GetSwitch(com.CommandParameters[1]) == (com.CommandParameters[2] == 0);
 					break;
 				case 1:
 					int i = MainData.GetVariable(com.CommandParameters[1]);
@@ -1810,22 +1810,22 @@ namespace Assets.Scripts
 					switch (com.CommandParameters[4])
 					{
 						case 0:
-							flag = (i == i2);
+							conditionMet = (i == i2);
 							break;
 						case 1:
-							flag = (i >= i2);
+							conditionMet = (i >= i2);
 							break;
 						case 2:
-							flag = (i <= i2);
+							conditionMet = (i <= i2);
 							break;
 						case 3:
-							flag = (i > i2);
+							conditionMet = (i > i2);
 							break;
 						case 4:
-							flag = (i < i2);
+							conditionMet = (i < i2);
 							break;
 						case 5:
-							flag = (i != i2);
+							conditionMet = (i != i2);
 							break;
 					}
 					break;
@@ -1833,15 +1833,15 @@ namespace Assets.Scripts
 					break;
 				case 3:
 					if (com.CommandParameters[2] == 0)
-						flag = MainData.PlayerData.Gold >= com.CommandParameters[1];
+						conditionMet = MainData.PlayerData.Gold >= com.CommandParameters[1];
 					else
-						flag = MainData.PlayerData.Gold <= com.CommandParameters[1];
+						conditionMet = MainData.PlayerData.Gold <= com.CommandParameters[1];
 					break;
 				case 4:
 					if (com.CommandParameters[2] == 0)
-						flag = (MainData.PlayerData.TotalOfItemEquipped(com.CommandParameters[1]) + MainData.PlayerData.TotalOfItem(com.CommandParameters[1])) > 0;
+						conditionMet = (MainData.PlayerData.TotalOfItemEquipped(com.CommandParameters[1]) + MainData.PlayerData.TotalOfItem(com.CommandParameters[1])) > 0;
 					else
-						flag = (MainData.PlayerData.TotalOfItemEquipped(com.CommandParameters[1]) + MainData.PlayerData.TotalOfItem(com.CommandParameters[1])) == 0;
+						conditionMet = (MainData.PlayerData.TotalOfItemEquipped(com.CommandParameters[1]) + MainData.PlayerData.TotalOfItem(com.CommandParameters[1])) == 0;
 					break;
 				case 5:
 					int actorId = com.CommandParameters[1];
@@ -1849,45 +1849,45 @@ namespace Assets.Scripts
 					switch (com.CommandParameters[2])
 					{
 						case 0:
-							flag = MainData.PlayerData.IsActorInParty(actorId);
+							conditionMet = MainData.PlayerData.IsActorInParty(actorId);
 							break;
 						case 1:
-							flag = (actor.Name == com.CommandText);
+							conditionMet = (actor.Name == com.CommandText);
 							break;
 						case 2:
-							flag = (actor.Level >= com.CommandParameters[3]);
+							conditionMet = (actor.Level >= com.CommandParameters[3]);
 							break;
 						case 3:
-							flag = (actor.Hp >= com.CommandParameters[3]);
+							conditionMet = (actor.Hp >= com.CommandParameters[3]);
 							break;
 						case 5:
-							flag = (actor.Weapon != null && actor.Weapon.Id == com.CommandParameters[3])
+							conditionMet = (actor.Weapon != null && actor.Weapon.Id == com.CommandParameters[3])
 							|| (actor.Shield != null && actor.Shield.Id == com.CommandParameters[3])
 							|| (actor.Helmet != null && actor.Helmet.Id == com.CommandParameters[3])
 							|| (actor.Armor != null && actor.Armor.Id == com.CommandParameters[3])
 							|| (actor.Accessory != null && actor.Accessory.Id == com.CommandParameters[3]);
 							break;
 						case 6:
-							flag = false;
+							conditionMet = false;
 							break;
 					}
 					break;
 				case 6:
 					GameCharacter character = GetCharacter(com.CommandParameters[1]);
 					if (character != null)
-						flag = character.SpriteDirection == com.CommandParameters[2];
+						conditionMet = character.SpriteDirection == com.CommandParameters[2];
 					break;
 				case 7:
-					flag = false;
+					conditionMet = false;
 					break;
 				case 8:
-					flag = triggered_by_decision_key;
+					conditionMet = triggered_by_decision_key;
 					break;
 				case 9:
-					flag = false;
+					conditionMet = false;
 					break;
 			}
-			if (flag)
+			if (conditionMet)
 				return true;
 			return SkipTo(22010, 22011);
 		}
