@@ -691,9 +691,9 @@ namespace Assets.Scripts
 			screenX = newScreenX;
 			if (Width < GameScreen.Width / 16)
 			{
-				float num = (Width - GameScreen.Width / 16f) * 16f;
-				num = num - num % PlayerSettings.WorldPixelSize;
-				screenX = (int)num;
+				float narrowScreenX = (Width - GameScreen.Width / 16f) * 16f;
+				narrowScreenX = narrowScreenX - narrowScreenX % PlayerSettings.WorldPixelSize;
+				screenX = (int)narrowScreenX;
 			}
 			else if (max_x < GameScreen.Width * 17)
 			{
@@ -1013,12 +1013,12 @@ namespace Assets.Scripts
 			}
 
 			int data = Map.LowerLayerTiles[x + y * Width];
-			int num = (data < 3050) ? data / 1000 :
+			int terrainTagIndex = (data < 3050) ? data / 1000 :
 					  (data < 4000) ? 4 + (data - 3050) / 50 :
 					  (data < 5000) ? 6 + (data - 4000) / 50 :
 					  (data < 5144) ? 18 + (data - 5000) : 0;
 
-			return Chipset.TerrainTagData[num];
+			return Chipset.TerrainTagData[terrainTagIndex];
 		}
 
 		public int XwithDirection(int x, int direction)
