@@ -185,58 +185,58 @@ namespace Assets.Scripts.UI.Menus
 				_inputPageIndex = 99;
 			}
 			int x = 0;
-			int num = 15;
-			int num2 = 32501;
+			int windowY = 15;
+			int z = 32501;
 			_tabNames = new List<string>();
 			_buttonTooltips = new List<ButtonTooltip>();
-			_buttonTooltips.Add(new ButtonTooltip(HorizontalAlignment.Left, VerticalAlignment.Top, num2, GameButton.Left, "Previous Category"));
-			_buttonTooltips.Add(new ButtonTooltip(HorizontalAlignment.Right, VerticalAlignment.Top, num2, GameButton.Right, "Next Category"));
-			ButtonTooltip item = new ButtonTooltip(HorizontalAlignment.Right, VerticalAlignment.Bottom, num2, GameButton.Cancel, "Back");
-			_buttonTooltips.Add(item);
-			_viewOptionsButtonTooltip = new ButtonTooltip(HorizontalAlignment.Left, VerticalAlignment.Bottom, num2, GameButton.Action, "View Options");
+			_buttonTooltips.Add(new ButtonTooltip(HorizontalAlignment.Left, VerticalAlignment.Top, z, GameButton.Left, "Previous Category"));
+			_buttonTooltips.Add(new ButtonTooltip(HorizontalAlignment.Right, VerticalAlignment.Top, z, GameButton.Right, "Next Category"));
+			ButtonTooltip backButtonTooltip = new ButtonTooltip(HorizontalAlignment.Right, VerticalAlignment.Bottom, z, GameButton.Cancel, "Back");
+			_buttonTooltips.Add(backButtonTooltip);
+			_viewOptionsButtonTooltip = new ButtonTooltip(HorizontalAlignment.Left, VerticalAlignment.Bottom, z, GameButton.Action, "View Options");
 			_window = new Window(string.Empty, 0, WindowCorner.Bejeweled, WindowCorner.Bejeweled, WindowCorner.Bejeweled, WindowCorner.Bejeweled);
-			_window.UpdatePositionAndBounds(0, num, 320, 210);
+			_window.UpdatePositionAndBounds(0, windowY, 320, 210);
 			_window.ShowFrameAndBackground = true;
 			_tabs = new List<TextTab>();
 			_tabHeight = 18;
-			int num3 = 4 + (PlatformSettings.IncludeInputSettings ? 1 : 0);
-			int num4 = 320 / num3;
+			int tabCount = 4 + (PlatformSettings.IncludeInputSettings ? 1 : 0);
+			int tabWidth = 320 / tabCount;
 			_tabNames.Add("GeneralMenuLabel");
-			_tabs.Add(new TextTab(x, num, num2, num4, _tabHeight, _tabNames[_tabNames.Count - 1]));
-			x += num4;
+			_tabs.Add(new TextTab(x, windowY, z, tabWidth, _tabHeight, _tabNames[_tabNames.Count - 1]));
+			x += tabWidth;
 			if (PlatformSettings.IncludeInputSettings)
 			{
 				_tabNames.Add("InputMenuLabel");
-				_tabs.Add(new TextTab(x, num, num2, num4, _tabHeight, _tabNames[_tabNames.Count - 1]));
-				x += num4;
+				_tabs.Add(new TextTab(x, windowY, z, tabWidth, _tabHeight, _tabNames[_tabNames.Count - 1]));
+				x += tabWidth;
 			}
 			_tabNames.Add("ControlsMenuLabel");
-			_tabs.Add(new TextTab(x, num, num2, num4, _tabHeight, _tabNames[_tabNames.Count - 1]));
-			x += num4;
+			_tabs.Add(new TextTab(x, windowY, z, tabWidth, _tabHeight, _tabNames[_tabNames.Count - 1]));
+			x += tabWidth;
 			_tabNames.Add("AudioMenuLabel");
-			_tabs.Add(new TextTab(x, num, num2, num4 - 1, _tabHeight, _tabNames[_tabNames.Count - 1]));
-			x += num4 - 1;
+			_tabs.Add(new TextTab(x, windowY, z, tabWidth - 1, _tabHeight, _tabNames[_tabNames.Count - 1]));
+			x += tabWidth - 1;
 			_tabNames.Add("VideoMenuLabel");
-			_tabs.Add(new TextTab(x, num, num2, num4, _tabHeight, _tabNames[_tabNames.Count - 1]));
-			_tabsAlpha = TransitionManager.CreateAlphaWindow(2, num + 2, 316, _tabHeight, new Color(0f, 0f, 0f, DARKEN_LAYER_OPACITY));
-			int num5 = 11;
-			int num6 = num + _tabHeight + num5 * 2 + 2;
-			_contentAreaAlpha = TransitionManager.CreateAlphaWindow(2, num6, 316, 225 - num6 - 2, new Color(0f, 0f, 0f, DARKEN_LAYER_OPACITY));
+			_tabs.Add(new TextTab(x, windowY, z, tabWidth, _tabHeight, _tabNames[_tabNames.Count - 1]));
+			_tabsAlpha = TransitionManager.CreateAlphaWindow(2, windowY + 2, 316, _tabHeight, new Color(0f, 0f, 0f, DARKEN_LAYER_OPACITY));
+			int headerRowHeight = 11;
+			int contentAreaY = windowY + _tabHeight + headerRowHeight * 2 + 2;
+			_contentAreaAlpha = TransitionManager.CreateAlphaWindow(2, contentAreaY, 316, 225 - contentAreaY - 2, new Color(0f, 0f, 0f, DARKEN_LAYER_OPACITY));
 			_confirmationWindow = new ConfirmationWindow(new string[1] { "Are you sure?" }, null, 32581, showAlpha: false);
-			int num7 = 8;
-			int num8 = 23 + _tabHeight;
-			_headerLabel = new TextBlock(num7, num8, num2 + 2, string.Empty, GameFont.GetColor(SystemColor.ColorDefault), GameFontType.MenuHeader);
-			num8 += num5;
-			_categoryHeaderDividerLine = SpriteUtility.CreateSprite(num7 - 1, num8, num2 + 2, ResourceUtility.LoadTexture("Menus", "ItemMenu_DividerBar"));
-			num8 += num5;
-			CreateGeneralPage(num8);
+			int headerX = 8;
+			int y = 23 + _tabHeight;
+			_headerLabel = new TextBlock(headerX, y, z + 2, string.Empty, GameFont.GetColor(SystemColor.ColorDefault), GameFontType.MenuHeader);
+			y += headerRowHeight;
+			_categoryHeaderDividerLine = SpriteUtility.CreateSprite(headerX - 1, y, z + 2, ResourceUtility.LoadTexture("Menus", "ItemMenu_DividerBar"));
+			y += headerRowHeight;
+			CreateGeneralPage(y);
 			if (PlatformSettings.IncludeInputSettings)
 			{
-				CreateInputPage(num8);
+				CreateInputPage(y);
 			}
-			CreateControlsPage(num8);
-			CreateAudioPage(num8);
-			CreateVideoPage(num8);
+			CreateControlsPage(y);
+			CreateAudioPage(y);
+			CreateVideoPage(y);
 			ShowPage(0);
 			BeginSelectingTabs();
 		}
@@ -319,68 +319,68 @@ namespace Assets.Scripts.UI.Menus
 		private void CreateGeneralPage(int y)
 		{
 			_generalRows = new List<ControlMenuRow>();
-			int num = 16;
-			int num2 = 4;
-			int num3 = 95;
+			int rowHeight = 16;
+			int labelGap = 4;
+			int labelWidth = 95;
 			int minX = MinX;
 			int backgroundColorKey = 32506;
-			ControlMenuRow controlMenuRow = new ControlMenuRow();
-			UsableOption<Language>[] needValue = new UsableOption<Language>[2]
+			ControlMenuRow languageRow = new ControlMenuRow();
+			UsableOption<Language>[] languageOptions = new UsableOption<Language>[2]
 			{
 				new UsableOption<Language>(Language.English, SystemColor.ColorDefault, "English"),
 				new UsableOption<Language>(Language.Japanese, SystemColor.ColorDefault, "Japanese")
 			};
-			controlMenuRow.Content.Add(new SelectableTextBlock(minX, y, backgroundColorKey, "Language:", GameFont.GetColor(SystemColor.ColorCritical), GameFontType.MenuText, false));
-			_languageSelector = new SideScrollSelector<Language>(minX + num3 + num2, y - 1, backgroundColorKey, needValue, GameFont.GetColor(SystemColor.ColorDefault), false, false, delegate
+			languageRow.Content.Add(new SelectableTextBlock(minX, y, backgroundColorKey, "Language:", GameFont.GetColor(SystemColor.ColorCritical), GameFontType.MenuText, false));
+			_languageSelector = new SideScrollSelector<Language>(minX + labelWidth + labelGap, y - 1, backgroundColorKey, languageOptions, GameFont.GetColor(SystemColor.ColorDefault), false, false, delegate
 			{
 				CustomSettings.Language = _languageSelector.SelectedValue;
 				Localization.SetLanguage(CustomSettings.Language);
 				CustomSettings.HasSelectedLanguage = true;
 			});
 			_languageSelector.SetSelectedValue(CustomSettings.Language, true);
-			controlMenuRow.Content.Add(_languageSelector);
-			_generalRows.Add(controlMenuRow);
-			y += num + 1;
+			languageRow.Content.Add(_languageSelector);
+			_generalRows.Add(languageRow);
+			y += rowHeight + 1;
 			if (PlayerSettings.PlaythroughCurrentlyActive)
 			{
-				ControlMenuRow controlMenuRow2 = new ControlMenuRow();
-				UsableOption<DifficultyMode>[] needValue2 = new UsableOption<DifficultyMode>[4]
+				ControlMenuRow difficultyRow = new ControlMenuRow();
+				UsableOption<DifficultyMode>[] difficultyOptions = new UsableOption<DifficultyMode>[4]
 				{
 					new UsableOption<DifficultyMode>(DifficultyMode.Expert, SystemColor.ColorDefault, "Expert"),
 					new UsableOption<DifficultyMode>(DifficultyMode.Hard, SystemColor.ColorDefault, "Hard"),
 					new UsableOption<DifficultyMode>(DifficultyMode.Normal, SystemColor.ColorDefault, "Normal"),
 					new UsableOption<DifficultyMode>(DifficultyMode.Story, SystemColor.ColorDefault, "Story")
 				};
-				controlMenuRow2.Content.Add(new SelectableTextBlock(minX, y, backgroundColorKey, "Difficulty Mode:", GameFont.GetColor(SystemColor.ColorCritical), GameFontType.MenuText, false));
-				_difficultyModeSelector = new SideScrollSelector<DifficultyMode>(minX + num3 + num2, y - 1, backgroundColorKey, needValue2, GameFont.GetColor(SystemColor.ColorDefault), false, false, delegate
+				difficultyRow.Content.Add(new SelectableTextBlock(minX, y, backgroundColorKey, "Difficulty Mode:", GameFont.GetColor(SystemColor.ColorCritical), GameFontType.MenuText, false));
+				_difficultyModeSelector = new SideScrollSelector<DifficultyMode>(minX + labelWidth + labelGap, y - 1, backgroundColorKey, difficultyOptions, GameFont.GetColor(SystemColor.ColorDefault), false, false, delegate
 				{
 					OnDifficultyModeChanged();
 				});
 				_difficultyModeSelector.SetSelectedValue(MainData.PlayerData.DifficultyMode);
-				controlMenuRow2.Content.Add(_difficultyModeSelector);
-				_generalRows.Add(controlMenuRow2);
-				y += num + 1;
+				difficultyRow.Content.Add(_difficultyModeSelector);
+				_generalRows.Add(difficultyRow);
+				y += rowHeight + 1;
 			}
-			_showTutorial = new Checkbox(minX, y, CustomSettings.ShowTutorialMessages, "Show Tutorials:", num3);
+			_showTutorial = new Checkbox(minX, y, CustomSettings.ShowTutorialMessages, "Show Tutorials:", labelWidth);
 			_generalRows.Add(new ControlMenuRow
 			{
 				Content = new List<IUIElement>(new Checkbox[1] { _showTutorial })
 			});
-			y += num;
-			_flashIntensitySlider = new Slider(MinX, y, 1, 4, CustomSettings.FlashIntensity, "Flash Intensity:", num3, "Low", "High");
+			y += rowHeight;
+			_flashIntensitySlider = new Slider(MinX, y, 1, 4, CustomSettings.FlashIntensity, "Flash Intensity:", labelWidth, "Low", "High");
 			_generalRows.Add(new ControlMenuRow
 			{
 				Content = new List<IUIElement>(new Slider[1] { _flashIntensitySlider })
 			});
-			y += num;
-			_colorblindMode = new Checkbox(minX, y, CustomSettings.ColorblindMode, "Colorblind Mode:", num3);
+			y += rowHeight;
+			_colorblindMode = new Checkbox(minX, y, CustomSettings.ColorblindMode, "Colorblind Mode:", labelWidth);
 			_generalRows.Add(new ControlMenuRow
 			{
 				Content = new List<IUIElement>(new Checkbox[1] { _colorblindMode })
 			});
-			y += num;
-			List<UsableOption<HighlightColor>> needValue3 = ((IEnumerable<HighlightColor>)Enum.GetValues(typeof(HighlightColor))).Cast<HighlightColor>().Select((HighlightColor e) => new UsableOption<HighlightColor>(e, GameFont.GetHighlightColor(e), e.ToString())).ToList();
-			_highlightColorSelector = new SideScrollSelector<HighlightColor>(MinX + num3 + num2, y - 1, backgroundColorKey, needValue3, GameFont.GetColor(SystemColor.ColorDefault), false, false, delegate
+			y += rowHeight;
+			List<UsableOption<HighlightColor>> highlightColorOptions = ((IEnumerable<HighlightColor>)Enum.GetValues(typeof(HighlightColor))).Cast<HighlightColor>().Select((HighlightColor e) => new UsableOption<HighlightColor>(e, GameFont.GetHighlightColor(e), e.ToString())).ToList();
+			_highlightColorSelector = new SideScrollSelector<HighlightColor>(MinX + labelWidth + labelGap, y - 1, backgroundColorKey, highlightColorOptions, GameFont.GetColor(SystemColor.ColorDefault), false, false, delegate
 			{
 				OnHighlightColorChanged();
 			});
@@ -393,12 +393,12 @@ namespace Assets.Scripts.UI.Menus
 					_highlightColorSelector
 				}
 			});
-			y += num;
+			y += rowHeight;
 			_gameManager = GameObject.Find("GameManager").GetComponent<GameManager>();
 			if (PlatformSettings.TwitchEnabled)
 			{
-				_twitchMode = new Checkbox(minX, y, _gameManager.TwitchModeEnabled, "Twitch:", num3);
-				_twitchChannelName = new TextBlock(minX + num3 + 24, y, backgroundColorKey, _gameManager.TwitchChannel)
+				_twitchMode = new Checkbox(minX, y, _gameManager.TwitchModeEnabled, "Twitch:", labelWidth);
+				_twitchChannelName = new TextBlock(minX + labelWidth + 24, y, backgroundColorKey, _gameManager.TwitchChannel)
 				{
 					DoNotLocalize = true
 				};
@@ -436,8 +436,8 @@ namespace Assets.Scripts.UI.Menus
 		{
 			_videoRows = new List<ControlMenuRow>();
 			int itemWidth = 115;
-			int num = 16;
-			int num2 = 4;
+			int rowHeight = 16;
+			int labelGap = 4;
 			int minX = MinX;
 			int backgroundColorKey = 32506;
 			if (!PlatformSettings.IncludeLimitedVideoSettings)
@@ -459,15 +459,15 @@ namespace Assets.Scripts.UI.Menus
 						}
 					}
 				});
-				y += num;
-				UsableOption<AspectRatio>[] needValue = new UsableOption<AspectRatio>[4]
+				y += rowHeight;
+				UsableOption<AspectRatio>[] aspectRatioOptions = new UsableOption<AspectRatio>[4]
 				{
 					new UsableOption<AspectRatio>(AspectRatio.Automatic, SystemColor.ColorDefault, "Automatic"),
 					new UsableOption<AspectRatio>(AspectRatio.Ratio16x9, SystemColor.ColorDefault, "16:9"),
 					new UsableOption<AspectRatio>(AspectRatio.Ratio16x10, SystemColor.ColorDefault, "16:10"),
 					new UsableOption<AspectRatio>(AspectRatio.Ratio4x3, SystemColor.ColorDefault, "4:3")
 				};
-				_aspectRatioSelector = new SideScrollSelector<AspectRatio>(MinX + itemWidth + num2, y - 1, backgroundColorKey, needValue, GameFont.GetColor(SystemColor.ColorDefault), false, false, delegate
+				_aspectRatioSelector = new SideScrollSelector<AspectRatio>(MinX + itemWidth + labelGap, y - 1, backgroundColorKey, aspectRatioOptions, GameFont.GetColor(SystemColor.ColorDefault), false, false, delegate
 				{
 					OnAspectRatioSelectionChanged();
 				});
@@ -480,7 +480,7 @@ namespace Assets.Scripts.UI.Menus
 						_aspectRatioSelector
 					}
 				});
-				y += num;
+				y += rowHeight;
 			}
 			_videoRows.Add(new ControlMenuRow
 			{
@@ -500,7 +500,7 @@ namespace Assets.Scripts.UI.Menus
 					}
 				}
 			});
-			y += num;
+			y += rowHeight;
 			_videoRows.Add(new ControlMenuRow
 			{
 				Content = new List<IUIElement>
@@ -518,7 +518,7 @@ namespace Assets.Scripts.UI.Menus
 					}
 				}
 			});
-			y += num;
+			y += rowHeight;
 			_videoRows.Add(new ControlMenuRow
 			{
 				Content = new List<IUIElement>
@@ -536,7 +536,7 @@ namespace Assets.Scripts.UI.Menus
 					}
 				}
 			});
-			y += num;
+			y += rowHeight;
 		}
 
 		private void CreateInputPage(int y)
@@ -546,31 +546,31 @@ namespace Assets.Scripts.UI.Menus
 				name = "Controls menu"
 			};
 			_inputsRows = new List<ControlMenuRow>();
-			int num = 32506;
-			int num2 = 14;
-			int num3 = 95;
-			int num4 = 4;
-			ControlMenuRow controlMenuRow = new ControlMenuRow();
-			UsableOption<GamepadLayoutType>[] options = new UsableOption<GamepadLayoutType>[4]
+			int z = 32506;
+			int rowHeight = 14;
+			int labelWidth = 95;
+			int labelGap = 4;
+			ControlMenuRow row = new ControlMenuRow();
+			UsableOption<GamepadLayoutType>[] gamepadLayoutOptions = new UsableOption<GamepadLayoutType>[4]
 			{
 				new UsableOption<GamepadLayoutType>(GamepadLayoutType.Keyboard, SystemColor.ColorDefault, "Keyboard"),
 				new UsableOption<GamepadLayoutType>(GamepadLayoutType.Playstation, SystemColor.ColorDefault, "Playstation"),
 				new UsableOption<GamepadLayoutType>(GamepadLayoutType.Xbox, SystemColor.ColorDefault, "Xbox"),
 				new UsableOption<GamepadLayoutType>(GamepadLayoutType.Switch, SystemColor.ColorDefault, "Switch")
 			};
-			_gamepadLayoutSelector = new SideScrollSelector<GamepadLayoutType>(MinX + num3 + num4, y - 1, num, options, GameFont.GetColor(SystemColor.ColorDefault), false, false, delegate
+			_gamepadLayoutSelector = new SideScrollSelector<GamepadLayoutType>(MinX + labelWidth + labelGap, y - 1, z, gamepadLayoutOptions, GameFont.GetColor(SystemColor.ColorDefault), false, false, delegate
 			{
 				OnGamepadLayoutChanged();
 			});
-			controlMenuRow.Content.Add(new SelectableTextBlock(MinX, y, num, "Display Buttons:", GameFont.GetColor(SystemColor.ColorCritical)));
-			controlMenuRow.Content.Add(_gamepadLayoutSelector);
-			_inputsRows.Add(controlMenuRow);
-			y += num2;
+			row.Content.Add(new SelectableTextBlock(MinX, y, z, "Display Buttons:", GameFont.GetColor(SystemColor.ColorCritical)));
+			row.Content.Add(_gamepadLayoutSelector);
+			_inputsRows.Add(row);
+			y += rowHeight;
 			_gamepadLayoutSelector.SetSelectedValue(CustomSettings.DisplayButtons);
-			controlMenuRow = new ControlMenuRow();
-			_restoreDefaultControlsButtonText = new TextBlock(MinX + 80, y + 2, num, "Restore Default Controls");
-			controlMenuRow.Content.Add(_restoreDefaultControlsButtonText);
-			ListColumn item = new ListColumn
+			row = new ControlMenuRow();
+			_restoreDefaultControlsButtonText = new TextBlock(MinX + 80, y + 2, z, "Restore Default Controls");
+			row.Content.Add(_restoreDefaultControlsButtonText);
+			ListColumn restoreDefaultControlsColumn = new ListColumn
 			{
 				CursorBounds = new Rect(MinX + 80 + 12, y + 3, GameFont.MeasureStringWidth("Restore Default Controls", true) + 8, 13f),
 				InputHandler = delegate
@@ -587,21 +587,21 @@ namespace Assets.Scripts.UI.Menus
 					_restoreDefaultControlsButtonText.SetColor(GameFont.GetColor(SystemColor.ColorDefault));
 				}
 			};
-			controlMenuRow.Columns.Add(item);
-			_inputsRows.Add(controlMenuRow);
-			y += num2;
-			y += num2;
+			row.Columns.Add(restoreDefaultControlsColumn);
+			_inputsRows.Add(row);
+			y += rowHeight;
+			y += rowHeight;
 			if (!PlatformSettings.IncludeTouchSettings)
 			{
 				return;
 			}
-			num3 = GameFont.MeasureStringWidth("Touch Joystick Position:", GameFontType.MenuText);
-			UsableOption<string>[] options2 = new UsableOption<string>[2]
+			labelWidth = GameFont.MeasureStringWidth("Touch Joystick Position:", GameFontType.MenuText);
+			UsableOption<string>[] touchJoystickPositionOptions = new UsableOption<string>[2]
 			{
 				new UsableOption<string>("Anchored", SystemColor.ColorDefault, "Anchored"),
 				new UsableOption<string>("Follow Finger", SystemColor.ColorDefault, "Follow Finger")
 			};
-			_touchJoystickPositionSelector = new SideScrollSelector<string>(MinX + num3 + num4, y - 1, num, options2, GameFont.GetColor(SystemColor.ColorDefault), false, false, delegate
+			_touchJoystickPositionSelector = new SideScrollSelector<string>(MinX + labelWidth + labelGap, y - 1, z, touchJoystickPositionOptions, GameFont.GetColor(SystemColor.ColorDefault), false, false, delegate
 			{
 				OnTouchJoystickPositionChanged();
 			});
@@ -610,12 +610,12 @@ namespace Assets.Scripts.UI.Menus
 			{
 				Content = new List<IUIElement>
 				{
-					new SelectableTextBlock(MinX, y, num, "Touch Joystick Position:", GameFont.GetColor(SystemColor.ColorCritical)),
+					new SelectableTextBlock(MinX, y, z, "Touch Joystick Position:", GameFont.GetColor(SystemColor.ColorCritical)),
 					_touchJoystickPositionSelector
 				}
 			});
-			y += num2;
-			_hideTouchJoystick = new Checkbox(MinX, y, CustomSettings.HideTouchJoystick, "Hide Touch Joystick:", num3);
+			y += rowHeight;
+			_hideTouchJoystick = new Checkbox(MinX, y, CustomSettings.HideTouchJoystick, "Hide Touch Joystick:", labelWidth);
 			_inputsRows.Add(new ControlMenuRow
 			{
 				Content = new List<IUIElement>
@@ -634,8 +634,8 @@ namespace Assets.Scripts.UI.Menus
 					}
 				}
 			});
-			y += num2;
-			_hideTouchButtons = new Checkbox(MinX, y, CustomSettings.HideTouchButtons, "Hide Touch Buttons:", num3);
+			y += rowHeight;
+			_hideTouchButtons = new Checkbox(MinX, y, CustomSettings.HideTouchButtons, "Hide Touch Buttons:", labelWidth);
 			_inputsRows.Add(new ControlMenuRow
 			{
 				Content = new List<IUIElement>
@@ -654,8 +654,8 @@ namespace Assets.Scripts.UI.Menus
 					}
 				}
 			});
-			y += num2;
-			_enableTouchForOk = new Checkbox(MinX, y, CustomSettings.EnableTouchForOk, "Enable Tap for OK:", num3);
+			y += rowHeight;
+			_enableTouchForOk = new Checkbox(MinX, y, CustomSettings.EnableTouchForOk, "Enable Tap for OK:", labelWidth);
 			_inputsRows.Add(new ControlMenuRow
 			{
 				Content = new List<IUIElement>
@@ -684,14 +684,13 @@ namespace Assets.Scripts.UI.Menus
 			};
 			_controlsRows = new List<ControlMenuRow>();
 			int backgroundColorKey = 32506;
-			int num = MinX;
-			_hotkeyListWindow = new HotkeyListWindow(num, y, backgroundColorKey, 320, 240);
-			List<ControlMenuRow> controlsRows = _controlsRows;
-			ControlMenuRow obj = new ControlMenuRow
+			int minX = MinX;
+			_hotkeyListWindow = new HotkeyListWindow(minX, y, backgroundColorKey, 320, 240);
+			ControlMenuRow hotkeyListRow = new ControlMenuRow
 			{
 				Content = new List<IUIElement>(new IUIElement[1] { _hotkeyListWindow })
 			};
-			obj.Columns = new List<ListColumn>
+			hotkeyListRow.Columns = new List<ListColumn>
 			{
 				new ListColumn
 				{
@@ -701,7 +700,7 @@ namespace Assets.Scripts.UI.Menus
 					}
 				}
 			};
-			controlsRows.Add(obj);
+			_controlsRows.Add(hotkeyListRow);
 			PopulateHotkeyList();
 			OnGamepadLayoutChanged();
 		}
@@ -712,7 +711,7 @@ namespace Assets.Scripts.UI.Menus
 			{
 				return;
 			}
-			GameButton[] array = new GameButton[12]
+			GameButton[] buttons = new GameButton[12]
 			{
 				GameButton.Action,
 				GameButton.Cancel,
@@ -727,20 +726,19 @@ namespace Assets.Scripts.UI.Menus
 				GameButton.Right,
 				GameButton.Down
 			};
-			bool flag = _gamepadLayoutSelector != null && _gamepadLayoutSelector.SelectedValue != GamepadLayoutType.Keyboard;
-			List<UsableOption<GameButton>> list = new List<UsableOption<GameButton>>();
-			GameButton[] array2 = array;
-			foreach (GameButton gameButton in array2)
+			bool usingGamepadLayout = _gamepadLayoutSelector != null && _gamepadLayoutSelector.SelectedValue != GamepadLayoutType.Keyboard;
+			List<UsableOption<GameButton>> options = new List<UsableOption<GameButton>>();
+			foreach (GameButton gameButton in buttons)
 			{
-				bool flag2 = gameButton == GameButton.Left || gameButton == GameButton.Right || gameButton == GameButton.Up || gameButton == GameButton.Down;
-				bool flag3 = flag && flag2;
-				list.Add(new UsableOption<GameButton>(gameButton)
+				bool isDirection = gameButton == GameButton.Left || gameButton == GameButton.Right || gameButton == GameButton.Up || gameButton == GameButton.Down;
+				bool isGamepadDirection = usingGamepadLayout && isDirection;
+				options.Add(new UsableOption<GameButton>(gameButton)
 				{
-					Color = GameFont.GetColor(flag3 ? SystemColor.Subtitle : SystemColor.ColorDefault),
-					HighlightedColor = (flag3 ? SystemColor.ColorMedical : SystemColor.Highlight)
+					Color = GameFont.GetColor(isGamepadDirection ? SystemColor.Subtitle : SystemColor.ColorDefault),
+					HighlightedColor = (isGamepadDirection ? SystemColor.ColorMedical : SystemColor.Highlight)
 				});
 			}
-			_hotkeyListWindow.SetOptions(list);
+			_hotkeyListWindow.SetOptions(options);
 			_hotkeyListWindow.Visible = _hotkeyListWindow.Visible;
 		}
 
@@ -748,7 +746,7 @@ namespace Assets.Scripts.UI.Menus
 		{
 			_audioRows = new List<ControlMenuRow>();
 			int itemWidth = 95;
-			int num = 21;
+			int rowHeight = 21;
 			_overallVolumeSlider = new Slider(MinX, y, 0, 100, CustomSettings.MasterVolume, "Master Volume:", itemWidth, string.Empty, string.Empty);
 			_audioRows.Add(new ControlMenuRow
 			{
@@ -757,7 +755,7 @@ namespace Assets.Scripts.UI.Menus
 					_overallVolumeSlider
 				}
 			});
-			y += num;
+			y += rowHeight;
 			_musicVolumeSlider = new Slider(MinX, y, 0, 100, CustomSettings.MusicVolume, "Music Volume:", itemWidth, string.Empty, string.Empty);
 			_audioRows.Add(new ControlMenuRow
 			{
@@ -766,7 +764,7 @@ namespace Assets.Scripts.UI.Menus
 					_musicVolumeSlider
 				}
 			});
-			y += num;
+			y += rowHeight;
 			_ambientVolumeSlider = new Slider(MinX, y, 0, 100, CustomSettings.AmbientVolume, "Ambient Volume:", itemWidth, string.Empty, string.Empty);
 			_audioRows.Add(new ControlMenuRow
 			{
@@ -775,7 +773,7 @@ namespace Assets.Scripts.UI.Menus
 					_ambientVolumeSlider
 				}
 			});
-			y += num;
+			y += rowHeight;
 			_soundEffectsVolumeSlider = new Slider(MinX, y, 0, 100, CustomSettings.SoundEffectsVolume, "Sound Effects Volume:", itemWidth, string.Empty, string.Empty);
 			_audioRows.Add(new ControlMenuRow
 			{
@@ -958,10 +956,10 @@ namespace Assets.Scripts.UI.Menus
 				UpdateTabInput();
 				return;
 			}
-			bool flag = false;
+			bool onControlsPage = false;
 			if (_currentPageIndex == _controlsPageIndex)
 			{
-				flag = true;
+				onControlsPage = true;
 				if (!_hotkeyListWindow.Active)
 				{
 					_hotkeyListWindow.Active = true;
@@ -973,30 +971,30 @@ namespace Assets.Scripts.UI.Menus
 					return;
 				}
 			}
-			List<ControlMenuRow> list = CurrentControlRows;
-			bool flag2 = false;
-			ControlMenuRow controlMenuRow = list[_rowIndex];
+			List<ControlMenuRow> rows = CurrentControlRows;
+			bool selectionChanged = false;
+			ControlMenuRow previousRow = rows[_rowIndex];
 			if (GameInput.Instance.IsTriggered(GameButton.Up) || GameInput.Instance.IsRepeated(GameButton.Up))
 			{
 				if (_rowIndex > 0)
 				{
-					ControlMenuRow controlMenuRow2 = null;
-					for (int num = _rowIndex - 1; num >= 0; num--)
+					ControlMenuRow rowAbove = null;
+					for (int i = _rowIndex - 1; i >= 0; i--)
 					{
-						if (!list[num].Columns.Any() && !list[num].Content.Any((IUIElement x) => x is ISelectableUIElement))
+						if (!rows[i].Columns.Any() && !rows[i].Content.Any((IUIElement x) => x is ISelectableUIElement))
 						{
 							continue;
 						}
-						controlMenuRow2 = list[num];
+						rowAbove = rows[i];
 						break;
 					}
-					if (controlMenuRow2 != null)
+					if (rowAbove != null)
 					{
-						flag2 = true;
-						_rowIndex = list.IndexOf(controlMenuRow2);
+						selectionChanged = true;
+						_rowIndex = rows.IndexOf(rowAbove);
 					}
 				}
-				else if (!flag)
+				else if (!onControlsPage)
 				{
 					SoundEffects.PlayCursor();
 					BeginSelectingTabs();
@@ -1005,35 +1003,35 @@ namespace Assets.Scripts.UI.Menus
 			}
 			else if (GameInput.Instance.IsTriggered(GameButton.Down) || GameInput.Instance.IsRepeated(GameButton.Down))
 			{
-				ControlMenuRow controlMenuRow3 = null;
-				for (int i = _rowIndex + 1; i < list.Count; i++)
+				ControlMenuRow rowBelow = null;
+				for (int i = _rowIndex + 1; i < rows.Count; i++)
 				{
-					if (!list[i].Columns.Any() && !list[i].Content.Any((IUIElement x) => x is ISelectableUIElement))
+					if (!rows[i].Columns.Any() && !rows[i].Content.Any((IUIElement x) => x is ISelectableUIElement))
 					{
 						continue;
 					}
-					controlMenuRow3 = list[i];
+					rowBelow = rows[i];
 					break;
 				}
-				if (controlMenuRow3 != null)
+				if (rowBelow != null)
 				{
-					flag2 = true;
-					_rowIndex = list.IndexOf(controlMenuRow3);
+					selectionChanged = true;
+					_rowIndex = rows.IndexOf(rowBelow);
 				}
 			}
 			else if (GameInput.Instance.IsTriggered(GameButton.Left) || GameInput.Instance.IsRepeated(GameButton.Left))
 			{
 				if (_columnIndex > 0)
 				{
-					flag2 = true;
+					selectionChanged = true;
 					_columnIndex--;
 				}
 			}
 			else if (GameInput.Instance.IsTriggered(GameButton.Right) || GameInput.Instance.IsRepeated(GameButton.Right))
 			{
-				if (_columnIndex < list[_rowIndex].Columns.Count - 1)
+				if (_columnIndex < rows[_rowIndex].Columns.Count - 1)
 				{
-					flag2 = true;
+					selectionChanged = true;
 					_columnIndex++;
 				}
 			}
@@ -1060,31 +1058,31 @@ namespace Assets.Scripts.UI.Menus
 				SoundEffects.PlayCursor();
 				ShowPage(_currentPageIndex + 1);
 			}
-			list = CurrentControlRows;
-			if (flag2)
+			rows = CurrentControlRows;
+			if (selectionChanged)
 			{
-				for (int j = 0; j < controlMenuRow.Columns.Count; j++)
+				for (int j = 0; j < previousRow.Columns.Count; j++)
 				{
-					controlMenuRow.Columns[j].OnDeselected?.Invoke();
+					previousRow.Columns[j].OnDeselected?.Invoke();
 				}
-				for (int k = 0; k < list[_rowIndex].Columns.Count; k++)
+				for (int k = 0; k < rows[_rowIndex].Columns.Count; k++)
 				{
-					list[_rowIndex].Columns[k].OnSelected?.Invoke();
+					rows[_rowIndex].Columns[k].OnSelected?.Invoke();
 				}
-				if (_columnIndex >= list[_rowIndex].Columns.Count)
+				if (_columnIndex >= rows[_rowIndex].Columns.Count)
 				{
-					_columnIndex = list[_rowIndex].Columns.Count - 1;
+					_columnIndex = rows[_rowIndex].Columns.Count - 1;
 				}
-				if (!list[_rowIndex].Columns.Any())
+				if (!rows[_rowIndex].Columns.Any())
 				{
 					_columnIndex = 0;
 				}
 				SoundEffects.PlayCursor();
 			}
-			if (!flag)
+			if (!onControlsPage)
 			{
-				ControlMenuRow selectedRow = list[_rowIndex];
-				list.ForEach(delegate(ControlMenuRow r)
+				ControlMenuRow selectedRow = rows[_rowIndex];
+				rows.ForEach(delegate(ControlMenuRow r)
 				{
 					r.Update(r == selectedRow);
 				});
