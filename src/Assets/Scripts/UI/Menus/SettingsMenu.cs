@@ -323,15 +323,15 @@ namespace Assets.Scripts.UI.Menus
 			int labelGap = 4;
 			int labelWidth = 95;
 			int minX = MinX;
-			int backgroundColorKey = 32506;
+			int z = 32506;
 			ControlMenuRow languageRow = new ControlMenuRow();
 			UsableOption<Language>[] languageOptions = new UsableOption<Language>[2]
 			{
 				new UsableOption<Language>(Language.English, SystemColor.ColorDefault, "English"),
 				new UsableOption<Language>(Language.Japanese, SystemColor.ColorDefault, "Japanese")
 			};
-			languageRow.Content.Add(new SelectableTextBlock(minX, y, backgroundColorKey, "Language:", GameFont.GetColor(SystemColor.ColorCritical), GameFontType.MenuText, false));
-			_languageSelector = new SideScrollSelector<Language>(minX + labelWidth + labelGap, y - 1, backgroundColorKey, languageOptions, GameFont.GetColor(SystemColor.ColorDefault), false, false, delegate
+			languageRow.Content.Add(new SelectableTextBlock(minX, y, z, "Language:", GameFont.GetColor(SystemColor.ColorCritical), GameFontType.MenuText, false));
+			_languageSelector = new SideScrollSelector<Language>(minX + labelWidth + labelGap, y - 1, z, languageOptions, GameFont.GetColor(SystemColor.ColorDefault), false, false, delegate
 			{
 				CustomSettings.Language = _languageSelector.SelectedValue;
 				Localization.SetLanguage(CustomSettings.Language);
@@ -351,8 +351,8 @@ namespace Assets.Scripts.UI.Menus
 					new UsableOption<DifficultyMode>(DifficultyMode.Normal, SystemColor.ColorDefault, "Normal"),
 					new UsableOption<DifficultyMode>(DifficultyMode.Story, SystemColor.ColorDefault, "Story")
 				};
-				difficultyRow.Content.Add(new SelectableTextBlock(minX, y, backgroundColorKey, "Difficulty Mode:", GameFont.GetColor(SystemColor.ColorCritical), GameFontType.MenuText, false));
-				_difficultyModeSelector = new SideScrollSelector<DifficultyMode>(minX + labelWidth + labelGap, y - 1, backgroundColorKey, difficultyOptions, GameFont.GetColor(SystemColor.ColorDefault), false, false, delegate
+				difficultyRow.Content.Add(new SelectableTextBlock(minX, y, z, "Difficulty Mode:", GameFont.GetColor(SystemColor.ColorCritical), GameFontType.MenuText, false));
+				_difficultyModeSelector = new SideScrollSelector<DifficultyMode>(minX + labelWidth + labelGap, y - 1, z, difficultyOptions, GameFont.GetColor(SystemColor.ColorDefault), false, false, delegate
 				{
 					OnDifficultyModeChanged();
 				});
@@ -380,7 +380,7 @@ namespace Assets.Scripts.UI.Menus
 			});
 			y += rowHeight;
 			List<UsableOption<HighlightColor>> highlightColorOptions = ((IEnumerable<HighlightColor>)Enum.GetValues(typeof(HighlightColor))).Cast<HighlightColor>().Select((HighlightColor e) => new UsableOption<HighlightColor>(e, GameFont.GetHighlightColor(e), e.ToString())).ToList();
-			_highlightColorSelector = new SideScrollSelector<HighlightColor>(MinX + labelWidth + labelGap, y - 1, backgroundColorKey, highlightColorOptions, GameFont.GetColor(SystemColor.ColorDefault), false, false, delegate
+			_highlightColorSelector = new SideScrollSelector<HighlightColor>(MinX + labelWidth + labelGap, y - 1, z, highlightColorOptions, GameFont.GetColor(SystemColor.ColorDefault), false, false, delegate
 			{
 				OnHighlightColorChanged();
 			});
@@ -389,7 +389,7 @@ namespace Assets.Scripts.UI.Menus
 			{
 				Content = new List<IUIElement>
 				{
-					new SelectableTextBlock(MinX, y, backgroundColorKey, "Highlight Color:", GameFont.GetColor(SystemColor.ColorCritical)),
+					new SelectableTextBlock(MinX, y, z, "Highlight Color:", GameFont.GetColor(SystemColor.ColorCritical)),
 					_highlightColorSelector
 				}
 			});
@@ -398,7 +398,7 @@ namespace Assets.Scripts.UI.Menus
 			if (PlatformSettings.TwitchEnabled)
 			{
 				_twitchMode = new Checkbox(minX, y, _gameManager.TwitchModeEnabled, "Twitch:", labelWidth);
-				_twitchChannelName = new TextBlock(minX + labelWidth + 24, y, backgroundColorKey, _gameManager.TwitchChannel)
+				_twitchChannelName = new TextBlock(minX + labelWidth + 24, y, z, _gameManager.TwitchChannel)
 				{
 					DoNotLocalize = true
 				};
@@ -439,7 +439,7 @@ namespace Assets.Scripts.UI.Menus
 			int rowHeight = 16;
 			int labelGap = 4;
 			int minX = MinX;
-			int backgroundColorKey = 32506;
+			int z = 32506;
 			if (!PlatformSettings.IncludeLimitedVideoSettings)
 			{
 				_videoRows.Add(new ControlMenuRow
@@ -467,7 +467,7 @@ namespace Assets.Scripts.UI.Menus
 					new UsableOption<AspectRatio>(AspectRatio.Ratio16x10, SystemColor.ColorDefault, "16:10"),
 					new UsableOption<AspectRatio>(AspectRatio.Ratio4x3, SystemColor.ColorDefault, "4:3")
 				};
-				_aspectRatioSelector = new SideScrollSelector<AspectRatio>(MinX + itemWidth + labelGap, y - 1, backgroundColorKey, aspectRatioOptions, GameFont.GetColor(SystemColor.ColorDefault), false, false, delegate
+				_aspectRatioSelector = new SideScrollSelector<AspectRatio>(MinX + itemWidth + labelGap, y - 1, z, aspectRatioOptions, GameFont.GetColor(SystemColor.ColorDefault), false, false, delegate
 				{
 					OnAspectRatioSelectionChanged();
 				});
@@ -476,7 +476,7 @@ namespace Assets.Scripts.UI.Menus
 				{
 					Content = new List<IUIElement>
 					{
-						new SelectableTextBlock(MinX, y, backgroundColorKey, "Aspect Ratio:", GameFont.GetColor(SystemColor.ColorCritical)),
+						new SelectableTextBlock(MinX, y, z, "Aspect Ratio:", GameFont.GetColor(SystemColor.ColorCritical)),
 						_aspectRatioSelector
 					}
 				});
@@ -683,9 +683,9 @@ namespace Assets.Scripts.UI.Menus
 				name = "Controls menu"
 			};
 			_controlsRows = new List<ControlMenuRow>();
-			int backgroundColorKey = 32506;
+			int z = 32506;
 			int minX = MinX;
-			_hotkeyListWindow = new HotkeyListWindow(minX, y, backgroundColorKey, 320, 240);
+			_hotkeyListWindow = new HotkeyListWindow(minX, y, z, 320, 240);
 			ControlMenuRow hotkeyListRow = new ControlMenuRow
 			{
 				Content = new List<IUIElement>(new IUIElement[1] { _hotkeyListWindow })
