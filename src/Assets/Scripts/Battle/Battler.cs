@@ -51,7 +51,7 @@ namespace Assets.Scripts.Battle
     {
       get
       {
-        return Enumerable.Any<StatusEffect>((IEnumerable<StatusEffect>) this.StatusEffects, (Func<StatusEffect, bool>) (x => x.Reraise));
+        return Enumerable.Any<StatusEffect>(this.StatusEffects, x => x.Reraise);
       }
     }
 
@@ -131,7 +131,7 @@ namespace Assets.Scripts.Battle
           if (this.StatusEffects[index].ActionToPerformOnReflection != null)
             return this.StatusEffects[index].ActionToPerformOnReflection;
         }
-        return (Action<Battler>) null;
+        return null;
       }
     }
 
@@ -155,7 +155,7 @@ namespace Assets.Scripts.Battle
     {
       get
       {
-        return Enumerable.Any<StatusEffect>((IEnumerable<StatusEffect>) this.StatusEffects, (Func<StatusEffect, bool>) (x => x.CannotUseSkills));
+        return Enumerable.Any<StatusEffect>(this.StatusEffects, x => x.CannotUseSkills);
       }
     }
 
@@ -164,7 +164,7 @@ namespace Assets.Scripts.Battle
       get
       {
         if (!this.IsDead)
-          return Enumerable.All<StatusEffect>((IEnumerable<StatusEffect>) this.StatusEffects, (Func<StatusEffect, bool>) (x => !x.CannotAct));
+          return Enumerable.All<StatusEffect>(this.StatusEffects, x => !x.CannotAct);
         return false;
       }
     }
@@ -193,7 +193,7 @@ namespace Assets.Scripts.Battle
     {
       get
       {
-        return Enumerable.Any<StatusEffect>((IEnumerable<StatusEffect>) this.StatusEffects, (Func<StatusEffect, bool>) (x => x.StatusEffectType == StatusEffectType.ElvenFocus));
+        return Enumerable.Any<StatusEffect>(this.StatusEffects, x => x.StatusEffectType == StatusEffectType.ElvenFocus);
       }
     }
 
@@ -203,7 +203,7 @@ namespace Assets.Scripts.Battle
       {
         BattleAnimation battleAnimation = this.CurrentAnimation as BattleAnimation;
         if (battleAnimation == null || battleAnimation.ActiveCells.Count == 0)
-          return (SpriteRenderer) null;
+          return null;
         return battleAnimation.ActiveCells[0].GetComponent<SpriteRenderer>();
       }
     }
@@ -295,7 +295,7 @@ namespace Assets.Scripts.Battle
       this._visible = true;
       this.BattlerStats = stats;
       if (this.BattlerStats.Hp > 0)
-        this.BattlerStats.Hp = (int) this.BattlerStats.MaxHp;
+        this.BattlerStats.Hp = this.BattlerStats.MaxHp;
       this.StatusEffects = new List<StatusEffect>();
       this.StatusEffectDisplays = new List<StatusEffectDisplay>();
       this.FloatingNumbers = new List<FloatingNumber>();
@@ -312,7 +312,7 @@ namespace Assets.Scripts.Battle
 
     public void ApplyEffectAnimation(int animationId)
     {
-      BattleAnimation battleAnimation = new BattleAnimation(GameScreen.BattleScreen, Enumerable.FirstOrDefault<Assets.Scripts.Data.Animation>((IEnumerable<Assets.Scripts.Data.Animation>) Database.Animations, (Func<Assets.Scripts.Data.Animation, bool>) (x => x.Id == animationId)), this.X, this.Y, this.Z + 1, this.GameObject, 0, 0, (List<IColorable>) null, 0, false, CustomSettings.FastBattleAnimations);
+      BattleAnimation battleAnimation = new BattleAnimation(GameScreen.BattleScreen, Enumerable.FirstOrDefault<Assets.Scripts.Data.Animation>(Database.Animations, x => x.Id == animationId), this.X, this.Y, this.Z + 1, this.GameObject, 0, 0, (List<IColorable>) null, 0, false, CustomSettings.FastBattleAnimations);
       this._effectAnimations.Add(battleAnimation);
     }
 
@@ -396,7 +396,7 @@ namespace Assets.Scripts.Battle
     {
       this._turnStartDebuffsTicked = true;
       int amount = 0;
-      bool flag = false;
+      bool killOnExpiration = false;
       List<StatusEffect> statusEffectList = new List<StatusEffect>();
       foreach (StatusEffect statusEffect in this.StatusEffects)
       {
@@ -411,20 +411,18 @@ namespace Assets.Scripts.Battle
             }
             else
             {
-              StatusEffect statusEffect1 = statusEffect;
-              int num = statusEffect1.TurnsActive + 1;
-              statusEffect1.TurnsActive = num;
+              statusEffect.TurnsActive++;
               if (statusEffect.TurnsActive >= statusEffect.Duration)
               {
                 if (statusEffect.KillOnExpiration)
-                  flag = true;
+                  killOnExpiration = true;
                 statusEffectList.Add(statusEffect);
               }
             }
           }
         }
       }
-      if (flag)
+      if (killOnExpiration)
       {
         this.Damage(this.BattlerStats.MaxHp, false, false, true, false, false);
       }
@@ -455,9 +453,7 @@ namespace Assets.Scripts.Battle
           }
           else
           {
-            StatusEffect statusEffect1 = statusEffect;
-            int num = statusEffect1.TurnsActive + 1;
-            statusEffect1.TurnsActive = num;
+            statusEffect.TurnsActive++;
             if (statusEffect.TurnsActive >= statusEffect.Duration)
               statusEffectList.Add(statusEffect);
           }
@@ -483,7 +479,7 @@ namespace Assets.Scripts.Battle
       }
       else
       {
-        if (!ignoreInvulnerability && Enumerable.Any<StatusEffect>((IEnumerable<StatusEffect>) this.StatusEffects, (Func<StatusEffect, bool>) (x => x.Invulnerability)))
+        if (!ignoreInvulnerability && Enumerable.Any<StatusEffect>(this.StatusEffects, x => x.Invulnerability))
           amount = 0;
         if (amount >= this.BattlerStats.Hp && BattleScene.Instance.PlayerSurviveFirstDeath && this is PlayerBattler)
         {
@@ -517,16 +513,16 @@ namespace Assets.Scripts.Battle
             }
             else if (this.StatusEffects[index].ExpireOnHitCount > 0 && amount > 0)
             {
-              bool flag = false;
-              for (int index2 = 0; index2 < statusEffectList.Count; ++index2)
+              bool alreadyQueued = false;
+              for (int queuedIndex = 0; queuedIndex < statusEffectList.Count; ++queuedIndex)
               {
-                if (statusEffectList[index2].Name == this.StatusEffects[index].Name)
+                if (statusEffectList[queuedIndex].Name == this.StatusEffects[index].Name)
                 {
-                  flag = true;
+                  alreadyQueued = true;
                   break;
                 }
               }
-              if (flag)
+              if (alreadyQueued)
                 continue;
               --this.StatusEffects[index].ExpireOnHitCount;
               if (this.StatusEffects[index].ExpireOnHitCount <= 0)
@@ -538,10 +534,10 @@ namespace Assets.Scripts.Battle
           while (statusEffectList.Count > 0)
           {
             StatusEffect effectToRemove = statusEffectList[0];
-            List<StatusEffect> list = Enumerable.ToList<StatusEffect>(Enumerable.Where<StatusEffect>((IEnumerable<StatusEffect>) statusEffectList, (Func<StatusEffect, bool>) (x => x.Name == effectToRemove.Name)));
-            if (list.Count > 0)
-              effectToRemove = Enumerable.First<StatusEffect>((IEnumerable<StatusEffect>) Enumerable.OrderBy<StatusEffect, int>((IEnumerable<StatusEffect>) list, (Func<StatusEffect, int>) (x => x.Duration - x.TurnsActive)));
-            foreach (StatusEffect statusEffect in list)
+            List<StatusEffect> sameNameEffects = Enumerable.ToList<StatusEffect>(Enumerable.Where<StatusEffect>(statusEffectList, x => x.Name == effectToRemove.Name));
+            if (sameNameEffects.Count > 0)
+              effectToRemove = Enumerable.First<StatusEffect>(Enumerable.OrderBy<StatusEffect, int>(sameNameEffects, x => x.Duration - x.TurnsActive));
+            foreach (StatusEffect statusEffect in sameNameEffects)
               statusEffectList.Remove(statusEffect);
             this.RemoveStatusEffect(effectToRemove, false, false);
           }
@@ -591,10 +587,10 @@ namespace Assets.Scripts.Battle
     {
       bool canAct = this.CanAct;
       this.StatusEffects.Add(effect);
-      this.BattlerStats.StatModifiers.Add((StatModifier) effect);
+      this.BattlerStats.StatModifiers.Add(effect);
       if (!effect.DontShowInStatusEffectsList)
       {
-        StatusEffectDisplay statusEffectDisplay = (StatusEffectDisplay) null;
+        StatusEffectDisplay statusEffectDisplay = null;
         if (effect.IsStackable)
         {
           for (int index = 0; index < this.StatusEffectDisplays.Count; ++index)
@@ -613,7 +609,7 @@ namespace Assets.Scripts.Battle
           this.StatusEffectDisplays.Add(statusEffectDisplay);
         }
         if (showFloatingText)
-          this.ShowAddStatusEffectText(statusEffectDisplay != null ? statusEffectDisplay.IconSprite : (Sprite) null, effect.Name, effect.IsBeneficial);
+          this.ShowAddStatusEffectText(statusEffectDisplay != null ? statusEffectDisplay.IconSprite : null, effect.Name, effect.IsBeneficial);
       }
       if (this.CurrentAnimationType != this.DefaultAnimation)
         this.SetAnimation(this.DefaultAnimation);
@@ -636,8 +632,8 @@ namespace Assets.Scripts.Battle
       if (effect.OnExpireInstantMpAmount > 0)
         this.RestoreMp(effect.OnExpireInstantMpAmount);
       this.StatusEffects.Remove(effect);
-      this.BattlerStats.StatModifiers.Remove((StatModifier) effect);
-      StatusEffectDisplay statusEffectDisplay = Enumerable.FirstOrDefault<StatusEffectDisplay>((IEnumerable<StatusEffectDisplay>) this.StatusEffectDisplays, (Func<StatusEffectDisplay, bool>) (x => x.PrimaryEffect.Name == effect.Name));
+      this.BattlerStats.StatModifiers.Remove(effect);
+      StatusEffectDisplay statusEffectDisplay = Enumerable.FirstOrDefault<StatusEffectDisplay>(this.StatusEffectDisplays, x => x.PrimaryEffect.Name == effect.Name);
       if (statusEffectDisplay != null)
       {
         if (removeAllStacks)
@@ -656,8 +652,8 @@ namespace Assets.Scripts.Battle
         return;
       if (effect.StatModifierToApplyOnExpire != null)
         this.ApplyStatusEffect(effect.StatModifierToApplyOnExpire, true);
-      if (!dontShowFloatingText && Enumerable.All<FloatingNumber>((IEnumerable<FloatingNumber>) this.FloatingNumbers, (Func<FloatingNumber, bool>) (x => x.Text != effect.Name)) && Enumerable.All<FloatingNumber>((IEnumerable<FloatingNumber>) this.FloatingTexts, (Func<FloatingNumber, bool>) (x => x.Text != effect.Name)))
-        this.ShowRemoveStatusEffectText(statusEffectDisplay != null ? statusEffectDisplay.IconSprite : (Sprite) null, effect.Name);
+      if (!dontShowFloatingText && Enumerable.All<FloatingNumber>(this.FloatingNumbers, x => x.Text != effect.Name) && Enumerable.All<FloatingNumber>(this.FloatingTexts, x => x.Text != effect.Name))
+        this.ShowRemoveStatusEffectText(statusEffectDisplay != null ? statusEffectDisplay.IconSprite : null, effect.Name);
       if (!this.IsDead && effect.AffectsSpeed)
         BattleScene.Instance.TurnQueue.RecalculateAllNextRoundPositions();
       if (canAct == this.CanAct)
@@ -670,10 +666,10 @@ namespace Assets.Scripts.Battle
       int x = this.SkillUseTextX;
       if (this.SkillUseTextAlignment != TextAlignment.Right)
       {
-        int num = GameFont.MeasureStringWidth(text, GameFontType.BattleText, true);
-        x -= this.SkillUseTextAlignment == TextAlignment.Left ? num : num / 2;
+        int width = GameFont.MeasureStringWidth(text, GameFontType.BattleText, true);
+        x -= this.SkillUseTextAlignment == TextAlignment.Left ? width : width / 2;
       }
-      this.FloatingTexts.Add((FloatingNumber) new ImmovableFloatingNumber(x, this.SkillUseTextY, this.SkillUseTextY, SystemColor.ColorCritical, text));
+      this.FloatingTexts.Add(new ImmovableFloatingNumber(x, this.SkillUseTextY, this.SkillUseTextY, SystemColor.ColorCritical, text));
     }
 
     public void ShowFloatingText(string text, SystemColor color, FloatingTextAnimation animation)
@@ -681,8 +677,8 @@ namespace Assets.Scripts.Battle
       int x = this.ScoutedTextX;
       if (this.SkillUseTextAlignment != TextAlignment.Right)
       {
-        int num = GameFont.MeasureStringWidth(text, GameFontType.BattleText, true);
-        x -= this.SkillUseTextAlignment == TextAlignment.Left ? num : num / 2;
+        int width = GameFont.MeasureStringWidth(text, GameFontType.BattleText, true);
+        x -= this.SkillUseTextAlignment == TextAlignment.Left ? width : width / 2;
       }
       this.ShowFloatingText(x, this.ScoutedTextY, text, color, animation, (Sprite) null, false, false, GameFontType.BattleText);
     }
@@ -692,8 +688,8 @@ namespace Assets.Scripts.Battle
       int x = this.AddStatusEffectTextX;
       if (this.StatusEffectTextAlignment != TextAlignment.Right)
       {
-        int num = ((UnityEngine.Object) icon == (UnityEngine.Object) null ? 0 : (int) icon.rect.width) + GameFont.MeasureStringWidth(text, GameFontType.BattleText, true);
-        x -= this.StatusEffectTextAlignment == TextAlignment.Left ? num : num / 2;
+        int width = ((UnityEngine.Object) icon == (UnityEngine.Object) null ? 0 : (int) icon.rect.width) + GameFont.MeasureStringWidth(text, GameFontType.BattleText, true);
+        x -= this.StatusEffectTextAlignment == TextAlignment.Left ? width : width / 2;
       }
       this.ShowFloatingText(x, this.AddStatusEffectTextY, text, effectIsBeneficial ? SystemColor.StatusEffectBeneficial : SystemColor.StatusEffectHarmful, FloatingTextAnimation.StaticWithFade, icon, false, false, GameFontType.BattleText);
     }
@@ -703,8 +699,8 @@ namespace Assets.Scripts.Battle
       int x = this.RemoveStatusEffectTextX;
       if (this.StatusEffectTextAlignment != TextAlignment.Right)
       {
-        int num = ((UnityEngine.Object) icon == (UnityEngine.Object) null ? 0 : (int) icon.rect.width) + GameFont.MeasureStringWidth(text, GameFontType.BattleText, true);
-        x -= this.StatusEffectTextAlignment == TextAlignment.Left ? num : num / 2;
+        int width = ((UnityEngine.Object) icon == (UnityEngine.Object) null ? 0 : (int) icon.rect.width) + GameFont.MeasureStringWidth(text, GameFontType.BattleText, true);
+        x -= this.StatusEffectTextAlignment == TextAlignment.Left ? width : width / 2;
       }
       this.ShowFloatingText(x, this.RemoveStatusEffectTextY, text, SystemColor.ColorDisabled, FloatingTextAnimation.StaticWithFade, icon, false, false, GameFontType.BattleText);
     }
@@ -714,22 +710,21 @@ namespace Assets.Scripts.Battle
       int x = this.DamageNumberX;
       if (this.DamageNumbersAlignment != TextAlignment.Right)
       {
-        int num = GameFont.MeasureStringWidth(number, GameFontType.BattleText, false);
-        x -= this.DamageNumbersAlignment == TextAlignment.Left ? num : num / 2;
+        int width = GameFont.MeasureStringWidth(number, GameFontType.BattleText, false);
+        x -= this.DamageNumbersAlignment == TextAlignment.Left ? width : width / 2;
       }
       this.ShowFloatingText(x, this.DamageNumberY, number, color, FloatingTextAnimation.Bounce, (Sprite) null, noTextShadow, doNotLocalize, font);
     }
 
     protected virtual void ShowFloatingText(int x, int y, string text, SystemColor color, FloatingTextAnimation animation, Sprite icon = null, bool noTextShadow = false, bool doNotLocalize = false, GameFontType font = GameFontType.BattleText)
     {
-      int y1 = y;
-      int num = y;
+      int numberY = y;
       for (int index = 0; index < this.FloatingNumbers.Count; ++index)
       {
-        if ((double) this.FloatingNumbers[index].NumberSetStartingY == (double) y1 && (double) this.FloatingNumbers[index].Y <= (double) num)
-          num = (int) this.FloatingNumbers[index].Y;
+        if ((double) this.FloatingNumbers[index].NumberSetStartingY == (double) y && (double) this.FloatingNumbers[index].Y <= (double) numberY)
+          numberY = (int) this.FloatingNumbers[index].Y;
       }
-      this.FloatingNumbers.Add(new FloatingNumber(x, num, y1, color, text, icon, animation, noTextShadow, doNotLocalize, font));
+      this.FloatingNumbers.Add(new FloatingNumber(x, numberY, y, color, text, icon, animation, noTextShadow, doNotLocalize, font));
     }
 
     public virtual void Die()
@@ -739,7 +734,7 @@ namespace Assets.Scripts.Battle
         onDieEvent();
       if (this.HasReraise)
         return;
-      BattleScene.Instance.TurnQueue.QueueAnimation(TurnAnimationType.SlideDownAndFadeOut, (Battler) this);
+      BattleScene.Instance.TurnQueue.QueueAnimation(TurnAnimationType.SlideDownAndFadeOut, this);
     }
 
     public virtual void Defend()
@@ -775,23 +770,23 @@ namespace Assets.Scripts.Battle
     {
       if (!MainData.PlayerData.HasRelicGoblet || UnityEngine.Random.Range(0, 100) < 80)
         MainData.PlayerData.RemoveItem(item.Id, 1);
-      ItemSkill itemSkill = ItemFactory.GetItemSkill((Battler) this, item, this.GetAnimationId(BattlerAnimationType.Item));
-      this.UseSkill(battle, (BattleSkill) itemSkill, targets, true);
+      ItemSkill itemSkill = ItemFactory.GetItemSkill(this, item, this.GetAnimationId(BattlerAnimationType.Item));
+      this.UseSkill(battle, itemSkill, targets, true);
     }
 
     public void Daze()
     {
       this.Dazed = true;
       if (BattleScene.Instance.TurnQueue.CurrentRoundContainsBattler(this))
-        BattleScene.Instance.TurnQueue.QueueAnimation(TurnAnimationType.MoveToEndOfCurrentRound, (Battler) this);
+        BattleScene.Instance.TurnQueue.QueueAnimation(TurnAnimationType.MoveToEndOfCurrentRound, this);
       else
-        BattleScene.Instance.TurnQueue.QueueAnimation(TurnAnimationType.MoveToEndOfNextRound, (Battler) this);
+        BattleScene.Instance.TurnQueue.QueueAnimation(TurnAnimationType.MoveToEndOfNextRound, this);
     }
 
     public void Wait()
     {
       this.Waiting = true;
-      BattleScene.Instance.TurnQueue.QueueAnimation(TurnAnimationType.MoveToEndOfCurrentRound, (Battler) this);
+      BattleScene.Instance.TurnQueue.QueueAnimation(TurnAnimationType.MoveToEndOfCurrentRound, this);
       this._skipTickingStartTurnDebuffs = true;
       this._skipTickingEndTurnDebuffs = true;
     }
@@ -847,19 +842,19 @@ namespace Assets.Scripts.Battle
 
     protected virtual int GetAnimationId(BattlerAnimationType animType)
     {
-      int num = 0;
+      int animationId = 0;
       if (animType == BattlerAnimationType.Reflect)
-        num = this.BattlerStats.SpecializationClass != CharacterSpecializationClass.Berserker ? 53 : 515;
+        animationId = this.BattlerStats.SpecializationClass != CharacterSpecializationClass.Berserker ? 53 : 515;
       else if (animType == BattlerAnimationType.Attack)
-        num = this.AttackAnimationId;
+        animationId = this.AttackAnimationId;
       else
-        num = this.AnimationSet == null || this.AnimationSet.base_data.Length <= (int) animType ? 0 : this.AnimationSet.base_data[(int) animType].animation_id;
-      return num;
+        animationId = this.AnimationSet == null || this.AnimationSet.base_data.Length <= (int) animType ? 0 : this.AnimationSet.base_data[(int) animType].animation_id;
+      return animationId;
     }
 
     protected virtual IAnimation GetCachedAnimation(BattlerAnimationType animType)
     {
-      IAnimation animation = (IAnimation) null;
+      IAnimation animation = null;
       if (this.CachedAnimations.ContainsKey(animType))
         animation = this.CachedAnimations[animType];
       else
@@ -867,7 +862,7 @@ namespace Assets.Scripts.Battle
         int id = this.GetAnimationId(animType);
         if (id > 0)
         {
-          animation = (IAnimation) new BattleAnimation(GameScreen.BattleScreen, Enumerable.FirstOrDefault<Assets.Scripts.Data.Animation>((IEnumerable<Assets.Scripts.Data.Animation>) Database.Animations, (Func<Assets.Scripts.Data.Animation, bool>) (x => x.Id == id)), this.X, this.Y, this.Z, this.GameObject, 0, 0, (List<IColorable>) null, 0, false, this.CanAnimationBeSpedUp(animType) && CustomSettings.FastBattleAnimations);
+          animation = new BattleAnimation(GameScreen.BattleScreen, Enumerable.FirstOrDefault<Assets.Scripts.Data.Animation>(Database.Animations, x => x.Id == id), this.X, this.Y, this.Z, this.GameObject, 0, 0, (List<IColorable>) null, 0, false, this.CanAnimationBeSpedUp(animType) && CustomSettings.FastBattleAnimations);
           this.CachedAnimations[animType] = animation;
         }
       }
@@ -905,26 +900,26 @@ namespace Assets.Scripts.Battle
 
     public virtual void UpdateAnimations()
     {
-      List<FloatingNumber> floatingNumberList1 = new List<FloatingNumber>();
+      List<FloatingNumber> expiredFloatingNumbers = new List<FloatingNumber>();
       for (int index = 0; index < this.FloatingNumbers.Count; ++index)
       {
         this.FloatingNumbers[index].Update();
         if (this.FloatingNumbers[index].Expired)
-          floatingNumberList1.Add(this.FloatingNumbers[index]);
+          expiredFloatingNumbers.Add(this.FloatingNumbers[index]);
       }
-      foreach (FloatingNumber floatingNumber in floatingNumberList1)
+      foreach (FloatingNumber floatingNumber in expiredFloatingNumbers)
       {
         this.FloatingNumbers.Remove(floatingNumber);
         floatingNumber.Dispose();
       }
-      List<FloatingNumber> floatingNumberList2 = new List<FloatingNumber>();
+      List<FloatingNumber> expiredFloatingTexts = new List<FloatingNumber>();
       for (int index = 0; index < this.FloatingTexts.Count; ++index)
       {
         this.FloatingTexts[index].Update();
         if (this.FloatingTexts[index].Expired)
-          floatingNumberList2.Add(this.FloatingTexts[index]);
+          expiredFloatingTexts.Add(this.FloatingTexts[index]);
       }
-      foreach (FloatingNumber floatingNumber in floatingNumberList2)
+      foreach (FloatingNumber floatingNumber in expiredFloatingTexts)
       {
         this.FloatingTexts.Remove(floatingNumber);
         floatingNumber.Dispose();
@@ -1016,7 +1011,7 @@ namespace Assets.Scripts.Battle
       if (!this.IsDead && !this._skipTickingEndTurnDebuffs && !this._turnEndDebuffsTicked)
         this.TickNonDamagingDebuffs();
       if (!this.Waiting && !this.IsDead)
-        BattleScene.Instance.TurnQueue.QueueAnimation(TurnAnimationType.SlideLeftAndRemove, (Battler) this);
+        BattleScene.Instance.TurnQueue.QueueAnimation(TurnAnimationType.SlideLeftAndRemove, this);
       this.IsDone = true;
     }
 
@@ -1027,7 +1022,7 @@ namespace Assets.Scripts.Battle
       this._skillInUse.Update();
       if (this._skillInUse.IsCasting)
         return;
-      this._skillInUse = (BattleSkill) null;
+      this._skillInUse = null;
       this.SetAnimation(this.DefaultAnimation);
       BattleScene.Instance.LightenScreenAfterSkill();
     }
@@ -1058,8 +1053,8 @@ namespace Assets.Scripts.Battle
     public virtual void Dispose()
     {
       UnityEngine.Object.Destroy((UnityEngine.Object) this.GameObject);
-      this.FloatingNumbers.ForEach((Action<FloatingNumber>) (x => x.Dispose()));
-      this.FloatingTexts.ForEach((Action<FloatingNumber>) (x => x.Dispose()));
+      this.FloatingNumbers.ForEach(x => x.Dispose());
+      this.FloatingTexts.ForEach(x => x.Dispose());
       foreach (StatusEffectDisplay statusEffectDisplay in this.StatusEffectDisplays)
         statusEffectDisplay.Dispose();
       foreach (BattlerAnimationType key in this.CachedAnimations.Keys)
