@@ -183,11 +183,11 @@ namespace Assets.Scripts
       };
       _disposedEnemyIds = new List<int>();
       Enemies = new List<EnemyBattler>();
-      int num1 = _troop.ReduceEnemiesBasedOnPartySize && MainData.PlayerData.Party.Length < _troop.ExpectedPartySize ? Mathf.Max(1, UnityEngine.Random.Range(_troop.ExpectedPartySize - 1, _troop.ExpectedPartySize)) : _troop.Enemies.Length;
-      for (int index = 0; index < num1; ++index)
+      int enemyCount = _troop.ReduceEnemiesBasedOnPartySize && MainData.PlayerData.Party.Length < _troop.ExpectedPartySize ? Mathf.Max(1, UnityEngine.Random.Range(_troop.ExpectedPartySize - 1, _troop.ExpectedPartySize)) : _troop.Enemies.Length;
+      for (int index = 0; index < enemyCount; ++index)
         AddEnemy(_troop.Enemies[index].EnemyId, false, fixedX: new int?(), fixedY: new int?(), fixedZ: new int?());
       int fixedTop = 183;
-      int num2 = 32499;
+      int hudZ = 32499;
       GameActor[] party = MainData.PlayerData.Party;
       Players = new List<PlayerBattler>();
       _playerHudWindows = new List<PlayerHudWindow>();
@@ -198,7 +198,7 @@ namespace Assets.Scripts
         BattleMapPosition emptyPositionForClass = _battleMap.GetPositionForBattler(actor.BaseClass);
         PlayerBattler playerBattler = new PlayerBattler(actor, emptyPositionForClass.X, emptyPositionForClass.Y, emptyPositionForClass.Z);
         emptyPositionForClass.Occupant = playerBattler;
-        PlayerHudWindow playerHudWindow = new PlayerHudWindow(playerBattler, y, fixedTop, num2);
+        PlayerHudWindow playerHudWindow = new PlayerHudWindow(playerBattler, y, fixedTop, hudZ);
         playerBattler.SetHud(playerHudWindow);
         Players.Add(playerBattler);
         _playerHudWindows.Add(playerHudWindow);
@@ -208,7 +208,7 @@ namespace Assets.Scripts
       _showUltBar = Players.Any(p => p.Skills.Any(s => s.IsUltimate));
       UltManager.Visible = _showUltBar;
       UnityEngine.Texture2D texture2D = ResourceUtility.LoadTexture("Menus", "HudBackground");
-      _playerHudBackground = SpriteUtility.CreateSprite(GameScreen.MinPossibleScreenX, 240 - texture2D.height, num2 - 1, texture2D, null, "");
+      _playerHudBackground = SpriteUtility.CreateSprite(GameScreen.MinPossibleScreenX, 240 - texture2D.height, hudZ - 1, texture2D, null, "");
       _screenDarkenAnimation = new ScreenDarkenAnimation();
       TurnQueue = new TurnOrderQueue(AllBattlers);
       TurnQueue.Initialize();
@@ -297,21 +297,21 @@ namespace Assets.Scripts
       stats.Hp = stats.MaxHp;
       stats.Mp = stats.MaxMp;
       bool isBoss = enemyInfo.AIType == AIType.Boss;
-      bool flag1 = enemyInfo.AnimationCellWidth > 50 || enemyInfo.AnimationCellHeight > 50;
-      BattleMapPosition emptyPositionForEnemy = _battleMap.GetPositionForBattler(isBoss, flag1);
-      int x1 = fixedX.HasValue && !dontRecenterFixedPositions ? fixedX.Value + enemyInfo.AnimationCellWidth / 2 - 8 : (fixedX.HasValue ? fixedX.Value : emptyPositionForEnemy.X);
+      bool isLarge = enemyInfo.AnimationCellWidth > 50 || enemyInfo.AnimationCellHeight > 50;
+      BattleMapPosition emptyPositionForEnemy = _battleMap.GetPositionForBattler(isBoss, isLarge);
+      int x = fixedX.HasValue && !dontRecenterFixedPositions ? fixedX.Value + enemyInfo.AnimationCellWidth / 2 - 8 : (fixedX.HasValue ? fixedX.Value : emptyPositionForEnemy.X);
       int y = fixedY.HasValue && !dontRecenterFixedPositions ? fixedY.Value - enemyInfo.AnimationCellHeight / 2 - 8 : (fixedY.HasValue ? fixedY.Value : emptyPositionForEnemy.Y);
       int z = fixedZ.HasValue ? fixedZ.Value : emptyPositionForEnemy.Z;
-      EnemyBattler enemyBattler2 = new EnemyBattler(stats, enemyInfo, x1, y, z, isSummon);
+      EnemyBattler enemyBattler = new EnemyBattler(stats, enemyInfo, x, y, z, isSummon);
       if (!fixedX.HasValue && !fixedY.HasValue && !fixedZ.HasValue)
-        emptyPositionForEnemy.Occupant = enemyBattler2;
-      Enemies.Add(enemyBattler2);
+        emptyPositionForEnemy.Occupant = enemyBattler;
+      Enemies.Add(enemyBattler);
       Enemies = Enemies.OrderBy(e => e.Y).ToList();
-      enemyBattler2.ExcludeTurnNextRound = excludeFromNextRound;
+      enemyBattler.ExcludeTurnNextRound = excludeFromNextRound;
       if (TurnQueue != null)
-        TurnQueue.AddBattler(enemyBattler2);
+        TurnQueue.AddBattler(enemyBattler);
       _playerTurnHandler.CreateMissingEnemyCursors();
-      return enemyBattler2;
+      return enemyBattler;
     }
 
     private void IncreaseUltBar()
@@ -397,11 +397,11 @@ namespace Assets.Scripts
     private void ShowVictoryWindow()
     {
       int gold = _troop.BonusGold + _bonusGold;
-      float num1 = 1f + 0.5f * Players.Sum(x => x.Actor.GetCountOfEnchantment(x.Actor, Enchantment.Greed));
-      float num2 = 1f + 0.05f * Players.Sum(x => x.Actor.GetCountOfEnchantment(x.Actor, Enchantment.Expgain));
-      int totalExperience = (int) ((_totalExperience + _troop.BonusExperience + _bonusExperience) * num2);
-      float num3 = 0.15f * Players.Sum(x => x.Actor.GetCountOfEnchantment(x.Actor, Enchantment.Droprate)) + Players.Sum(x => x.StatusEffects.Sum(se => se.DropRateBoost)) + (MainData.PlayerData.HasRelicCharm ? 0.05f : 0.0f);
-      float num4 = num3 * 100f;
+      float goldMultiplier = 1f + 0.5f * Players.Sum(x => x.Actor.GetCountOfEnchantment(x.Actor, Enchantment.Greed));
+      float experienceMultiplier = 1f + 0.05f * Players.Sum(x => x.Actor.GetCountOfEnchantment(x.Actor, Enchantment.Expgain));
+      int totalExperience = (int) ((_totalExperience + _troop.BonusExperience + _bonusExperience) * experienceMultiplier);
+      float dropRateBoost = 0.15f * Players.Sum(x => x.Actor.GetCountOfEnchantment(x.Actor, Enchantment.Droprate)) + Players.Sum(x => x.StatusEffects.Sum(se => se.DropRateBoost)) + (MainData.PlayerData.HasRelicCharm ? 0.05f : 0.0f);
+      float dropRateBoostPercent = dropRateBoost * 100f;
       List<InventoryItem> dropUniqueItems = new List<InventoryItem>();
       using (List<int>.Enumerator enumerator = _disposedEnemyIds.GetEnumerator())
       {
@@ -413,25 +413,24 @@ namespace Assets.Scripts
           {
             if (enemyInfo.GoldMin > 0 || enemyInfo.GoldMax > 0)
             {
-              int num5 = enemyInfo.GoldMin == enemyInfo.GoldMax ? enemyInfo.GoldMin : UnityEngine.Random.Range(enemyInfo.GoldMin, enemyInfo.GoldMax);
-              int num6 = (int) (num5 * num1);
-              gold += num6;
+              int enemyGold = enemyInfo.GoldMin == enemyInfo.GoldMax ? enemyInfo.GoldMin : UnityEngine.Random.Range(enemyInfo.GoldMin, enemyInfo.GoldMax);
+              gold += (int) (enemyGold * goldMultiplier);
             }
             for (int index = 0; index < enemyInfo.LootTable.Length; ++index)
             {
-              int num7 = (int) (enemyInfo.LootTable[index].DropRate + num4);
-              if (UnityEngine.Random.Range(0, 100) < num7)
+              int dropChance = (int) (enemyInfo.LootTable[index].DropRate + dropRateBoostPercent);
+              if (UnityEngine.Random.Range(0, 100) < dropChance)
               {
-                int num8 = enemyInfo.LootTable[index].MinAmount == enemyInfo.LootTable[index].MaxAmount ? enemyInfo.LootTable[index].MinAmount : UnityEngine.Random.Range(enemyInfo.LootTable[index].MinAmount, enemyInfo.LootTable[index].MaxAmount);
-                if (num8 != 0)
+                int quantity = enemyInfo.LootTable[index].MinAmount == enemyInfo.LootTable[index].MaxAmount ? enemyInfo.LootTable[index].MinAmount : UnityEngine.Random.Range(enemyInfo.LootTable[index].MinAmount, enemyInfo.LootTable[index].MaxAmount);
+                if (quantity != 0)
                 {
                   if (dropUniqueItems.Any(x => x.ItemId == enemyInfo.LootTable[index].ItemId))
-                    dropUniqueItems.First(x => x.ItemId == enemyInfo.LootTable[index].ItemId).Quantity += num8;
+                    dropUniqueItems.First(x => x.ItemId == enemyInfo.LootTable[index].ItemId).Quantity += quantity;
                   else
                     dropUniqueItems.Add(new InventoryItem()
                     {
                       ItemId = enemyInfo.LootTable[index].ItemId,
-                      Quantity = num8
+                      Quantity = quantity
                     });
                 }
               }
@@ -500,19 +499,19 @@ namespace Assets.Scripts
       else
       {
         TurnQueue.Visible = false;
-        bool flag = false;
+        bool baramonDefeated = false;
         if (_troop.Id == 224)
         {
           EnemyBattler enemyBattler = Enemies.FirstOrDefault(x => x.Id == 302);
-          flag = enemyBattler != null && ((BaramonAI) enemyBattler.AI).Defeated;
+          baramonDefeated = enemyBattler != null && ((BaramonAI) enemyBattler.AI).Defeated;
         }
-        if (!flag)
+        if (!baramonDefeated)
           AudioInterface.FadeMusic(1500, true);
         else if (MainData.PlayerData.DifficultyMode == DifficultyMode.Expert && !MainData.PlayerData.ExpertModeAchievementIneligible)
           AchievementHandler.UnlockAchievement(Assets.Scripts.Achievements.FightAllBattlesOnExpertMode);
-        if (_troop.NoGameOverOnDefeated | flag)
+        if (_troop.NoGameOverOnDefeated | baramonDefeated)
         {
-          CleanupAndReturnToMap(!flag);
+          CleanupAndReturnToMap(!baramonDefeated);
         }
         else
         {
@@ -537,7 +536,7 @@ namespace Assets.Scripts
 
     private void CleanupAndReturnToMap(bool restoreCachedMusic = true)
     {
-      bool flag = false;
+      bool hasPersistentEffect = false;
       for (int index = 0; index < Players.Count; ++index)
       {
         List<StatModifier> statModifierList = new List<StatModifier>();
@@ -546,7 +545,7 @@ namespace Assets.Scripts
           if (statModifier is StatusEffect)
           {
             if (((StatusEffect) statModifier).PersistsBeyondBattle)
-              flag = true;
+              hasPersistentEffect = true;
             else
               statModifierList.Add(statModifier);
           }
@@ -556,7 +555,7 @@ namespace Assets.Scripts
         Players[index].BattlerStats.Hp = Players[index].BattlerStats.MaxHp;
         Players[index].BattlerStats.Mp = Players[index].BattlerStats.MaxMp;
       }
-      if (flag && GameMap.Instance != null)
+      if (hasPersistentEffect && GameMap.Instance != null)
         GameMap.Instance.ShowTutorial(Tutorials.Injuries);
       if (restoreCachedMusic)
       {
