@@ -38,6 +38,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheLightningBombStrikesAndThePoisonBombPoisons()
+        {
+            // Adrian throws the Lightning Bomb (last but one in Items), Doren the Poison Bomb (last)
+            var bomb = "press DownArrow; wait 5; press DownArrow; wait 5; press Return; wait 30; press UpArrow; wait 5; ";
+            var steps = "wait 300; " + bomb + "press UpArrow; wait 5; press Return; wait 30; press Return; wait 40; screen; wait 300; "
+                + bomb + "press Return; wait 30; press Return; wait 40; screen";
+            var screens = HostRun.PlayWithData(HostRun.ExamplePath("party"), Directory.CreateTempSubdirectory().FullName, steps.Split("; "))
+                .Split("--- frame ");
+
+            Assert.Contains("BattleScene ---\nLightning Bomb\n75\n", screens[1]);
+            Assert.Contains("BattleScene ---\nPoison Bomb\nPoison\n", screens[2]);
+        }
+
+        [Fact]
         public void ThePotionAndTheElixirFromTheChestHealLitaInTheFirstBattleAndRegenShowsItsAmount()
         {
             // the chest (14,9) below the start, then left into the wolf and the bat; each round Lita drinks the first item

@@ -44,7 +44,7 @@ namespace Assets.Scripts.Battle {
                         }
                     };
                     break;
-                case 1268: // Lightning Bomb
+                case 1269: // Poison Bomb
                     itemEffect = (targets) => {
                         foreach (var target in targets) {
                             var damageAmount = Mathf.Max((int)(20f * potencyMultiplier), DamageCalculator.CalculateDamage(caster, target, DamageType.Magic, (int)(5f * potencyMultiplier)));
@@ -52,7 +52,7 @@ namespace Assets.Scripts.Battle {
                         }
                     };
                     break;
-                case 1269: // Poison Bomb
+                case 1268: // Lightning Bomb
                     itemEffect = (targets) => {
                         foreach (var target in targets) {
                             target.Damage(Mathf.Max((int)(75f * potencyMultiplier), DamageCalculator.CalculateDamage(caster, target, DamageType.Magic, (int)(20f * potencyMultiplier))), false, false);

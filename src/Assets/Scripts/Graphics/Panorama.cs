@@ -214,6 +214,7 @@ namespace Assets.Scripts.Graphics {
             _repeatDelay = saveData.RepeatDelay;
             _scrollSpeed = saveData.ScrollSpeed;
             _startDelayRemaining = saveData.StartDelayRemaining;
+            _alignWithMapTiles = saveData.AlignWithMapTiles;
             TextureName = saveData.TextureName;
             Z = saveData.Z;
 
@@ -312,6 +313,7 @@ namespace Assets.Scripts.Graphics {
                 ScrollSpeed = _scrollSpeed,
                 StartDelayRemaining = _startDelayRemaining,
                 ScrollWithMap = _scrollWithMap,
+                AlignWithMapTiles = _alignWithMapTiles,
                 Z = Z,
                 TextureName = TextureName
             };

@@ -34,6 +34,8 @@ namespace Assets.Scripts.Models
         {
             var coreContainer = new GameCoreDataContainer();
             coreContainer.LoadFromDisk();
+            SwitchesCount = coreContainer.SwitchesCount;
+            VariablesCount = coreContainer.VariablesCount;
 
             Chipsets = new ChipsetsContainer().LoadFromDisk().Data;
             CommonEvents = new CommonEventsContainer().LoadFromDisk().Data;

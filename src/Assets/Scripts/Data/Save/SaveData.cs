@@ -104,6 +104,7 @@ namespace Assets.Scripts.Data.Save
         public float ScrollSpeed;
         public bool AffectedByScreenTint;
         public bool ScrollWithMap;
+        public bool AlignWithMapTiles;
         public float RepeatDelay;
         public float StartDelayRemaining;
         public bool HasSingleRepeatedSpritePosition;

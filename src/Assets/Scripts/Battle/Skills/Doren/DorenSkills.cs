@@ -407,7 +407,7 @@ namespace Assets.Scripts.Battle.Skills.Doren
 					{
 						target.ApplyStatusEffect(new StatusEffect("Dodge Up", "Dodge rate increased by 10%", StatusIcons.StatusEffectIcon_DodgeRateUp, duration)
 						{
-							BaseCriticalHitRateChange = 10,
+							BaseDodgeRateChange = 10,
 							IsBeneficial = true,
 							StatusEffectExpirationTime = StatusEffectExpirationTime.EndOfTurn,
 							SkipTickingThisTurn = (target == base.Caster)
